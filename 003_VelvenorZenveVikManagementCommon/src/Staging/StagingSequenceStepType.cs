@@ -1,0 +1,40 @@
+using System.Runtime.Serialization;
+
+namespace Velvenor.ZenveVik.Management.Common.Staging
+{
+    /// <summary>
+    /// Values 1 to 7 mark how a step ran or was skipped; 8 to 12 mark its position in the sequence.
+    /// </summary>
+    [DataContract]
+    public enum StagingSequenceStepType
+    {
+        [EnumMember]
+        Step = 1,
+        [EnumMember]
+        DisabledGroup = 2,
+        [EnumMember]
+        DisabledAction = 3,
+        [EnumMember]
+        GroupConditionFalse = 4,
+        [EnumMember]
+        ActionConditionFalse = 5,
+        [EnumMember]
+        IgnoredGroupError = 6,
+        [EnumMember]
+        IgnoredActionError = 7,
+
+        /// <summary>
+        /// Position markers start at 8 so they never overlap the outcome values above.
+        /// </summary>
+        [EnumMember]
+        FirstStep = 8,
+        [EnumMember]
+        LastStepSuccess = 9,
+        [EnumMember]
+        LastStepError = 10,
+        [EnumMember]
+        RebootStep = 11,
+        [EnumMember]
+        FirstStepAfterReboot = 12
+    }
+}

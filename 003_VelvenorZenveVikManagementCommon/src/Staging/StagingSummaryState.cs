@@ -1,0 +1,36 @@
+using System.Runtime.Serialization;
+
+namespace Velvenor.ZenveVik.Management.Common.Staging
+{
+    /// <summary>
+    /// Values run in the order of the staging lifecycle, with error states from 6 upward.
+    /// </summary>
+    [DataContract]
+    public enum StagingSummaryState
+    {
+        [EnumMember]
+        Unknown = 0,
+        [EnumMember]
+        None = 1,
+        [EnumMember]
+        PreparingForStaging = 2,
+        [EnumMember]
+        ReadyToStage = 3,
+        [EnumMember]
+        StagingInProgress = 4,
+        [EnumMember]
+        StagingCompleted = 5,
+        /// <summary>
+        /// Each error state names the staging phase that failed, so new failures need their own
+        /// value.
+        /// </summary>
+        [EnumMember]
+        StagingJobError = 6,
+        [EnumMember]
+        StagingTimeoutError = 7,
+        [EnumMember]
+        StagingError = 8,
+        [EnumMember]
+        StagingFinalizeError = 9
+    }
+}

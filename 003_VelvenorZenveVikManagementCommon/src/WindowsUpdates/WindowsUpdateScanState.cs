@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
+{
+    /// <summary>
+    /// Success is 0, so a default value reads as success.
+    /// </summary>
+    [DataContract]
+    public enum WindowsUpdateScanState
+    {
+        [EnumMember]
+        Success = 0,
+        [EnumMember]
+        Error = 1,
+        [EnumMember]
+        Unknown = 2
+    }
+}

@@ -1,0 +1,12 @@
+namespace Velvenor.ZenveVik.Management.Sccm
+{
+    /// <summary>
+    /// Starts at 1; a zero default matches no named member.
+    /// </summary>
+    public enum WindowsUpdateScanState
+    {
+        Success = 1,
+        Error = 2,
+        Unknown = 3
+    }
+}
