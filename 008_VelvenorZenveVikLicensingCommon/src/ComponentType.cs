@@ -6,7 +6,8 @@ namespace Velvenor.ZenveVik.Licensing.Common
     ZenveVikApp,
     ZenveVikUserDevice,
     NetCim6,
-    NetUnimex    
+    NetUnimex,
+    ManagementServer
   }
 
   public class ComponentTypeFormatter

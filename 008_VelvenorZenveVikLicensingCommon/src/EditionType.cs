@@ -7,7 +7,10 @@ namespace Velvenor.ZenveVik.Licensing.Common
     Professional,    
     Enterprise,
     Free,
-    Lite
+    Lite,
+    Basic,
+    Advanced,
+    AdvancedPlus
   }
 
   public class EditionTypeFormatter

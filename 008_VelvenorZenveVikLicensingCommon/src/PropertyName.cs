@@ -8,7 +8,9 @@ namespace Velvenor.ZenveVik.Licensing.Common
 
     NumApps,
 
-    NumPersons
+    NumPersons,
+
+    NumDevices
   }
 
   public class PropertyNameFormatter

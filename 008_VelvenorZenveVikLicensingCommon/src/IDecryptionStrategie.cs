@@ -1,0 +1,7 @@
+namespace Velvenor.ZenveVik.Licensing.Common
+{
+  public interface IDecryptionStrategie
+  {
+    string DecryptString(string cipherText);
+  }
+}

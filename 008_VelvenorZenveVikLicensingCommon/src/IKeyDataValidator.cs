@@ -1,0 +1,7 @@
+namespace Velvenor.ZenveVik.Licensing.Common
+{
+  public interface IKeyDataValidator
+  {
+    bool Validate(KeyData keyData);
+  }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Velvenor.ZenveVik.Licensing.Common
+{
+  public interface ILicenseDefinitionCollection
+  {
+    IEnumerable<LicenseDefinition> Values { get; }
+  }
+}

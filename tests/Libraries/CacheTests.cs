@@ -1,0 +1,60 @@
+using System;
+using System.Threading;
+using Velvenor.ZenveVik.Library.Caching;
+using Xunit;
+
+namespace Velvenor.ZenveVik.Tests.Libraries
+{
+    public class CacheTests
+    {
+        private static string NewKey()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        [Fact]
+        public void StoresValue()
+        {
+            var key = NewKey();
+            var value = new object();
+
+            Cache.Instance.Insert(key, value, DateTime.UtcNow.AddMinutes(15), new TimeSpan(0, 1, 0));
+
+            Assert.Same(value, Cache.Instance[key]);
+        }
+
+        [Fact]
+        public void ItemsExpireAbsoluteAndSliding()
+        {
+            var absolute = NewKey();
+            var sliding = NewKey();
+            Cache.Instance.Insert(absolute, "a", DateTime.UtcNow.AddMilliseconds(600), TimeSpan.Zero);
+            Cache.Instance.Insert(sliding, "s", DateTime.UtcNow.AddMinutes(15), TimeSpan.FromMilliseconds(600));
+
+            Thread.Sleep(400);
+            Assert.Equal("s", Cache.Instance[sliding]);
+            Thread.Sleep(400);
+            // 800 ms after the insert, but read 400 ms ago: the sliding item is still there; the absolute one is past its date.
+            Assert.Equal("s", Cache.Instance[sliding]);
+            Assert.Null(Cache.Instance[absolute]);
+            Thread.Sleep(1200);
+            Assert.Null(Cache.Instance[sliding]);
+        }
+
+        [Fact]
+        public void RemoveAndClearDropItems()
+        {
+            var first = NewKey();
+            var second = NewKey();
+            Cache.Instance.Insert(first, 1, DateTime.UtcNow.AddMinutes(15), new TimeSpan(0, 1, 0));
+            Cache.Instance.Insert(second, 2, DateTime.UtcNow.AddMinutes(15), new TimeSpan(0, 1, 0));
+
+            Cache.Instance.Remove(first);
+            Assert.Null(Cache.Instance[first]);
+            Assert.Equal(2, Cache.Instance[second]);
+
+            Cache.Instance.Clear();
+            Assert.Null(Cache.Instance[second]);
+        }
+    }
+}
