@@ -1722,13 +1722,13 @@ OPTION(RECOMPILE)";
                             if (reader.Read() == true)
                             {
                                 // A NULL state, or a value without an enum member, becomes
-                                // UnknownError.
-                                int lastScanState = !reader.IsDBNull(1) ? reader.GetInt32(1) : (int)WindowsUpdateScanState.UnknownError;
+                                // Unknown.
+                                int lastScanState = !reader.IsDBNull(1) ? reader.GetInt32(1) : (int)WindowsUpdateScanState.Unknown;
                                 // A NULL scan time is reported as DateTime.MinValue.
                                 result = new WindowsUpdateScanEntry()
                                 {
                                     LastScanTime = !reader.IsDBNull(0) ? reader.GetDateTime(0) : DateTime.MinValue,
-                                    LastScanState = Enum.IsDefined(typeof(WindowsUpdateScanState), lastScanState) ? (WindowsUpdateScanState)lastScanState : WindowsUpdateScanState.UnknownError,
+                                    LastScanState = Enum.IsDefined(typeof(WindowsUpdateScanState), lastScanState) ? (WindowsUpdateScanState)lastScanState : WindowsUpdateScanState.Unknown,
                                     LastStatusMessageID = !reader.IsDBNull(2) ? new Int32?(reader.GetInt32(2)) : new Int32?(),
                                     LastStatusMessageName = !reader.IsDBNull(3) ? reader.GetString(3) : null,
                                     LastWuaVersion = !reader.IsDBNull(4) ? reader.GetString(4) : null,

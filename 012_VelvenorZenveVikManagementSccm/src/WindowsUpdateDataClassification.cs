@@ -12,6 +12,10 @@ namespace Velvenor.ZenveVik.Management.Sccm
         DefinitionUpdates = 4,
         FeaturePacks = 5,
         ServicePacks = 6,
-        Unknown = 7
+        Unknown = 7,
+        // Category names parsed as well; EssentialSetup is used by the server's mapping only.
+        EssentialSetup = 8,
+        Drivers = 9,
+        Tools = 10
     }
 }

@@ -11,6 +11,8 @@ namespace Velvenor.ZenveVik.Management.Sccm
         Moderate = 6,
         Important = 8,
         Critical = 10,
-        Unknown = -1
+        Unknown = -1,
+        // Used by the server's severity mapping.
+        MoreInfo = 1
     }
 }

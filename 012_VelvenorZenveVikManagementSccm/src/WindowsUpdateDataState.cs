@@ -23,6 +23,16 @@ namespace Velvenor.ZenveVik.Management.Sccm
 
         GeneralFailure = 5000,
         FailedToInstallUpdate = 5001,
-        FailedToDownloadUpdate = 5002
+        FailedToDownloadUpdate = 5002,
+
+        // States of the server's state mapping that the site database queries don't return.
+        Available = 3000,
+        Submited = 2010,
+        Detecting = 2011,
+        PreDownload = 2012,
+        Wait = 2013,
+        Evaluating = 2014,
+        PendingHardReboot = 2015,
+        WmiError = 5003
     }
 }

@@ -7,6 +7,8 @@ namespace Velvenor.ZenveVik.Management.Sccm
     {
         Success = 1,
         Error = 2,
-        Unknown = 3
+        Unknown = 3,
+        // Used by the server's state mapping; not read from the site database.
+        Scanning = 4
     }
 }
