@@ -9,5 +9,6 @@ namespace Velvenor.ZenveVik.Management.ZenveVikBA.Models
         InProgress,
         Success,
         Error,
+        Completed,
     }
 }
