@@ -36,7 +36,7 @@ namespace Velvenor.ZenveVik.Management.Common
             {
                 new KeyValuePair<string, FilterOption>(">=", FilterOption.GreaterThanOrEqual),
                 new KeyValuePair<string, FilterOption>("<=", FilterOption.LessThanOrEqual),
-                new KeyValuePair<string, FilterOption>("=", FilterOption.Equals),
+                new KeyValuePair<string, FilterOption>("=", FilterOption.Equal),
                 new KeyValuePair<string, FilterOption>(">", FilterOption.GreaterThan),
                 new KeyValuePair<string, FilterOption>("<", FilterOption.LessThan),
             };

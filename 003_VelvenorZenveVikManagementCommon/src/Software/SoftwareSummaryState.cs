@@ -17,6 +17,10 @@ namespace Velvenor.ZenveVik.Management.Common.Software
         [EnumMember]
         Unknown = 3,
         [EnumMember]
-        None = 4
+        None = 4,
+        [EnumMember]
+        NoDevice = 5,
+        [EnumMember]
+        NotApplicable = 6
     }
 }

@@ -16,6 +16,16 @@ namespace Velvenor.ZenveVik.Management.Common.Staging
         [EnumMember]
         StageDeviceJob = 4,
         [EnumMember]
-        RemoveDeviceFromCollection = 8
+        RemoveDeviceFromCollection = 8,
+        [EnumMember]
+        AppAvailabilityError = 16,
+        [EnumMember]
+        ConstraintError = 32,
+        [EnumMember]
+        FatalError = 64,
+        [EnumMember]
+        SccmError = 128,
+        [EnumMember]
+        Unknown = 0
     }
 }

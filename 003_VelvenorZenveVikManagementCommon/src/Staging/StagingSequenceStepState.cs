@@ -15,6 +15,8 @@ namespace Velvenor.ZenveVik.Management.Common.Staging
         [EnumMember]
         Warning = 2,
         [EnumMember]
-        Error = 3
+        Error = 3,
+        [EnumMember]
+        Skipped = 4
     }
 }

@@ -35,6 +35,30 @@ namespace Velvenor.ZenveVik.Management.Common.Staging
         [EnumMember]
         RebootStep = 11,
         [EnumMember]
-        FirstStepAfterReboot = 12
+        FirstStepAfterReboot = 12,
+        [EnumMember]
+        None = 0,
+        [EnumMember]
+        Application = 13,
+        [EnumMember]
+        Dism = 14,
+        [EnumMember]
+        Reboot = 15,
+        [EnumMember]
+        PackageContent = 16,
+        [EnumMember]
+        PackageInstall = 17,
+        [EnumMember]
+        RunCommand = 18,
+        [EnumMember]
+        Restart = 19,
+        [EnumMember]
+        TaskSequenceStep = 20,
+        [EnumMember]
+        SoftwareInstall = 21,
+        [EnumMember]
+        PolicyInstall = 22,
+        [EnumMember]
+        TaskSequenceEnd = 23
     }
 }

@@ -31,6 +31,30 @@ namespace Velvenor.ZenveVik.Management.Common.Staging
         [EnumMember]
         StagingError = 8,
         [EnumMember]
-        StagingFinalizeError = 9
+        StagingFinalizeError = 9,
+        [EnumMember]
+        ConstraintError = 10,
+        [EnumMember]
+        FatalError = 11,
+        [EnumMember]
+        InstallInProgress = 12,
+        [EnumMember]
+        InstallFailure = 13,
+        [EnumMember]
+        UninstallInProgress = 14,
+        [EnumMember]
+        UninstallFailure = 15,
+        [EnumMember]
+        OK = 16,
+        [EnumMember]
+        NONCOMPLIANT = 17,
+        [EnumMember]
+        ERROR_PROVISIONING = 18,
+        [EnumMember]
+        ERROR_DEPLOYMENT = 19,
+        [EnumMember]
+        ERROR_SOFTWARE_UPDATE = 20,
+        [EnumMember]
+        ERROR_WINDOWS_UPDATE = 21
     }
 }

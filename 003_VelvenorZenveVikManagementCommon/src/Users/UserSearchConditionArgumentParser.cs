@@ -75,7 +75,7 @@ namespace Velvenor.ZenveVik.Management.Common.Users
                 return null;
             }
 
-            FilterOption filterOption = FilterOption.RegexMatch;
+            FilterOption filterOption = FilterOption.IsRegexMatch;
             // The same four properties that get ContainsPattern in the wildcard path get the
             // value-list form of regex matching here.
             if (prop == UserFilterProperty.SearchKey || prop == UserFilterProperty.ADGroup || prop == UserFilterProperty.PrimaryDevice || prop == UserFilterProperty.UserGroup)
@@ -130,7 +130,7 @@ namespace Velvenor.ZenveVik.Management.Common.Users
                 return null;
             }
 
-            var filterOption = FilterOption.WildcardMatch;
+            var filterOption = FilterOption.IsWildcardMatch;
             object value = null;
             if (prop == UserFilterProperty.SearchKey || prop == UserFilterProperty.ADGroup || prop == UserFilterProperty.PrimaryDevice || prop == UserFilterProperty.UserGroup)
             {
@@ -153,7 +153,7 @@ namespace Velvenor.ZenveVik.Management.Common.Users
                 // An unparsable value leaves resourceID at 0, so the filter then asks for an exact
                 // match on id 0 instead of failing.
                 int.TryParse(propertyValue, out resourceID);
-                filterOption = FilterOption.Equals;
+                filterOption = FilterOption.Equal;
                 value = resourceID;
             }
             else

@@ -33,6 +33,8 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         /// Unknown sits after the bands so that member values 0 to 9 match the band order.
         /// </summary>
         [EnumMember]
-        Unknown = 10
+        Unknown = 10,
+        [EnumMember]
+        TotalNumber = 11
     }
 }

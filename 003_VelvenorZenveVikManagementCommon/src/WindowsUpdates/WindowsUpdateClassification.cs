@@ -23,6 +23,16 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         ServicePacks = 6,
         [EnumMember]
-        Unknown = 7
+        Unknown = 7,
+        [EnumMember]
+        General = 8,
+        [EnumMember]
+        Drivers = 9,
+        [EnumMember]
+        Tools = 10,
+        [EnumMember]
+        Other = 11,
+        [EnumMember]
+        RollupsAndSP = 12
     }
 }

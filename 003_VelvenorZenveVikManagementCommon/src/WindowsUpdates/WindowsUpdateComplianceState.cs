@@ -15,6 +15,10 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         Unknown = 2,
         [EnumMember]
-        None = 3
+        None = 3,
+        [EnumMember]
+        NoDevice = 4,
+        [EnumMember]
+        NoData = 5
     }
 }

@@ -20,6 +20,10 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         Deployed = 4,
         [EnumMember]
-        NotDeployed = 8
+        NotDeployed = 8,
+        [EnumMember]
+        DeployedNotInstalled = Deployed | NotInstalled,
+        [EnumMember]
+        NotDeployedNotInstalled = NotDeployed | NotInstalled
     }
 }

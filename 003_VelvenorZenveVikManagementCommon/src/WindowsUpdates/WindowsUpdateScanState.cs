@@ -13,6 +13,12 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         Error = 1,
         [EnumMember]
-        Unknown = 2
+        Unknown = 2,
+        [EnumMember]
+        Idle = 3,
+        [EnumMember]
+        Scanning = 4,
+        [EnumMember]
+        NoHistory = 5
     }
 }

@@ -19,6 +19,10 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         Critical = 4,
         [EnumMember]
-        Unknown = 5
+        Unknown = 5,
+        [EnumMember]
+        MoreInfo = 6,
+        [EnumMember]
+        Unspecified = 7
     }
 }

@@ -44,6 +44,24 @@ namespace Velvenor.ZenveVik.Management.Common.WindowsUpdates
         [EnumMember]
         FailedToInstallUpdate = 5001,
         [EnumMember]
-        FailedToDownloadUpdate = 5002
+        FailedToDownloadUpdate = 5002,
+        [EnumMember]
+        Available = 6000,
+        [EnumMember]
+        Submited = 6001,
+        [EnumMember]
+        Detecting = 6002,
+        [EnumMember]
+        PreDownload = 6003,
+        [EnumMember]
+        Wait = 6004,
+        [EnumMember]
+        Evaluating = 6005,
+        [EnumMember]
+        PendingSoftReboot = 6006,
+        [EnumMember]
+        PendingHardReboot = 6007,
+        [EnumMember]
+        WmiError = 6008
     }
 }

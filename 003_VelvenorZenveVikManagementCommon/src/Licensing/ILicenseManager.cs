@@ -1,0 +1,7 @@
+namespace Velvenor.ZenveVik.Management.Common.Licensing
+{
+    public interface ILicenseManager
+    {
+        LicenseInfo GetLicenseInfo();
+    }
+}

@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace Velvenor.ZenveVik.Management.Common.Permissions
+{
+    /// <summary>
+    /// Whom a permission guards: the service's operations. Stored by its number in Permission.Type.
+    /// </summary>
+    [DataContract]
+    public enum PermissionType
+    {
+        [EnumMember]
+        Service = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace Velvenor.ZenveVik.Management.Common.Runtime
+{
+    public interface IRuntimeManager
+    {
+        VersionInfo GetVersionInfo();
+    }
+}
