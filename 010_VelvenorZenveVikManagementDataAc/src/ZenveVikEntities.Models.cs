@@ -146,6 +146,25 @@ namespace Velvenor.ZenveVik.Management.DataAccess
     }
     
     /// <summary>
+    /// Group of devices that meet all of its conditions; profiles reach the devices through it.
+    /// </summary>
+    public class DeviceGroup
+    {
+        public DeviceGroup()
+        {
+            this.Condition = new HashSet<Condition>();
+            this.Profile = new HashSet<Profile>();
+        }
+    
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+    
+        public virtual ICollection<Condition> Condition { get; set; }
+        public virtual ICollection<Profile> Profile { get; set; }
+    }
+    
+    /// <summary>
     /// Current state of a device, sharing the device's ID; LastState holds the state before the
     /// latest change.
     /// </summary>
@@ -329,6 +348,14 @@ namespace Velvenor.ZenveVik.Management.DataAccess
         public string Message { get; set; }
     }
     
+    public class Permission
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int Type { get; set; }
+    }
+    
     /// <summary>
     /// Access profile bound to a directory group SID, granting a role over device, software and
     /// user groups.
@@ -373,12 +400,41 @@ namespace Velvenor.ZenveVik.Management.DataAccess
         public int RevisionNumber { get; set; }
     }
     
+    /// <summary>
+    /// Set of permissions a profile grants.
+    /// </summary>
+    public class Role
+    {
+        public Role()
+        {
+            this.Permission = new HashSet<Permission>();
+            this.Profile = new HashSet<Profile>();
+        }
+    
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public bool BuiltIn { get; set; }
+    
+        public virtual ICollection<Permission> Permission { get; set; }
+        public virtual ICollection<Profile> Profile { get; set; }
+    }
+    
     public class RuntimeInfo
     {
         public int ID { get; set; }
         public string HostName { get; set; }
         public string Path { get; set; }
         public string Version { get; set; }
+    }
+    
+    /// <summary>
+    /// Named setting, keyed by Name.
+    /// </summary>
+    public class Setting
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
     }
     
     /// <summary>
@@ -409,6 +465,22 @@ namespace Velvenor.ZenveVik.Management.DataAccess
         public string Pattern { get; set; }
     
         public virtual SoftwareCollectionGroup SoftwareCollectionGroup { get; set; }
+    }
+    
+    public class SoftwareCollectionGroup
+    {
+        public SoftwareCollectionGroup()
+        {
+            this.SoftwareCollectionCondition = new HashSet<SoftwareCollectionCondition>();
+            this.Profile = new HashSet<Profile>();
+        }
+    
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+    
+        public virtual ICollection<SoftwareCollectionCondition> SoftwareCollectionCondition { get; set; }
+        public virtual ICollection<Profile> Profile { get; set; }
     }
     
     /// <summary>
@@ -538,6 +610,22 @@ namespace Velvenor.ZenveVik.Management.DataAccess
     
         public virtual Device Device { get; set; }
         public virtual User User { get; set; }
+    }
+    
+    public class UserGroup
+    {
+        public UserGroup()
+        {
+            this.UserCondition = new HashSet<UserCondition>();
+            this.Profile = new HashSet<Profile>();
+        }
+    
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+    
+        public virtual ICollection<UserCondition> UserCondition { get; set; }
+        public virtual ICollection<Profile> Profile { get; set; }
     }
     
     /// <summary>

@@ -1,0 +1,565 @@
+-- Product database of ZenveVik Management on SQLite, revision 144 (the revision ZenveVikServer
+-- expects). Makes a new, empty database: tables, link tables, the Revision row and the v_* views
+-- that Model/ZenveVikEntities.ssdl maps.
+--   sqlite3 zenvevik.db < ZenveVik.sql
+-- Link tables (no entity of their own): ProfileDeviceGroup, ProfileUserGroup,
+-- ProfileSoftwareCollectionGroup, RolePermission.
+-- The access views match group conditions with REGEXP; SQLite has no function behind that
+-- operator, the program registers one (SqliteRegexpFunction, through SqliteCommandInterceptor).
+
+CREATE TABLE BoolDeviceVariable (
+    ID int NOT NULL,
+    DefaultValue bit NOT NULL,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE Condition (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceGroupID int NOT NULL,
+    Name nvarchar,
+    Pattern nvarchar,
+    Type int NOT NULL,
+    FOREIGN KEY (DeviceGroupID) REFERENCES DeviceGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE Device (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    MacAddress nvarchar,
+    SMBiosGuid uniqueidentifier,
+    CreationTime datetime NOT NULL,
+    DeviceTypeID int NOT NULL,
+    FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
+);
+
+CREATE TABLE DeviceAction (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Command nvarchar,
+    Context int NOT NULL,
+    Timeout bigint,
+    BuiltIn bit NOT NULL,
+    GroupName nvarchar,
+    DeviceTypeID int,
+    FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
+);
+
+CREATE TABLE DeviceActionOutput (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceActionResultID int NOT NULL,
+    Type int NOT NULL,
+    Data nvarchar,
+    FOREIGN KEY (DeviceActionResultID) REFERENCES DeviceActionResult (ID)
+);
+
+CREATE TABLE DeviceActionResult (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceActionID int NOT NULL,
+    DeviceID int NOT NULL,
+    UserName nvarchar,
+    Command nvarchar,
+    Timeout int NOT NULL,
+    State int NOT NULL,
+    ErrorMessage nvarchar,
+    StartTime datetime,
+    ExitTime datetime,
+    ExitCode int,
+    FOREIGN KEY (DeviceActionID) REFERENCES DeviceAction (ID),
+    FOREIGN KEY (DeviceID) REFERENCES Device (ID)
+);
+
+CREATE TABLE DeviceEvent (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceTypeID int NOT NULL,
+    TriggerType int NOT NULL,
+    Command nvarchar,
+    FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
+);
+
+CREATE TABLE DeviceGroup (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Description nvarchar
+);
+
+CREATE TABLE DeviceState (
+    ID int NOT NULL,
+    LastState int NOT NULL,
+    State int NOT NULL,
+    NumOpenUpdateRequests int NOT NULL,
+    NumUpdateRequestsFailed int NOT NULL,
+    StageDeviceAfterCreation bit NOT NULL,
+    ErrorType int,
+    ErrorArgument nvarchar,
+    RefreshTime datetime NOT NULL,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES Device (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE DeviceType (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    DeviceNameValidationPattern nvarchar,
+    CollectionID nvarchar,
+    CreationTime datetime NOT NULL
+);
+
+CREATE TABLE DeviceVariable (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DataType int NOT NULL,
+    VariableName nvarchar,
+    DisplayName nvarchar,
+    Description nvarchar,
+    Required bit NOT NULL,
+    Editable bit NOT NULL,
+    SortOrder int,
+    ShowInGrid bit NOT NULL,
+    DeviceTypeID int NOT NULL,
+    FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
+);
+
+CREATE TABLE DeviceVariableAssignment (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceID int NOT NULL,
+    DeviceVariableID int NOT NULL,
+    Value nvarchar,
+    FOREIGN KEY (DeviceID) REFERENCES Device (ID) ON DELETE CASCADE,
+    FOREIGN KEY (DeviceVariableID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE EnumDataType (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    DeviceTypeID int,
+    FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
+);
+
+CREATE TABLE EnumDeviceVariable (
+    ID int NOT NULL,
+    EnumDataTypeID int NOT NULL,
+    DefaultValue int,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE,
+    FOREIGN KEY (EnumDataTypeID) REFERENCES EnumDataType (ID),
+    FOREIGN KEY (DefaultValue) REFERENCES EnumValue (ID)
+);
+
+CREATE TABLE EnumValue (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    ValueName nvarchar,
+    ValueDisplayName nvarchar,
+    SortOrder int,
+    EnumDataTypeID int NOT NULL,
+    FOREIGN KEY (EnumDataTypeID) REFERENCES EnumDataType (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE Job (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    ScopeID nvarchar,
+    TransactionID uniqueidentifier NOT NULL,
+    UserName nvarchar,
+    CreationTime datetime NOT NULL,
+    JobType int NOT NULL,
+    JobData nvarchar,
+    CommandAfterSuccessJob nvarchar,
+    AllocatedResource nvarchar,
+    State int NOT NULL,
+    ThreadID nvarchar
+);
+
+CREATE TABLE JobArchive (
+    ID int NOT NULL,
+    ScopeID nvarchar,
+    TransactionID uniqueidentifier NOT NULL,
+    UserName nvarchar,
+    CreationTime datetime NOT NULL,
+    JobType int NOT NULL,
+    JobData nvarchar,
+    CommandAfterSuccessJob nvarchar,
+    AllocatedResource nvarchar,
+    State int NOT NULL,
+    ThreadID nvarchar,
+    Message nvarchar,
+    PRIMARY KEY (ID)
+);
+
+CREATE TABLE Permission (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Description nvarchar,
+    Type int NOT NULL
+);
+
+CREATE TABLE Profile (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    ADGroupSID nvarchar,
+    Description nvarchar,
+    BuiltIn bit NOT NULL,
+    RoleID int NOT NULL,
+    StagingDoubleAcknowledge bit NOT NULL,
+    StagingLimit int NOT NULL,
+    StagingLimitWarning int NOT NULL,
+    SWAssignmentDeviceLimit int NOT NULL,
+    SWAssignmentDeviceLimitWarning int NOT NULL,
+    SWAssignmentUserLimit int NOT NULL,
+    SWAssignmentUserLimitWarning int NOT NULL,
+    FOREIGN KEY (RoleID) REFERENCES Role (ID)
+);
+
+CREATE TABLE Revision (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Date datetime NOT NULL,
+    RevisionNumber int NOT NULL
+);
+
+CREATE TABLE Role (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Description nvarchar,
+    BuiltIn bit NOT NULL
+);
+
+CREATE TABLE RuntimeInfo (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    HostName nvarchar,
+    Path nvarchar,
+    Version nvarchar
+);
+
+CREATE TABLE Setting (
+    Name nvarchar NOT NULL,
+    Value nvarchar,
+    PRIMARY KEY (Name)
+);
+
+CREATE TABLE SoftwareAssignmentState (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    ResourceID int NOT NULL,
+    ResourceType int NOT NULL,
+    SoftwareAction int NOT NULL,
+    SoftwareLabel nvarchar,
+    SoftwareKeyDisplayName nvarchar,
+    InstallCollectionID nvarchar,
+    UninstallCollectionID nvarchar,
+    SoftwareAssignmentGuid uniqueidentifier NOT NULL,
+    State int NOT NULL,
+    ErrorMessage nvarchar,
+    ErrorArgument nvarchar
+);
+
+CREATE TABLE SoftwareCollectionCondition (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    SoftwareCollectionGroupID int NOT NULL,
+    CollectionType int NOT NULL,
+    Pattern nvarchar,
+    FOREIGN KEY (SoftwareCollectionGroupID) REFERENCES SoftwareCollectionGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE SoftwareCollectionGroup (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Description nvarchar
+);
+
+CREATE TABLE SoftwareCollectionType (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    CollectionType int NOT NULL,
+    SoftwareLabel nvarchar,
+    RegexInstallCollection nvarchar,
+    RegexUninstallCollection nvarchar,
+    CorrelationKeys nvarchar
+);
+
+CREATE TABLE SoftwareDeploymentState (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    DeviceName nvarchar,
+    UserResourceID int,
+    RefreshTime datetime NOT NULL,
+    NumSuccess int NOT NULL,
+    NumInProgress int NOT NULL,
+    NumError int NOT NULL,
+    NumReqNotMet int NOT NULL,
+    NumUnknown int NOT NULL
+);
+
+CREATE TABLE StagingState (
+    ID int NOT NULL,
+    LastState int NOT NULL,
+    State int NOT NULL,
+    UserName nvarchar,
+    CollectionID nvarchar,
+    DeviceExistsInCollection bit,
+    ErrorMessage nvarchar,
+    ErrorArgument nvarchar,
+    ErrorClass int,
+    WaitingForCollectionMembershipTime datetime,
+    ReadyToStageTime datetime,
+    SequenceStartTime datetime,
+    LatestMessageTime datetime,
+    TaskSequenceName nvarchar,
+    TaskSequenceID nvarchar,
+    ConfirmedManually bit,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES Device (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE StringDeviceVariable (
+    ID int NOT NULL,
+    ValidationPattern nvarchar,
+    DefaultValue nvarchar,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE "User" (
+    ResourceID int NOT NULL,
+    FullName nvarchar,
+    UserName nvarchar,
+    DomainName nvarchar,
+    UniqueUserName nvarchar,
+    OUPath nvarchar,
+    GroupMembershipNames nvarchar,
+    PRIMARY KEY (ResourceID)
+);
+
+CREATE TABLE UserAction (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Date datetime NOT NULL,
+    UserName nvarchar,
+    ActionType int NOT NULL,
+    ActionFailed bit NOT NULL,
+    ActionText nvarchar,
+    ResourceType int NOT NULL,
+    ResourceID int,
+    Data nvarchar,
+    ErrorMessage nvarchar
+);
+
+CREATE TABLE UserCondition (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    UserGroupID int NOT NULL,
+    Attribute nvarchar,
+    Pattern nvarchar,
+    FOREIGN KEY (UserGroupID) REFERENCES UserGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE UserDeviceRelation (
+    UserResourceID int NOT NULL,
+    DeviceID int NOT NULL,
+    PRIMARY KEY (UserResourceID, DeviceID),
+    FOREIGN KEY (DeviceID) REFERENCES Device (ID) ON DELETE CASCADE,
+    FOREIGN KEY (UserResourceID) REFERENCES User (ResourceID) ON DELETE CASCADE
+);
+
+CREATE TABLE UserGroup (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Name nvarchar,
+    Description nvarchar
+);
+
+CREATE TABLE WindowsUpdateState (
+    ID int NOT NULL,
+    ComplianceValueGlobal int NOT NULL,
+    ComplianceValueCompany int NOT NULL,
+    RefreshTime datetime NOT NULL,
+    PRIMARY KEY (ID),
+    FOREIGN KEY (ID) REFERENCES Device (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE ProfileDeviceGroup (
+    ProfileID int NOT NULL,
+    DeviceGroupID int NOT NULL,
+    PRIMARY KEY (ProfileID, DeviceGroupID),
+    FOREIGN KEY (ProfileID) REFERENCES Profile (ID) ON DELETE CASCADE,
+    FOREIGN KEY (DeviceGroupID) REFERENCES DeviceGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE ProfileUserGroup (
+    ProfileID int NOT NULL,
+    UserGroupID int NOT NULL,
+    PRIMARY KEY (ProfileID, UserGroupID),
+    FOREIGN KEY (ProfileID) REFERENCES Profile (ID) ON DELETE CASCADE,
+    FOREIGN KEY (UserGroupID) REFERENCES UserGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE ProfileSoftwareCollectionGroup (
+    ProfileID int NOT NULL,
+    SoftwareCollectionGroupID int NOT NULL,
+    PRIMARY KEY (ProfileID, SoftwareCollectionGroupID),
+    FOREIGN KEY (ProfileID) REFERENCES Profile (ID) ON DELETE CASCADE,
+    FOREIGN KEY (SoftwareCollectionGroupID) REFERENCES SoftwareCollectionGroup (ID) ON DELETE CASCADE
+);
+
+CREATE TABLE RolePermission (
+    RoleID int NOT NULL,
+    PermissionID int NOT NULL,
+    PRIMARY KEY (RoleID, PermissionID),
+    FOREIGN KEY (RoleID) REFERENCES Role (ID) ON DELETE CASCADE,
+    FOREIGN KEY (PermissionID) REFERENCES Permission (ID) ON DELETE CASCADE
+);
+
+INSERT INTO Revision (Date, RevisionNumber) VALUES (CURRENT_TIMESTAMP, 144);
+
+-- Group membership. A group reaches an item when the group has conditions and every one of them
+-- holds for the item (patterns: case-insensitive .NET regular expressions, unanchored). A group
+-- without conditions reaches nothing.
+
+-- Device conditions by Type: 4 = device variable (Name) whose assigned value matches, a missing
+-- value counting as ''; 5 = device name; 6 = device type name.
+CREATE VIEW v_DeviceGroupMember AS
+SELECT g.ID AS DeviceGroupID, d.ID AS DeviceID
+FROM DeviceGroup g
+CROSS JOIN Device d
+JOIN DeviceType t ON t.ID = d.DeviceTypeID
+WHERE EXISTS (SELECT 1 FROM Condition c WHERE c.DeviceGroupID = g.ID)
+AND NOT EXISTS (
+    SELECT 1 FROM Condition c
+    WHERE c.DeviceGroupID = g.ID
+    AND NOT CASE c.Type
+        WHEN 4 THEN EXISTS (
+            SELECT 1 FROM DeviceVariableAssignment a
+            JOIN DeviceVariable v ON v.ID = a.DeviceVariableID
+            WHERE a.DeviceID = d.ID AND v.VariableName = c.Name COLLATE NOCASE
+            AND COALESCE(a.Value, '') REGEXP c.Pattern)
+        WHEN 5 THEN COALESCE(d.Name REGEXP c.Pattern, 0)
+        WHEN 6 THEN COALESCE(t.Name REGEXP c.Pattern, 0)
+        ELSE 1
+    END);
+
+-- A device type has no values: a variable condition holds when the type defines the variable, a
+-- device name condition does not apply.
+CREATE VIEW v_DeviceTypeGroupMember AS
+SELECT g.ID AS DeviceGroupID, t.ID AS DeviceTypeID
+FROM DeviceGroup g
+CROSS JOIN DeviceType t
+WHERE EXISTS (SELECT 1 FROM Condition c WHERE c.DeviceGroupID = g.ID)
+AND NOT EXISTS (
+    SELECT 1 FROM Condition c
+    WHERE c.DeviceGroupID = g.ID
+    AND NOT CASE c.Type
+        WHEN 4 THEN EXISTS (
+            SELECT 1 FROM DeviceVariable v
+            WHERE v.DeviceTypeID = t.ID AND v.VariableName = c.Name COLLATE NOCASE)
+        WHEN 6 THEN COALESCE(t.Name REGEXP c.Pattern, 0)
+        ELSE 1
+    END);
+
+-- A user condition's Attribute names a User column (case-insensitive); an unknown attribute or a
+-- NULL value does not match.
+CREATE VIEW v_UserGroupMember AS
+SELECT g.ID AS UserGroupID, u.ResourceID AS UserResourceID
+FROM UserGroup g
+CROSS JOIN "User" u
+WHERE EXISTS (SELECT 1 FROM UserCondition c WHERE c.UserGroupID = g.ID)
+AND NOT EXISTS (
+    SELECT 1 FROM UserCondition c
+    WHERE c.UserGroupID = g.ID
+    AND NOT COALESCE(CASE lower(c.Attribute)
+        WHEN 'fullname' THEN u.FullName
+        WHEN 'username' THEN u.UserName
+        WHEN 'domainname' THEN u.DomainName
+        WHEN 'uniqueusername' THEN u.UniqueUserName
+        WHEN 'oupath' THEN u.OUPath
+        WHEN 'groupmembershipnames' THEN u.GroupMembershipNames
+    END REGEXP c.Pattern, 0));
+
+-- A software collection condition holds for a type of the same collection type (flags) whose
+-- software label matches.
+CREATE VIEW v_SoftwareCollectionGroupMember AS
+SELECT g.ID AS SoftwareCollectionGroupID, t.ID AS SoftwareCollectionTypeID
+FROM SoftwareCollectionGroup g
+CROSS JOIN SoftwareCollectionType t
+WHERE EXISTS (SELECT 1 FROM SoftwareCollectionCondition c WHERE c.SoftwareCollectionGroupID = g.ID)
+AND NOT EXISTS (
+    SELECT 1 FROM SoftwareCollectionCondition c
+    WHERE c.SoftwareCollectionGroupID = g.ID
+    AND NOT ((c.CollectionType & t.CollectionType) <> 0 AND COALESCE(t.SoftwareLabel REGEXP c.Pattern, 0)));
+
+-- What each profile reaches through its groups.
+CREATE VIEW v_ProfileDeviceAccess AS
+SELECT pg.ProfileID, m.DeviceGroupID, m.DeviceID
+FROM ProfileDeviceGroup pg
+JOIN v_DeviceGroupMember m ON m.DeviceGroupID = pg.DeviceGroupID;
+
+CREATE VIEW v_ProfileDeviceTypeAccess AS
+SELECT pg.ProfileID, m.DeviceGroupID, m.DeviceTypeID
+FROM ProfileDeviceGroup pg
+JOIN v_DeviceTypeGroupMember m ON m.DeviceGroupID = pg.DeviceGroupID;
+
+CREATE VIEW v_ProfileUserAccess AS
+SELECT pg.ProfileID, m.UserGroupID, m.UserResourceID
+FROM ProfileUserGroup pg
+JOIN v_UserGroupMember m ON m.UserGroupID = pg.UserGroupID;
+
+CREATE VIEW v_ProfileSoftwareCollectionTypeAccess AS
+SELECT pg.ProfileID, m.SoftwareCollectionGroupID, m.SoftwareCollectionTypeID
+FROM ProfileSoftwareCollectionGroup pg
+JOIN v_SoftwareCollectionGroupMember m ON m.SoftwareCollectionGroupID = pg.SoftwareCollectionGroupID;
+
+CREATE VIEW v_ProfileCondition AS
+SELECT pg.ProfileID, g.ID AS DeviceGroupID, g.Name AS DeviceGroupName, c.ID AS ConditionID, c.Name, c.Pattern, c.Type
+FROM ProfileDeviceGroup pg
+JOIN DeviceGroup g ON g.ID = pg.DeviceGroupID
+JOIN Condition c ON c.DeviceGroupID = g.ID;
+
+CREATE VIEW v_ProfilePermission AS
+SELECT p.ID AS ProfileID, p.ADGroupSID, pe.Name, pe.Type
+FROM Profile p
+JOIN RolePermission rp ON rp.RoleID = p.RoleID
+JOIN Permission pe ON pe.ID = rp.PermissionID;
+
+-- NumAssignments: device variable assignments of an enum variable of the value's type that hold
+-- the value's name.
+CREATE VIEW v_EnumValue AS
+SELECT ev.ID, ev.ValueName, ev.ValueDisplayName, ev.SortOrder, ev.EnumDataTypeID,
+    (SELECT COUNT(*) FROM DeviceVariableAssignment a
+     JOIN EnumDeviceVariable edv ON edv.ID = a.DeviceVariableID
+     WHERE edv.EnumDataTypeID = ev.EnumDataTypeID AND a.Value = ev.ValueName) AS NumAssignments
+FROM EnumValue ev;
+
+-- One row per device. Missing state rows read as state 0. Software summary states
+-- (SoftwareSummaryState): 2 = Error, 1 = InProgress, 0 = Success; deployment from the device's
+-- SoftwareDeploymentState rows, assignment from its open SoftwareAssignmentState rows (ResourceType
+-- 0 = device; State 1 = error, 0 = pending).
+-- DeviceVariables: the assigned values, tab-separated. DeviceGroups: names of the device groups
+-- the device is in, tab-separated. DeviceVariableAssignmentInfos: one line per assignment
+-- (newline-separated), "id<TAB>variableid<TAB>variablename<TAB>displayname<TAB>value<TAB>sortorder<TAB>showingrid",
+-- the variable named Model first.
+CREATE VIEW v_DeviceInfo AS
+SELECT d.ID, d.Name, d.MacAddress, d.SMBiosGuid, d.CreationTime,
+    COALESCE(ds.State, 0) AS DeviceState,
+    COALESCE(ds.LastState, 0) AS DeviceLastState,
+    ss.ErrorClass AS StagingStateErrorClass,
+    COALESCE(ss.State, 0) AS StagingState,
+    (SELECT CASE WHEN SUM(x.NumError) > 0 THEN 2 WHEN SUM(x.NumInProgress) > 0 THEN 1 ELSE 0 END
+     FROM SoftwareDeploymentState x
+     WHERE x.DeviceName = d.Name AND x.UserResourceID IS NULL) AS DeviceSoftwareDeploymentSummaryState,
+    (SELECT CASE WHEN SUM(x.State = 1) > 0 THEN 2 WHEN COUNT(*) > 0 THEN 1 ELSE 0 END
+     FROM SoftwareAssignmentState x
+     WHERE x.ResourceType = 0 AND x.ResourceID = d.ID) AS DeviceSoftwareAssignmentSummaryState,
+    COALESCE(w.ComplianceValueGlobal, 0) AS WindowsUpdateStateComplianceValueGlobal,
+    COALESCE(w.ComplianceValueCompany, 0) AS WindowsUpdateStateComplianceValueCompany,
+    COALESCE(w.RefreshTime, '0001-01-01 00:00:00') AS WindowsUpdateStateRefreshTime,
+    d.DeviceTypeID,
+    t.Name AS DeviceTypeName,
+    COALESCE((SELECT group_concat(a.Value, char(9))
+              FROM DeviceVariableAssignment a
+              WHERE a.DeviceID = d.ID AND a.Value <> ''), '') AS DeviceVariables,
+    COALESCE((SELECT group_concat(g.Name, char(9))
+              FROM v_DeviceGroupMember m
+              JOIN DeviceGroup g ON g.ID = m.DeviceGroupID
+              WHERE m.DeviceID = d.ID), '') AS DeviceGroups,
+    (SELECT group_concat(x.Line, char(10))
+     FROM (SELECT a.ID || char(9) || v.ID || char(9) || v.VariableName || char(9) || COALESCE(v.DisplayName, '')
+                  || char(9) || COALESCE(a.Value, '') || char(9) || COALESCE(v.SortOrder, 0) || char(9) || CAST(v.ShowInGrid AS int) AS Line
+           FROM DeviceVariableAssignment a
+           JOIN DeviceVariable v ON v.ID = a.DeviceVariableID
+           WHERE a.DeviceID = d.ID
+           ORDER BY v.VariableName <> 'Model', v.SortOrder, v.ID) x) AS DeviceVariableAssignmentInfos
+FROM Device d
+JOIN DeviceType t ON t.ID = d.DeviceTypeID
+LEFT JOIN DeviceState ds ON ds.ID = d.ID
+LEFT JOIN StagingState ss ON ss.ID = d.ID
+LEFT JOIN WindowsUpdateState w ON w.ID = d.ID;

@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using Velvenor.ZenveVik.Management.DataAccess;
+using Xunit;
+
+namespace Velvenor.ZenveVik.Tests.DataAccess
+{
+    /// <summary>
+    /// ZenveVikEntities on a fresh database made from the shipped script, through the shipped
+    /// mapping and the App.config provider settings.
+    /// </summary>
+    public class ZenveVikEntitiesTests
+    {
+        [Fact]
+        public void FreshDatabase_IsAtRevision144()
+        {
+            using (var context = new ZenveVikEntities(TestDatabase.Create()))
+                Assert.Equal(144, context.Revision.Max(x => x.RevisionNumber));
+        }
+
+        [Fact]
+        public void Device_WrittenWithTypeAndSharedIdState_IsReadBack()
+        {
+            var connectionString = TestDatabase.Create();
+            using (var context = new ZenveVikEntities(connectionString))
+            {
+                var device = new Device { Name = "PC01", SMBiosGuid = Guid.NewGuid(), CreationTime = DateTime.Now, DeviceType = new DeviceType { Name = "Laptop", CreationTime = DateTime.Now } };
+                device.DeviceState = new DeviceState { State = 2, RefreshTime = DateTime.Now };
+                context.Device.Add(device);
+                context.SaveChanges();
+            }
+
+            using (var context = new ZenveVikEntities(connectionString))
+            {
+                var device = context.Device.Include("DeviceType").Include("DeviceState").Single();
+                Assert.Equal("PC01", device.Name);
+                Assert.Equal("Laptop", device.DeviceType.Name);
+                Assert.Equal(device.ID, device.DeviceState.ID);
+                Assert.Equal(2, device.DeviceState.State);
+            }
+        }
+
+        [Fact]
+        public void TruncateTable_OfSoftwareManager_EmptiesTheTable()
+        {
+            using (var context = new ZenveVikEntities(TestDatabase.Create()))
+            {
+                context.SoftwareDeploymentState.Add(new SoftwareDeploymentState { DeviceName = "PC01", RefreshTime = DateTime.Now, NumSuccess = 1 });
+                context.SaveChanges();
+
+                context.Database.ExecuteSqlCommand("TRUNCATE TABLE SoftwareDeploymentState");
+
+                Assert.False(context.SoftwareDeploymentState.Any());
+            }
+        }
+    }
+}
