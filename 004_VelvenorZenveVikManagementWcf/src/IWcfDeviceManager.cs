@@ -5,7 +5,6 @@ using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Users;
 using Velvenor.ZenveVik.Management.Common.Permissions;
 using Velvenor.ZenveVik.Management.Common.Devices;
-using Velvenor.ZenveVik.Management.Common.RemoteControl;
 
 namespace Velvenor.ZenveVik.Management.Wcf
 {

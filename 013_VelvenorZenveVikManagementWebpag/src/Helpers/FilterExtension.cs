@@ -65,9 +65,9 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
                // exclusion.
                return FilterOption.NotEqual;
             case FilterOperator.EndsWith:
-               return FilterOption.Suffix;
+               return FilterOption.EndsWith;
             case FilterOperator.StartsWith:
-               return FilterOption.Prefix;
+               return FilterOption.StartsWith;
             case FilterOperator.IsEqualTo:
                return FilterOption.Equal;
             case FilterOperator.IsGreaterThan:

@@ -34,13 +34,13 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
 
 			switch (serviceDeviceGroup.Type)
 			{
-				case Common.Permissions.ConditionType.DeviceVariable:
+				case Common.Permissions.ConditionType.DeviceVariableCondition:
 					webUiDeviceGroup = DeviceVariableCondition.ConvertFromServiceObject(serviceDeviceGroup as Common.Permissions.DeviceVariableCondition);
 					break;
-				case Common.Permissions.ConditionType.DeviceName:
+				case Common.Permissions.ConditionType.DeviceNameCondition:
 					webUiDeviceGroup = DeviceNameCondition.ConvertFromServiceObject(serviceDeviceGroup as Common.Permissions.DeviceNameCondition);
 					break;
-				case Common.Permissions.ConditionType.DeviceTypeName:
+				case Common.Permissions.ConditionType.DeviceTypeNameCondition:
 					webUiDeviceGroup = DeviceTypeNameCondition.ConvertFromServiceObject(serviceDeviceGroup as Common.Permissions.DeviceTypeNameCondition);
 					break;
 				default:

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using ModelPermissions = Velvenor.ZenveVik.Management.Common.Permissions;
-using ModelDevices = Velvenor.ZenveVik.Management.Common.Permissions.Conditions.Devices;
-using ModelResources = Velvenor.ZenveVik.Management.Common.Permissions.Conditions.Resources;
 using Resources = Velvenor.ZenveVik.Management.Lang.Resources;
 using System.ComponentModel.DataAnnotations;
 using System.Web.Mvc;

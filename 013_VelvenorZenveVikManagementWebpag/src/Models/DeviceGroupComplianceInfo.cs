@@ -6,7 +6,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Lang = Velvenor.ZenveVik.Management.Lang.Resources;
-using ModelCompliances = Velvenor.ZenveVik.Management.Common.Compliances;
 
 namespace Velvenor.ZenveVik.Management.Webpage.Models
 {

@@ -15,7 +15,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
         public DeviceGroupInfo()
         { }
 
-        [LocalizedDisplayName("DESCRIPTION", NameResourceType = typeof(Lang.NameStrings))]
+        [LocalizedDisplayName("DESCRIPTION", NameResourceType = typeof(Lang.Resources.NameStrings))]
         public string Description { get; set; }
 
         public PageActionState EditActionState { get; private set; }

@@ -38,6 +38,11 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
         /// text as WaitingModifyMacGuid.
         /// </summary>
         [LocalizedDescription("DEVICESTATE_WAITINGMODIFYMACGUID", NameResourceType = typeof(EnumStrings))]
-        WaitingApplyConfig      = 11
+        WaitingApplyConfig      = 11,
+        Managed                 = 12,
+        Unreachable             = 13,
+        Removing                = 14,
+        NewlyDiscovered         = 15,
+        Restoring               = 16
     }
 }

@@ -1,6 +1,3 @@
-using Velvenor.ZenveVik.Management.Client.Controllers.Service;
-using Velvenor.ZenveVik.Management.Client.Controllers;
-using Velvenor.ZenveVik.Management.Client.Model;
 using Velvenor.ZenveVik.Management.Lang;
 using Velvenor.ZenveVik.Management.Lang.Resources;
 

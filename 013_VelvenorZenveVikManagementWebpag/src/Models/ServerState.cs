@@ -1,4 +1,3 @@
-using Velvenor.ZenveVik.Management.Common.Administration;
 using Velvenor.ZenveVik.Management.Lang;
 using Velvenor.ZenveVik.Management.Lang.Resources;
 

@@ -60,7 +60,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
             // TaskSequenceStartTime; State is passed through without an enum conversion.
             return new StagingSummaryStateInfo(stagingStateInfo.TaskSequenceName, stagingStateInfo.TaskSequenceID, stagingStateInfo.SequenceStartTime, 
                                                stagingStateInfo.LatestMessageTime, stagingStateInfo.ReadyToStageTime, stagingStateInfo.ConfirmedManually, 
-                                               stagingStateInfo.ErrorArgument, stagingStateInfo.ErrorMessage, stagingStateInfo.State);
+                                               stagingStateInfo.ErrorArgument, stagingStateInfo.ErrorMessage, (StagingState)stagingStateInfo.State);
         }
     }
 }

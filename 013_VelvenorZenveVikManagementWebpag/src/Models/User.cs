@@ -88,10 +88,10 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
         public bool IsFreeVersion => this.StagingSummaryState == SummaryState.Unknown;
 
         /// <summary>
-        /// Builds a device filter of the form MainUser='name' and encodes it for a URL; a quote
+        /// Builds a device filter of the form PrimaryUser='name' and encodes it for a URL; a quote
         /// inside the user name is not escaped.
         /// </summary>
-        public string PrimaryDeviceFilterEncoded => HttpUtility.UrlEncode(string.Format("{0}='{1}'", DeviceFilterProperty.MainUser, UserName));
+        public string PrimaryDeviceFilterEncoded => HttpUtility.UrlEncode(string.Format("{0}='{1}'", DeviceFilterProperty.PrimaryUser, UserName));
 
         /// <summary>
         /// Action states are set only by ConvertFromServiceObject; a user built any other way has
@@ -124,13 +124,13 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
             // Disabled without Device_Index access; otherwise Inactive when the user has no
             // primary devices, so the link shows but does nothing.
             PageActionState showPrimaryDevicesActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "Device_Index") ?
-                                                            (serviceUser.PrimaryDeviceNames != null && serviceUser.PrimaryDeviceNames.Count > 0 ? PageActionState.Ok : PageActionState.Inactive) : PageActionState.Disabled;
-            // Each remaining action is either Ok or Disabled, from one permission check against
+                                                            (serviceUser.PrimaryDeviceNames != null && serviceUser.PrimaryDeviceNames.Count > 0 ? PageActionState.Enabled : PageActionState.Inactive) : PageActionState.Disabled;
+            // Each remaining action is either Enabled or Disabled, from one permission check against
             // the current principal.
-            PageActionState detailsActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_Index") ? PageActionState.Ok : PageActionState.Disabled;
-            PageActionState editActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_Edit") ? PageActionState.Ok : PageActionState.Disabled;
-            PageActionState installSoftwareActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_InstallSoftware") ? PageActionState.Ok : PageActionState.Disabled;
-            PageActionState uninstallSoftwareActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_UninstallSoftware") ? PageActionState.Ok : PageActionState.Disabled;
+            PageActionState detailsActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_Index") ? PageActionState.Enabled : PageActionState.Disabled;
+            PageActionState editActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_Edit") ? PageActionState.Enabled : PageActionState.Disabled;
+            PageActionState installSoftwareActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_InstallSoftware") ? PageActionState.Enabled : PageActionState.Disabled;
+            PageActionState uninstallSoftwareActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, "User_UninstallSoftware") ? PageActionState.Enabled : PageActionState.Disabled;
 
             return new User()
             {

@@ -26,12 +26,12 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
 
         public static UserGroupInfo ConvertFromServiceObject(Common.Permissions.UserGroupInfo svcUserGroup)
         {
-            // Edit and delete are each Ok with the matching permission and Disabled without it;
+            // Edit and delete are each Enabled with the matching permission and Disabled without it;
             // neither is ever Inactive.
             PageActionState editActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, 
-                                                "UserGroup_Edit") ? PageActionState.Ok : PageActionState.Disabled;
+                                                "UserGroup_Edit") ? PageActionState.Enabled : PageActionState.Disabled;
             PageActionState deleteActionState = PermissionManager.CheckResourceAccess(ClaimsPrincipal.Current, 
-                                                "UserGroup_Delete") ? PageActionState.Ok : PageActionState.Disabled;
+                                                "UserGroup_Delete") ? PageActionState.Enabled : PageActionState.Disabled;
 
             return new UserGroupInfo()
             {

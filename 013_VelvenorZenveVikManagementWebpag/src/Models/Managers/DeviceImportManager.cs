@@ -31,18 +31,18 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
         /// </summary>
         public static ImportDeviceHandle ImportDevices(Guid importDeviceCollectionID, IEnumerable<string> deviceNames, bool importNewDevices, bool importAvailableDevices, bool importExistingDevices, bool stageAfterCreation, IZenveVikServer zenveVikServer)
         {
-            var importState = ImportDeviceState.None;
+            var importState = Common.DeviceImporting.ImportDeviceState.None;
             if (importNewDevices)
             {
-                importState |= ImportDeviceState.New;
+                importState |= Common.DeviceImporting.ImportDeviceState.New;
             }
             if (importAvailableDevices)
             {
-                importState |= ImportDeviceState.Available;
+                importState |= Common.DeviceImporting.ImportDeviceState.AvailableInSccm;
             }
             if (importExistingDevices)
             {
-                importState |= ImportDeviceState.Exists;
+                importState |= Common.DeviceImporting.ImportDeviceState.Equal;
             }
 
             // The collection ID refers to a previously read import file. The returned handle can

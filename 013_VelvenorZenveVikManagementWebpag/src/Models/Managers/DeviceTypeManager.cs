@@ -118,7 +118,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
                     // cast relies on DataType matching the runtime type of the variable.
                     switch (x.DataType)
                     {
-                        case Common.DeviceTypes.DeviceVariableDataType.STRING:
+                        case Common.DeviceTypes.DeviceVariableDataType.String:
                             Common.DeviceTypes.StringDeviceVariable originalStringVariable = x as Common.DeviceTypes.StringDeviceVariable;
                             newDeviceVariable = new Common.DeviceTypes.StringDeviceVariable()
                             {
@@ -134,7 +134,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
                                 VariableName = originalStringVariable.VariableName
                             };                            
                             break;
-                        case Common.DeviceTypes.DeviceVariableDataType.BOOL:
+                        case Common.DeviceTypes.DeviceVariableDataType.Bool:
                             Common.DeviceTypes.BoolDeviceVariable originalBoolVariable = x as Common.DeviceTypes.BoolDeviceVariable;
                             newDeviceVariable = new Common.DeviceTypes.BoolDeviceVariable()
                             {
@@ -149,7 +149,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
                                 VariableName = originalBoolVariable.VariableName
                             };
                             break;
-                        case Common.DeviceTypes.DeviceVariableDataType.ENUM:
+                        case Common.DeviceTypes.DeviceVariableDataType.Enum:
                             Common.DeviceTypes.EnumDeviceVariable originalEnumVariable = x as Common.DeviceTypes.EnumDeviceVariable;
                             // This stays null when the source variable has no default, or when its
                             // default ID matches none of its values. The copy then has no default

@@ -31,9 +31,9 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
         public static ICollection<SoftwareCollectionType> ListSoftwareCollectionTypes(IZenveVikServer zenveVikServer)
         {
             var userScopeList =
-                zenveVikServer.SoftwareManager.ListSoftwareCollectionTypes(MemberType.UserScope);
+                zenveVikServer.SoftwareManager.ListSoftwareCollectionTypes(Common.Software.MemberType.User);
             var deviceScopeList =
-                zenveVikServer.SoftwareManager.ListSoftwareCollectionTypes(MemberType.DeviceScope);
+                zenveVikServer.SoftwareManager.ListSoftwareCollectionTypes(Common.Software.MemberType.Device);
             
             // User-scope types come first in the concatenation, but the final sort by
             // SoftwareLabel discards that order; the ToList forces both server lists to be read

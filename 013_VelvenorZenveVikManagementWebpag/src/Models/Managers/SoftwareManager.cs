@@ -47,7 +47,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 
             foreach (UserGroupInfo groupInfo in userGroups)
             {
-                string searchCriteria = string.Format("{0}='{1}'", Velvenor.ZenveVik.Management.Common.Users.UserFilterProperty.MemberOf.ToString(), groupInfo.Name);
+                string searchCriteria = string.Format("{0}='{1}'", Velvenor.ZenveVik.Management.Common.Users.UserFilterProperty.UserGroup.ToString(), groupInfo.Name);
                 int numberOfEnabledMembers = UserManager.ListUsers(zenveVikServer, searchCriteria, false, null).Items.Where(d => d.InstallSoftwareActionState == PageActionState.Enabled).Count();
                 groupInfo.NumberOfMembers = numberOfEnabledMembers;
             }
@@ -87,7 +87,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 
             foreach (DeviceGroupInfo groupInfo in deviceGroups)
             {
-                string searchCriteria = string.Format("{0}='{1}'", Velvenor.ZenveVik.Management.Common.Devices.DeviceFilterProperty.MemberOf.ToString(), groupInfo.Name);
+                string searchCriteria = string.Format("{0}='{1}'", Velvenor.ZenveVik.Management.Common.Devices.DeviceFilterProperty.DeviceGroup.ToString(), groupInfo.Name);
                 int numberOfEnabledMembers = DeviceManager.ListDeviceInfos(zenveVikServer, searchCriteria, false, null).Items.Where(d => d.InstallSoftwareActionState == PageActionState.Enabled).Count();
                 groupInfo.NumberOfMembers = numberOfEnabledMembers;
             }
@@ -114,7 +114,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 
         public static ICollection<ResourceInfo> GetResourceInfos(ResourceType resourceType, IEnumerable<ResourceGroupBase> groupInfos, IEnumerable<ResourceInfo> exceptionResourceInfos, IZenveVikServer zenveVikServer)
         {
-            string searchCriteria = GetSearchFilter(resourceType == ResourceType.Device ? Common.Devices.DeviceFilterProperty.MemberOf.ToString() : Common.Users.UserFilterProperty.MemberOf.ToString(), groupInfos.Select(x => x.Name));
+            string searchCriteria = GetSearchFilter(resourceType == ResourceType.Device ? Common.Devices.DeviceFilterProperty.DeviceGroup.ToString() : Common.Users.UserFilterProperty.UserGroup.ToString(), groupInfos.Select(x => x.Name));
 
             IEnumerable<ResourceInfo> resourceList = null;
             if (resourceType == ResourceType.Device)
@@ -129,7 +129,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 
         public static ICollection<ResourceInfo> GetUserResourceInfos(ResourceType resourceType, IEnumerable<ResourceGroupBase> groupInfos, IEnumerable<ResourceInfo> exceptionResourceInfos, IZenveVikServer zenveVikServer)
         {
-            string searchCriteria = GetSearchFilter(Common.Users.UserFilterProperty.MemberOf.ToString(), groupInfos.Select(x => x.Name));
+            string searchCriteria = GetSearchFilter(Common.Users.UserFilterProperty.UserGroup.ToString(), groupInfos.Select(x => x.Name));
 
             var resourceList = UserManager.ListUsers(zenveVikServer, searchCriteria, true, null).Items.Where(d => d.InstallSoftwareActionState == PageActionState.Enabled)
                 .Select(d => new ResourceInfo { ID = d.ID, Name = d.UniqueUserName, Type = resourceType }).Where(r => !exceptionResourceInfos.Contains(r));

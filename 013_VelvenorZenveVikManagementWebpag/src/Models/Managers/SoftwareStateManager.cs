@@ -3,7 +3,6 @@ using Velvenor.ZenveVik.Management.Common.Software;
 using Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Models.ViewModels.SoftwareDetailState;
 using Velvenor.ZenveVik.Management.Webpage.Helpers;
 using Velvenor.ZenveVik.Management.Webpage.Models.ViewModels;
-using Velvenor.ZenveVik.Management.Webpage.Models.ViewModels.SoftwareState;
 using System;
 using System.Collections.Generic;
 using System.Linq;

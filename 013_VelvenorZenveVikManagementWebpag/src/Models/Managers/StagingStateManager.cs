@@ -4,7 +4,6 @@ using System.Web;
 
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Staging;
-using Velvenor.ZenveVik.Management.Webpage.Models.Enums;
 
 namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 {

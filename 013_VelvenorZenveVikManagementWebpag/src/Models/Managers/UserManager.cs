@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using log4net;
 using Velvenor.ZenveVik.Management.Common;
-using Velvenor.ZenveVik.Management.Common.ActiveDirectory;
 using Velvenor.ZenveVik.Management.Common.Permissions;
 using Velvenor.ZenveVik.Management.Common.Users;
 using Velvenor.ZenveVik.Management.Webpage.Helpers;
@@ -41,7 +40,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
                 var userIDFilters = new List<Filter>();
                 foreach (var i in ids)
                 {
-                    userIDFilters.Add(new Filter() { PropertyName = UserFilterProperty.ID.ToString(), Value = i, Option = FilterOption.Equals, IgnoreCase = false });
+                    userIDFilters.Add(new Filter() { PropertyName = UserFilterProperty.ResourceID.ToString(), Value = i, Option = FilterOption.Equal, IgnoreCase = false });
                 }
 
                 // The ID filters are joined with Or, so one request returns every listed user.

@@ -294,7 +294,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 
         public ActionResult Edit(int id, int newDeviceTypeID = 0)
         {
-            Device device = null;
+            Webpage.Models.Device device = null;
             if (newDeviceTypeID == 0)
             {
                 //get device by id from web service
@@ -323,7 +323,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         /// </summary>
         [HttpPost]
         [ValidateInput(false)]
-        public ActionResult Edit(Device device)
+        public ActionResult Edit(Webpage.Models.Device device)
         {
             var editViewModel = DeviceManager.EditDevice(device, this, ZenveVikServer);
             return Json(editViewModel, JsonRequestBehavior.AllowGet);
@@ -348,14 +348,14 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             return Json(requestResult, JsonRequestBehavior.AllowGet);
         }
 
-        public ActionResult MultipleDelete(List<Device> devices)
+        public ActionResult MultipleDelete(List<Webpage.Models.Device> devices)
         {
             ViewBag.DialogID = "deletemultipledevices";
             return View(devices);
         }
 
         [HttpPost]
-        public ActionResult ConfirmMultipleDelete(List<Device> devices, bool deleteInSccm)
+        public ActionResult ConfirmMultipleDelete(List<Webpage.Models.Device> devices, bool deleteInSccm)
         {
             // Only the IDs of the posted devices are passed on, and the other bound fields are
             // ignored.
@@ -679,7 +679,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 
         public ActionResult DeviceState(int deviceID)
         {
-            DeviceStateInfo deviceState = DeviceManager.GetDeviceStateInfo(deviceID, ZenveVikServer);
+            Webpage.Models.DeviceStateInfo deviceState = DeviceManager.GetDeviceStateInfo(deviceID, ZenveVikServer);
             return PartialView(deviceState);
         }
 
@@ -790,7 +790,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 
         public ActionResult SoftwareState(int deviceID, string deviceName)
         {
-            SoftwareStateInfo softwareState = SoftwareStateManager.GetSoftwareStateInfo(new ResourceInfo(ResourceType.Device, deviceID, deviceName), ZenveVikServer);
+            SoftwareStateInfo softwareState = SoftwareStateManager.GetSoftwareStateInfo(new Webpage.Models.ResourceInfo(Webpage.Models.ResourceType.Device, deviceID, deviceName), ZenveVikServer);
             return PartialView(softwareState);
         }
 
@@ -799,14 +799,14 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         #region Staging State
 
         [HttpPost]
-        public ActionResult Stage(List<Device> devices)
+        public ActionResult Stage(List<Webpage.Models.Device> devices)
         {
             ViewBag.DialogID = "stagedevice";
             return View(devices);
         }
 
         [HttpPost]
-        public ActionResult ConfirmStage(List<Device> devices, bool clearPxeFlag, bool removeFromUninstallCollection)
+        public ActionResult ConfirmStage(List<Webpage.Models.Device> devices, bool clearPxeFlag, bool removeFromUninstallCollection)
         {
             // Only the device IDs are passed on, together with the two staging options chosen in
             // the dialog.
@@ -1005,7 +1005,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
                 try
                 {
                     int[] deviceStateInts = JsonConvert.DeserializeObject<int[]>(filterDeviceState);
-                    ViewBag.VisibleDeviceStates = deviceStateInts.Select(x => (DeviceState)x).ToList();
+                    ViewBag.VisibleDeviceStates = deviceStateInts.Select(x => (Webpage.Models.DeviceState)x).ToList();
                 }
                 catch (Exception ex)
                 {

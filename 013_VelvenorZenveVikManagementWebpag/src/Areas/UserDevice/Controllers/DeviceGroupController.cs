@@ -46,10 +46,10 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         {
             // Create returns a partial for an empty group, while Edit returns a full view of the
             // stored group.
-            return PartialView(new Models.DeviceGroup());
+            return PartialView(new Webpage.Models.DeviceGroup());
         }
         [HttpPost]
-        public ActionResult Create(Models.DeviceGroup deviceGroup)
+        public ActionResult Create(Webpage.Models.DeviceGroup deviceGroup)
         {
             return Save(deviceGroup);
         }
@@ -59,7 +59,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             return View(deviceGroup);
         }
         [HttpPost]
-        public ActionResult Edit(Models.DeviceGroup deviceGroup)
+        public ActionResult Edit(Webpage.Models.DeviceGroup deviceGroup)
         {
             return Save(deviceGroup);
         }
@@ -82,7 +82,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
         [HttpPost]
-        public ActionResult Summary(Models.DeviceGroup deviceGroup)
+        public ActionResult Summary(Webpage.Models.DeviceGroup deviceGroup)
         {
             var treeData = new List<TreeViewItemModel>();
             var generalRoot = new TreeViewItemModel()
@@ -222,7 +222,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         /// controller is passed along with the server, and the result goes back as JSON for the
         /// client to read.
         /// </summary>
-        private ActionResult Save(Models.DeviceGroup deviceGroup)
+        private ActionResult Save(Webpage.Models.DeviceGroup deviceGroup)
         {
             var result = DeviceGroupManager.SaveDeviceGroup(deviceGroup, this, ZenveVikServer);
             return Json(result, JsonRequestBehavior.AllowGet);

@@ -109,7 +109,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             // Only the add button's state depends on this check; listing itself is covered by
             // DeviceType_Index in the permission map.
             var access = PermissionManager.CheckResourceAccess((ClaimsPrincipal)Thread.CurrentPrincipal, "DeviceType_Add");
-            ViewBag.AddDeviceTypeActionState = access ? PageActionState.ENABLED : PageActionState.DISABLED;
+            ViewBag.AddDeviceTypeActionState = access ? PageActionState.Enabled : PageActionState.Disabled;
 
             return View();
         }
@@ -222,7 +222,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             };
             treeContentNotAssigned.ImageHtmlAttributes = new Dictionary<string, string>() { { "class", $"{"zenvevik-icon zenvevik-icon-xs zenvevik-icon-xs-unchecked"}" } };
             treeContentNotAssigned.Expanded = false;
-            var viewModel = new Models.ViewModels.SummaryModel();
+            var viewModel = new Webpage.Models.ViewModels.SummaryModel();
             var deviceGroupNode = new TreeViewItemModel() { Text = GuiStrings.DEVICE_GROUPS, Items = new List<TreeViewItemModel>() };
             deviceGroupNode.Expanded = true;
             var dgInfo = DeviceTypeManager.GetDeviceGroupComplianceTree(deviceType, ZenveVikServer);

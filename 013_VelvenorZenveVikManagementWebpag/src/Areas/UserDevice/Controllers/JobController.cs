@@ -29,10 +29,10 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 			// Start and stop rights are checked separately so a user may hold one button enabled
 			// and the other inactive.
 			Boolean allowAdd = PermissionManager.CheckResourceAccess((System.Security.Claims.ClaimsPrincipal)System.Threading.Thread.CurrentPrincipal, "Job_StartQueue");
-			ViewBag.StartJobQueueActionState = allowAdd ? PageActionState.Enabled : PageActionState.InActive;
+			ViewBag.StartJobQueueActionState = allowAdd ? PageActionState.Enabled : PageActionState.Inactive;
 
 			Boolean allowRemove = PermissionManager.CheckResourceAccess((System.Security.Claims.ClaimsPrincipal)System.Threading.Thread.CurrentPrincipal, "Job_StopQueue");
-			ViewBag.StopJobQueueActionState = allowRemove ? PageActionState.Enabled : PageActionState.InActive;
+			ViewBag.StopJobQueueActionState = allowRemove ? PageActionState.Enabled : PageActionState.Inactive;
 
 			// Pool info and auto refresh are only set up for users who may start or stop the
 			// queue; everyone else gets a static page.

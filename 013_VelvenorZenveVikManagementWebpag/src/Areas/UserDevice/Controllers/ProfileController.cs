@@ -62,7 +62,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 			// The add button is shown as active only with Profile_Add; the same permission guards
 			// the Create action itself.
 			Boolean allowAdd = PermissionManager.CheckResourceAccess((System.Security.Claims.ClaimsPrincipal)System.Threading.Thread.CurrentPrincipal, "Profile_Add");
-			ViewBag.AddProfileActionState = allowAdd ? PageActionState.Active : PageActionState.InActive;
+			ViewBag.AddProfileActionState = allowAdd ? PageActionState.Active : PageActionState.Inactive;
 
 			return base.View();
 		}
@@ -130,7 +130,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 
 			TreeViewItemModel roleItem = new TreeViewItemModel();
 			// Role must be set on the posted profile; a missing role throws here.
-			roleItem.Text = String.Format("{0}: {1}", NameStrings.ROLE, profile.Role.Name);
+			roleItem.Text = String.Format("{0}: {1}", NameStrings.ROLE_NAME, profile.Role.Name);
 			profileGeneralItem.Items.Add(roleItem);
 
 			// The limitations node is added only when at least one limit is set, and each child

@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using System;
+using ResourceInfo = Velvenor.ZenveVik.Management.Webpage.Models.ResourceInfo;
+using ResourceType = Velvenor.ZenveVik.Management.Webpage.Models.ResourceType;
 
 namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
 {

@@ -64,7 +64,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers {
 
         [HttpPost]
         public ActionResult ListDeploymentTypeStates(DeploymentTypeStateRequestModel requestData) {
-            ICollection<DeploymentTypeStateInfo> deploymentTypeStates = SoftwareStateManager.GetDeploymentTypeStates(requestData, ZenveVikServer);
+            ICollection<SoftwareDeploymentDTState> deploymentTypeStates = SoftwareStateManager.GetDeploymentTypeStates(requestData, ZenveVikServer);
             // The controller is passed in so the manager can render partial views for the tab
             // strip; the result is returned as JSON, not as a view.
             var viewModel = SoftwareStateManager.GenerateDeploymentTypeStatesTabStrip(deploymentTypeStates, this);

@@ -82,7 +82,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         /// view.
         /// </summary>
         [HttpPost]
-        public ActionResult Edit(User user)
+        public ActionResult Edit(Webpage.Models.User user)
         {
             var result = UserManager.EditPrimaryDevices(user, ZenveVikServer);
 
@@ -120,7 +120,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
         /// </summary>
         public ActionResult SoftwareState(int id, string userName)
         {
-            var model = SoftwareStateManager.GetSoftwareStateInfo(new ResourceInfo(ResourceType.User, id, userName), ZenveVikServer);
+            var model = SoftwareStateManager.GetSoftwareStateInfo(new Webpage.Models.ResourceInfo(Webpage.Models.ResourceType.User, id, userName), ZenveVikServer);
             return PartialView(model);
         }
 
