@@ -19,7 +19,7 @@ namespace Velvenor.ZenveVik.Management.Core
         private ApplyConfigDeviceJobData jobData;
 
         public ApplyConfigDeviceJob(int id, string scopeID, Guid transactionID, string userName, DateTime creationTime, ApplyConfigDeviceJobData jobData, string commandAfterSuccessJob, ResourceInfo allocatedResource)
-            : base(id, scopeID, transactionID, userName, creationTime, JobType.ApplyDeviceConfig, commandAfterSuccessJob, allocatedResource)
+            : base(id, scopeID, transactionID, userName, creationTime, JobType.ApplyConfigDevice, commandAfterSuccessJob, allocatedResource)
         {
             this.jobData = jobData;
         }

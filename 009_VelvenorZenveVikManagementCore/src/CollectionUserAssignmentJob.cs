@@ -33,7 +33,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 scopeID,
                 transactionID,
                 userName, creationTime,
-                JobType.Collection,
+                JobType.CollectionUserAssignment,
                 commandAfterSuccessJob,
                 allocatedResource
             )

@@ -12,36 +12,35 @@ using Velvenor.ZenveVik.Management.Common.DeviceTypes;
 using Velvenor.ZenveVik.Management.Common.Devices;
 using Velvenor.ZenveVik.Management.Common.Jobs;
 using Velvenor.ZenveVik.Management.Common.Licensing;
-using Velvenor.ZenveVik.Management.Common.Logging;
 using Velvenor.ZenveVik.Management.Common.Permissions;
 using Velvenor.ZenveVik.Management.Common.Software;
 using Velvenor.ZenveVik.Management.Common.Staging;
 using Velvenor.ZenveVik.Management.Common.Users;
 using Velvenor.ZenveVik.Management.Common.WindowsUpdates;
 using Velvenor.ZenveVik.Management.Sccm;
-using IUserManagerInternal = Velvenor.ZenveVik.Management.Core.Users.IUserManager;
-using IPermissionManagerInternal = Velvenor.ZenveVik.Management.Core.Permissions.IPermissionManager;
-using ILoggerInternal = Velvenor.ZenveVik.Management.Core.Logging.ILogger;
-using ISoftwareManagerInternal = Velvenor.ZenveVik.Management.Core.Software.ISoftwareManager;
-using IStagingManagerInternal = Velvenor.ZenveVik.Management.Core.Staging.IStagingManager;
+using IUserManagerInternal = Velvenor.ZenveVik.Management.Core.IUserManagerInternal;
+using IPermissionManagerInternal = Velvenor.ZenveVik.Management.Core.IPermissionManagerInternal;
+using ILoggerInternal = Velvenor.ZenveVik.Management.Core.ILoggerInternal;
+using ISoftwareManagerInternal = Velvenor.ZenveVik.Management.Core.ISoftwareManagerInternal;
+using IStagingManagerInternal = Velvenor.ZenveVik.Management.Core.IStagingManagerInternal;
 using IUserManager = Velvenor.ZenveVik.Management.Common.Users.IUserManager;
-using IWindowsUpdateManagerInternal = Velvenor.ZenveVik.Management.Core.WindowsUpdates.IWindowsUpdateManager;
-using JobManagerWrapper = Velvenor.ZenveVik.Management.Core.Jobs.JobManagerWrapper;
-using PermissionManager = Velvenor.ZenveVik.Management.Core.Permissions.PermissionManager;
-using SccmDeviceCacheConfig = Velvenor.ZenveVik.Management.Core.Sccm.SccmDeviceCacheConfig;
-using SccmDeviceCacheConfigReader = Velvenor.ZenveVik.Management.Core.Sccm.SccmDeviceCacheConfigReader;
+using IWindowsUpdateManagerInternal = Velvenor.ZenveVik.Management.Core.IWindowsUpdateManagerInternal;
+using JobManagerWrapper = Velvenor.ZenveVik.Management.Core.JobManagerWrapper;
+using PermissionManager = Velvenor.ZenveVik.Management.Core.PermissionManager;
+using SccmDeviceCacheConfig = Velvenor.ZenveVik.Management.Core.SccmDeviceCacheConfig;
+using SccmDeviceCacheConfigReader = Velvenor.ZenveVik.Management.Core.SccmDeviceCacheConfigReader;
 using SccmDeviceProviderFactory = Velvenor.ZenveVik.Management.Sccm.SccmDeviceProviderFactory;
-using SccmProxyConfigReader = Velvenor.ZenveVik.Management.Core.Sccm.SccmProxyConfigReader;
+using SccmProxyConfigReader = Velvenor.ZenveVik.Management.Core.SccmProxyConfigReader;
 using SccmProxyFactory = Velvenor.ZenveVik.Management.Sccm.SccmProxyFactory;
 using SccmUserProviderFactory = Velvenor.ZenveVik.Management.Sccm.SccmUserProviderFactory;
-using SccmUserProviderConfig = Velvenor.ZenveVik.Management.Core.Sccm.SccmUserProviderConfig;
-using SccmUserProviderConfigReader = Velvenor.ZenveVik.Management.Core.Sccm.SccmUserProviderConfigReader;
-using SoftwareManager = Velvenor.ZenveVik.Management.Core.Software.SoftwareManager;
-using StagingManager = Velvenor.ZenveVik.Management.Core.Staging.StagingManager;
-using SoftwareManagerConfig = Velvenor.ZenveVik.Management.Core.Software.SoftwareManagerConfig;
-using SoftwareManagerConfigReader = Velvenor.ZenveVik.Management.Core.Software.SoftwareManagerConfigReader;
-using StagingManagerConfig = Velvenor.ZenveVik.Management.Core.Staging.StagingManagerConfig;
-using StagingManagerConfigReader = Velvenor.ZenveVik.Management.Core.Staging.StagingManagerConfigReader;
+using SccmUserProviderConfig = Velvenor.ZenveVik.Management.Core.SccmUserProviderConfig;
+using SccmUserProviderConfigReader = Velvenor.ZenveVik.Management.Core.SccmUserProviderConfigReader;
+using SoftwareManager = Velvenor.ZenveVik.Management.Core.SoftwareManager;
+using StagingManager = Velvenor.ZenveVik.Management.Core.StagingManager;
+using SoftwareManagerConfig = Velvenor.ZenveVik.Management.Core.SoftwareManagerConfig;
+using SoftwareManagerConfigReader = Velvenor.ZenveVik.Management.Core.SoftwareManagerConfigReader;
+using StagingManagerConfig = Velvenor.ZenveVik.Management.Core.StagingManagerConfig;
+using StagingManagerConfigReader = Velvenor.ZenveVik.Management.Core.StagingManagerConfigReader;
 using log4net;
 
 namespace Velvenor.ZenveVik.Management.Core
@@ -219,7 +218,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 // constructor argument.
                 sccmProxy = SccmProxyFactory.Create(sccmProxyConfig);
 
-                logger = new Management.Core.Logging.Logger(appConfig.DBConnectionString);
+                logger = new Management.Core.Logger(appConfig.DBConnectionString);
 
                 IUserInfoReader userInfoReader;
                 IUserSummaryStateFactory userSummaryStateFactory;
@@ -229,8 +228,8 @@ namespace Velvenor.ZenveVik.Management.Core
                 // if/else uses them without checking.
                 if (licenseInfo.EditionType >= EditionType.Professional)
                 {
-                    windowsUpdateManager = new Management.Core.WindowsUpdates.WindowsUpdateManager(appConfig.DBConnectionString, windowsUpdateManagerConfig, sccmProxy);
-                    stagingManager = new Management.Core.Staging.StagingManager(appConfig.DBConnectionString, stagingManagerConfig, deviceEnvironment, sccmProxy, logger, jobProcessingConfig.TimeoutDeviceCommand);
+                    windowsUpdateManager = new Management.Core.WindowsUpdateManager(appConfig.DBConnectionString, windowsUpdateManagerConfig, sccmProxy);
+                    stagingManager = new Management.Core.StagingManager(appConfig.DBConnectionString, stagingManagerConfig, deviceEnvironment, sccmProxy, logger, jobProcessingConfig.TimeoutDeviceCommand);
                     permissionManager = new PermissionManager(appConfig.DBConnectionString);
                     userInfoReader = new UserInfoReader(permissionManager, appConfig.DBConnectionString);
                     softwareStateFactory = new SoftwareStateFactory(appConfig.DBConnectionString);
@@ -239,12 +238,12 @@ namespace Velvenor.ZenveVik.Management.Core
                 }
                 else
                 {
-                    windowsUpdateManager = new Management.Core.WindowsUpdates.FreeWindowsUpdateManager(appConfig.DBConnectionString, windowsUpdateManagerConfig, sccmProxy);
-                    stagingManager = new Management.Core.Staging.FreeStagingManager(appConfig.DBConnectionString, stagingManagerConfig, deviceEnvironment, sccmProxy, logger, jobProcessingConfig.TimeoutDeviceCommand);
-                    permissionManager = new Management.Core.Permissions.FreePermissionManager(appConfig.DBConnectionString);
+                    windowsUpdateManager = new Management.Core.FreeWindowsUpdateManager(appConfig.DBConnectionString, windowsUpdateManagerConfig, sccmProxy);
+                    stagingManager = new Management.Core.FreeStagingManager(appConfig.DBConnectionString, stagingManagerConfig, deviceEnvironment, sccmProxy, logger, jobProcessingConfig.TimeoutDeviceCommand);
+                    permissionManager = new Management.Core.FreePermissionManager(appConfig.DBConnectionString);
                     userInfoReader = new UserInfoReader(permissionManager, appConfig.DBConnectionString);
-                    softwareStateFactory = new Management.Core.Software.FreeSoftwareStateFactory(appConfig.DBConnectionString);
-                    softwareManager = new Management.Core.Software.FreeSoftwareManager(appConfig.DBConnectionString, softwareManagerConfig, sccmProxy, logger, permissionManager, userInfoReader, softwareStateFactory);
+                    softwareStateFactory = new Management.Core.FreeSoftwareStateFactory(appConfig.DBConnectionString);
+                    softwareManager = new Management.Core.FreeSoftwareManager(appConfig.DBConnectionString, softwareManagerConfig, sccmProxy, logger, permissionManager, userInfoReader, softwareStateFactory);
                     userSummaryStateFactory = new FreeUserSummaryStateFactory();
                 }
                 deviceActionManager = new DeviceActionManager(appConfig.DBConnectionString, deviceEnvironment, logger);
@@ -274,7 +273,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 // The worker count and the per-command timeout both come from the job processing
                 // settings. The same timeout is passed to the staging manager.
                 workerThreadPool = new WorkerThreadPool(jobQueue, sccmProxy, jobProcessingConfig.NumWorkerThreads, jobProcessingConfig.TimeoutDeviceCommand);
-                deviceImportManager = new Core.DeviceImporting.DeviceImportManager(deviceImportManagerConfig, dbManager, primaryUserReader);
+                deviceImportManager = new Core.DeviceImportManager(deviceImportManagerConfig, dbManager, primaryUserReader);
 
                 var userReader = new UserReader(permissionManager, deviceInfoReader, userSummaryStateFactory, appConfig.DBConnectionString);
                 IUserModifier userModifier = new UserModifier(sccmProxy, userReader, userReader, userDeviceRelationWriter);
@@ -511,7 +510,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 // All the per-state figures below are derived from the caller's filtered device
                 // list, not from the total.
                 result.NumberOfManagedDevices = infoDevices.Count();
-                result.NumberOfDevicesWithStagingInProgress = infoDevices.Where(x => x.StagingState == StagingSummaryState.InProgress).Count();
+                result.NumberOfDevicesWithStagingInProgress = infoDevices.Where(x => x.StagingState == StagingSummaryState.StagingInProgress).Count();
                 result.NumberOfDevicesWithStagingErrors = infoDevices.Where(x => x.StagingState == StagingSummaryState.InstallFailure ||
                                                                 x.StagingState == StagingSummaryState.UninstallFailure ||
                                                                 x.StagingState == StagingSummaryState.InstallInProgress ||

@@ -142,7 +142,7 @@ namespace Velvenor.ZenveVik.Management.Core
         /// A null staging state gives an empty list, so markers for these names are left
         /// unexpanded. Missing times become null values.
         /// </summary>
-        public IEnumerable<DeviceEnvironmentVariable> CreateDeviceStagingEnvironmentVariables(StagingState stagingState)
+        public IEnumerable<DeviceEnvironmentVariable> CreateDeviceStagingEnvironmentVariables(DataAccess.StagingState stagingState)
         {
             var stagingStateVariables = new List<DeviceEnvironmentVariable>();
 

@@ -48,7 +48,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 {
                     switch (profileConditionValue.Type)
                     {
-                        case ConditionType.AttributeCondition:
+                        case ConditionType.DeviceVariableCondition:
                             // Built lazily inside the loop, so it is re-read for each attribute
                             // condition.
                             var deviceVariableAssignments = device.DeviceVariableAssignments.Select(x => new KeyValuePair<string, string>(x.DeviceVariable.VariableName, x.Value));
@@ -59,7 +59,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         case ConditionType.DeviceNameCondition:
                             isFulfilled &= ValidateDeviceName(device.Name, profileConditionValue.Pattern);
                             break;
-                        case ConditionType.DeviceTypeCondition:
+                        case ConditionType.DeviceTypeNameCondition:
                             isFulfilled &= ValidateDeviceTypeName(deviceTypeName, profileConditionValue.Pattern);
                             break;
                     }
@@ -100,7 +100,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 {
                     switch (profileConditionValue.Type)
                     {
-                        case ConditionType.AttributeCondition:
+                        case ConditionType.DeviceVariableCondition:
                             // A device type has no values, so an attribute condition only checks
                             // that the variable is defined; the pattern plays no part here.
                             var deviceVariables = deviceType.DeviceVariables.Select(x => x.VariableName);
@@ -109,7 +109,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         case ConditionType.DeviceNameCondition:
                             // DeviceType.Name is not a valid device name, ignore it
                             break;
-                        case ConditionType.DeviceTypeCondition:
+                        case ConditionType.DeviceTypeNameCondition:
                             isFulfilled &= ValidateDeviceTypeName(deviceType.Name, profileConditionValue.Pattern);
                             break;
                     }

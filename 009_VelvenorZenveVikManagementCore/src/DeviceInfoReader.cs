@@ -8,6 +8,7 @@ using log4net;
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Devices;
 using Velvenor.ZenveVik.Management.DataAccess;
+using DeviceState = Velvenor.ZenveVik.Management.Common.Devices.DeviceState;
 
 namespace Velvenor.ZenveVik.Management.Core
 {
@@ -82,7 +83,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                     if (dataRequest.SearchFilter != null && dataRequest.SearchFilter.Filters.Any())
                     {
-                        devices = Search(identity, dataRequest, context, devices);
+                        devices = Search(identity, dataRequest, context, devices).AsQueryable();
 
                         if (!dataRequest.FieldFilters.Any())
                         {

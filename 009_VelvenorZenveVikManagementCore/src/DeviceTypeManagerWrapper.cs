@@ -237,7 +237,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 // devices the caller can see; a null FilterSet applies no extra filter.
                 var deviceTypes = this.dbManager.ListDeviceTypeInfos(identity);
 
-                var deviceListResult = this.dbManager.ListDeviceInfos(identity, null as FilterSet);
+                var deviceListResult = this.dbManager.ListDeviceInfos(identity, null as DataRequest);
 
                 List<DeviceTypeAnalysisItem> result = new List<DeviceTypeAnalysisItem>();
 

@@ -204,22 +204,22 @@ namespace Velvenor.ZenveVik.Management.Core
 
             switch (filter.Option)
             {
-                case FilterOption.Equals:
+                case FilterOption.Equal:
                     return Expression.Equal(propExpression, constantExpression);
 
-                case FilterOption.NotEquals:
+                case FilterOption.NotEqual:
                     return Expression.NotEqual(propExpression, constantExpression);
 
                 case FilterOption.GreaterThan:
                     return Expression.GreaterThan(propExpression, constantExpression);
 
-                case FilterOption.GreaterThanEquals:
+                case FilterOption.GreaterThanOrEqual:
                     return Expression.GreaterThanOrEqual(propExpression, constantExpression);
 
                 case FilterOption.LessThan:
                     return Expression.LessThan(propExpression, constantExpression);
 
-                case FilterOption.LessThanEquals:
+                case FilterOption.LessThanOrEqual:
                     return Expression.LessThanOrEqual(propExpression, constantExpression);
 
                 case FilterOption.Contains:

@@ -32,7 +32,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 using (var context = new ZenveVikEntities(dbConnection))
                 {
-                    Profile builtInProfile = context.Profile
+                    DataAccess.Profile builtInProfile = context.Profile
                         .Include("Role")
                         .Where(x => x.BuiltIn && x.Role.Name.Equals("Administrator", StringComparison.InvariantCultureIgnoreCase))
                         .SingleOrDefault();

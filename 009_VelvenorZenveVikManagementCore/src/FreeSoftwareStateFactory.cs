@@ -17,7 +17,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         public override SoftwareStateInfo CreateSoftwareState(ResourceInfo resourceInfo, IEnumerable<UserDeviceRelationInfo> userDeviceRelations)
         {
-            var userDevRelSoftwareDepSummaryState = new SoftwareDeploymentSummaryState
+            var userDevRelSoftwareDepSummaryState = new Common.Software.SoftwareDeploymentSummaryState
             {
                 IsFreeVersionState = true,
                 NumError = 0,

@@ -22,7 +22,7 @@ namespace Velvenor.ZenveVik.Management.Core
 		/// Only the device ID is copied from the entity; times, messages and task sequence fields
 		/// stay empty.
 		/// </summary>
-		protected override StagingStateInfo DoCreateStagingStateInfo(StagingState entity)
+		protected override StagingStateInfo DoCreateStagingStateInfo(DataAccess.StagingState entity)
 		{
 			return new StagingStateInfo
 			{

@@ -46,9 +46,9 @@ namespace Velvenor.ZenveVik.Management.Core
                 UserResourceID = x.Key,
                 SummaryState = new UserSummaryState
                 {
-                    StagingSummaryState = Common.Users.SummaryState.Undefined,
+                    StagingSummaryState = Common.Users.SummaryState.Unknown,
                     SoftwareSummaryState = Common.Software.SoftwareSummaryState.NotApplicable,
-                    WindowsUpdateComplianceStateCompany = Common.WindowsUpdates.WindowsUpdateComplianceState.Undefined
+                    WindowsUpdateComplianceStateCompany = Common.WindowsUpdates.WindowsUpdateComplianceState.Unknown
                 },
                 PrimaryDeviceNames = new List<string>()
             }).ToList();

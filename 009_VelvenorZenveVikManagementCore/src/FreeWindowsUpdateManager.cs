@@ -30,7 +30,7 @@ namespace Velvenor.ZenveVik.Management.Core
         {
         }
 
-        protected override WindowsUpdateComplianceInfo DoGetWindowsUpdateComplianceInfo(IEnumerable<WindowsUpdateState> windowsUpdateStates)
+        protected override WindowsUpdateComplianceInfo DoGetWindowsUpdateComplianceInfo(IEnumerable<DataAccess.WindowsUpdateState> windowsUpdateStates)
         {
             // Enumerates the states once; only the count is used.
             int numDevices = windowsUpdateStates.Count();

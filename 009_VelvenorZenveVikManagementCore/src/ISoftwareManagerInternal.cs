@@ -7,6 +7,10 @@ using Velvenor.ZenveVik.Management.Common.Jobs;
 using Velvenor.ZenveVik.Management.Common.Permissions;
 using Velvenor.ZenveVik.Management.Common.Software;
 using Velvenor.ZenveVik.Management.DataAccess;
+using UserDeviceRelation = Velvenor.ZenveVik.Management.Common.Software.UserDeviceRelation;
+using SoftwareDeploymentState = Velvenor.ZenveVik.Management.Common.Software.SoftwareDeploymentState;
+using SoftwareAssignmentState = Velvenor.ZenveVik.Management.Common.Software.SoftwareAssignmentState;
+using SoftwareCollectionType = Velvenor.ZenveVik.Management.Common.Software.SoftwareCollectionType;
 
 namespace Velvenor.ZenveVik.Management.Core
 {
@@ -14,7 +18,7 @@ namespace Velvenor.ZenveVik.Management.Core
   /// Software manager contract. It raises OnNewJob when work must be queued and receives results
   /// back through CompleteJob.
   /// </summary>
-  public interface ISoftwareManagerInternal : IDisposable
+  public interface ISoftwareManagerInternal : IDisposable, ISoftwareCollectionTypeReader
   {
     event NewJobHandler OnNewJob;
 
@@ -57,11 +61,6 @@ namespace Velvenor.ZenveVik.Management.Core
     /// Reset keeps the assignment state record, whereas Delete removes it.
     /// </summary>
     void ResetSoftwareAssignmentState(int softwareAssignmentStateID, WindowsIdentity identity);
-
-    /// <summary>
-    /// Lists collections that apply to the resource but have no deployment.
-    /// </summary>
-    IEnumerable<SoftwareCollectionInfo> ListSoftwareCollectionsWithoutDeployment(ResourceInfo resourceInfo, WindowsIdentity identity);
 
     ICollection<SoftwareCollectionType> ListSoftwareCollectionTypes(IEnumerable<ProfileSoftwareCollectionTypeAccessItem> accessItems, MemberType memberType);
 

@@ -66,7 +66,13 @@ namespace Velvenor.ZenveVik.Management.Core
     Failed,
     WaitingCleanup,
     CleanedUp,
-    WaitingForCollectionMembership
+    WaitingForCollectionMembership,
+    NotStaged = None,
+    AddingDeviceToCollection = WaitingStageJob,
+    WaitingForStaging = ReadyToStage,
+    StagingDevice = Running,
+    StagingFailed = Failed,
+    RemovingDeviceFromCollection = WaitingCleanup
   }
 
   internal delegate void JobCompletedHandler(JobResult jobResult, AbstractJob job);

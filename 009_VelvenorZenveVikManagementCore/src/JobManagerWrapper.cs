@@ -6,6 +6,7 @@ using System.Security.Principal;
 
 using log4net;
 
+using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Jobs;
 
 namespace Velvenor.ZenveVik.Management.Core
@@ -93,7 +94,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 this.workerThreadPool.Enabled = true;
 
-                this.logger.LogInfo(userIdentity.Name, ActionType.StartJobQueue);
+                this.logger.LogInfo(userIdentity.Name, ActionType.StartJobQueue, null, null);
 
                 Log.Debug("StartWorkerThreadPool done");
             }
@@ -117,7 +118,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 this.workerThreadPool.Enabled = false;
 
-                this.logger.LogInfo(userIdentity.Name, ActionType.StopJobQueue);
+                this.logger.LogInfo(userIdentity.Name, ActionType.StopJobQueue, null, null);
 
                 Log.Debug("StopWorkerThreadPool done");
             }

@@ -322,7 +322,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         active
                             .Where(x => x.AllocatedResource.ResourceType == ResourceType.Device)
                             .Join(deviceIDs.AsParallel(), job => job.AllocatedResource.ResourceID, deviceID => deviceID, (job, deviceID) => job).OrderByDescending(x => x.ID).ToList();
-                    var usersCollectionsJobs = active.Where(x => x.AllocatedResource.ResourceType == ResourceType.UserCollection).Join(permittedUserResourceIDs.AsParallel(), job => job.AllocatedResource.ResourceID, userID => userID, (job, userID) => job).OrderByDescending(x => x.ID).ToList();
+                    var usersCollectionsJobs = active.Where(x => x.AllocatedResource.ResourceType == ResourceType.User).Join(permittedUserResourceIDs.AsParallel(), job => job.AllocatedResource.ResourceID, userID => userID, (job, userID) => job).OrderByDescending(x => x.ID).ToList();
                     // Union removes duplicates using the equality of Job, and the result is not
                     // sorted again by ID across the two lists.
                     var ret = devicesJobs.Union(usersCollectionsJobs).ToList();
@@ -365,7 +365,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     var devicesJobs =
                         allJobs.Where(x => x.AllocatedResource.ResourceType == ResourceType.Device)
                                .Join(deviceIDs.AsParallel(), job => job.AllocatedResource.ResourceID, deviceID => deviceID, (job, deviceID) => job).OrderByDescending(x => x.ID).ToList();
-                    var usersCollectionsJobs = allJobs.Where(x => x.AllocatedResource.ResourceType == ResourceType.UserCollection)
+                    var usersCollectionsJobs = allJobs.Where(x => x.AllocatedResource.ResourceType == ResourceType.User)
                                                       .Join(permittedUserResourceIDs.AsParallel(), job => job.AllocatedResource.ResourceID, userID => userID, (job, userID) => job).OrderByDescending(x => x.ID).ToList();
 
                     var ret = devicesJobs.Union(usersCollectionsJobs).ToList();

@@ -3,6 +3,7 @@ namespace Velvenor.ZenveVik.Management.Core
     using System;
     using Newtonsoft.Json;
     using log4net;
+    using Velvenor.ZenveVik.Management.Common;
     using Velvenor.ZenveVik.Management.DataAccess;
 
     /// <summary>

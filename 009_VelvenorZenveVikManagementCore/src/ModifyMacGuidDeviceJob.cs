@@ -34,7 +34,7 @@ namespace Velvenor.ZenveVik.Management.Core
         /// <param name="commandAfterSuccessJob">The command to enqueue when this job suceeded.</param>
         /// <param name="allocatedResource">The allocated resource.</param>
         public ModifyMacGuidDeviceJob(int id, string scopeID, System.Guid transactionID, string userName, System.DateTime creationTime, ModifyMacGuidDeviceJobData jobData, string commandAfterSuccessJob, Common.ResourceInfo allocatedResource)
-            : base(id, scopeID, transactionID, userName, creationTime, Common.Jobs.JobType.ModifiyDeviceMacGuid, commandAfterSuccessJob, allocatedResource)
+            : base(id, scopeID, transactionID, userName, creationTime, Common.Jobs.JobType.ModifyMacGuidDevice, commandAfterSuccessJob, allocatedResource)
         {
             // Kept as-is so that DoGetJobData returns the same object for persistence that DoExec
             // later reads.

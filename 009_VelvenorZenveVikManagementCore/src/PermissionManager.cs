@@ -9,6 +9,12 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Security.Claims;
 using Newtonsoft.Json;
+using Profile = Velvenor.ZenveVik.Management.Common.Permissions.Profile;
+using DeviceGroup = Velvenor.ZenveVik.Management.Common.Permissions.DeviceGroup;
+using UserGroup = Velvenor.ZenveVik.Management.Common.Permissions.UserGroup;
+using Role = Velvenor.ZenveVik.Management.Common.Permissions.Role;
+using Permission = Velvenor.ZenveVik.Management.Common.Permissions.Permission;
+using SoftwareCollectionGroup = Velvenor.ZenveVik.Management.Common.Permissions.SoftwareCollectionGroup;
 
 namespace Velvenor.ZenveVik.Management.Core
 {

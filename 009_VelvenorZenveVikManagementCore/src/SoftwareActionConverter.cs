@@ -15,7 +15,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 case 1:
                     return SoftwareAction.Install;
                 case 2:
-                    return SoftwareAction.Remove;
+                    return SoftwareAction.Uninstall;
             }
             // Any code other than 1 or 2 is rejected rather than mapped to a default action.
             throw new ArgumentException(string.Format("invalid sccmDeploymentAction '{0}'", sccmDeploymentAction));

@@ -41,13 +41,13 @@ namespace Velvenor.ZenveVik.Management.Core
             var memberTypeFlags = MemberTypeFlags.None;
 
             var collectionType = softwareCollectionConditionEntity.CollectionType;
-            if ((collectionType & (int)MemberTypeFlags.AddRemoveProgramApplication) == (int)MemberTypeFlags.AddRemoveProgramApplication)
+            if ((collectionType & (int)MemberTypeFlags.User) == (int)MemberTypeFlags.User)
             {
-                memberTypeFlags |= MemberTypeFlags.AddRemoveProgramApplication;
+                memberTypeFlags |= MemberTypeFlags.User;
             }
-            if ((collectionType & (int)MemberTypeFlags.ProgramExecutable) == (int)MemberTypeFlags.ProgramExecutable)
+            if ((collectionType & (int)MemberTypeFlags.Device) == (int)MemberTypeFlags.Device)
             {
-                memberTypeFlags |= MemberTypeFlags.ProgramExecutable;
+                memberTypeFlags |= MemberTypeFlags.Device;
             }
 
             var softwareCollectionCondition = new SoftwareCollectionCondition()

@@ -57,11 +57,11 @@ namespace Velvenor.ZenveVik.Management.Core
 			if (collectionMemberItems == null || !collectionMemberItems.Any())
 			{
 				//kein Eintrag vorhanden
-				return ResourceAllocationState.None;
+				return ResourceAllocationState.NotAllocated;
 			}
 			if (resourceInfos == null || !resourceInfos.Any())
 			{
-				return ResourceAllocationState.None;
+				return ResourceAllocationState.NotAllocated;
 			}
 
 			int resultCount = 0;
@@ -80,7 +80,7 @@ namespace Velvenor.ZenveVik.Management.Core
 						// This selects from all resourceInfos, not just the current group, so
 						// mixed-type input can count a name under the wrong type.
 						var items1 = resourceInfos.Select(x => x.ResourceName);
-						var items2 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.System).Select(x => x.ResourceName);
+						var items2 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.Device).Select(x => x.ResourceName);
 
 						// Intersect removes duplicates, so two resources with the same name count
 						// once. For example, 3 resources with 2 distinct matching names give a
@@ -93,7 +93,7 @@ namespace Velvenor.ZenveVik.Management.Core
 					///////////////////////////////////////
 					case ResourceType.DeviceByID:
 						var items3 = resourceInfos.Select(x => x.ResourceID);
-						var items4 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.SystemByID).Select(x => x.ResourceID);
+						var items4 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.Device).Select(x => x.ResourceID);
 
 						// IDs are compared exactly, while names are compared without regard to
 						// case.
@@ -105,7 +105,7 @@ namespace Velvenor.ZenveVik.Management.Core
 					///////////////////////////////////////
 					case ResourceType.User:
 						var items5 = resourceInfos.Select(x => x.ResourceName);
-						var items6 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.Users).Select(x => x.ResourceName);
+						var items6 = collectionMemberItems.Where(x => x.ResourceType == Sccm.ResourceType.User).Select(x => x.ResourceName);
 
 						resultCount += items5.Intersect(items6, StringComparer.InvariantCultureIgnoreCase).Count();
 						break;
@@ -119,16 +119,16 @@ namespace Velvenor.ZenveVik.Management.Core
 				if (resultCount >= resourceInfos.Count())
 				{
 					//alle in der collection vorhanden
-					return ResourceAllocationState.All;
+					return ResourceAllocationState.FullyAllocated;
 				}
 				else
 				{
 					//nicht alle aber einige
-					return ResourceAllocationState.Some;
+					return ResourceAllocationState.PartiallyAllocated;
 				}
 			}
 
-			return ResourceAllocationState.None;
+			return ResourceAllocationState.NotAllocated;
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace Velvenor.ZenveVik.Management.Core
 					foreach (var uninstallCollection in uninstallCollections
 						.Except(joins.Select(x => x.uninstallCollection)))
 					{
-						var softwareAllocationState = ResourceAllocationState.None;
+						var softwareAllocationState = ResourceAllocationState.NotAllocated;
 
 						var softwareCollectionInfo = new SoftwareCollectionInfo(softwareCollectionType, uninstallCollection.SoftwareKeyItems,
 							null, uninstallCollection.CollectionItem.CollectionID, softwareAllocationState);
@@ -266,7 +266,7 @@ namespace Velvenor.ZenveVik.Management.Core
 		{
 			switch (memberType)
 			{
-				case MemberType.Computer:
+				case MemberType.Device:
 					return CollectionType.Device;
 				case MemberType.User:
 					return CollectionType.User;

@@ -18,6 +18,11 @@ using Velvenor.ZenveVik.Management.Common.Software;
 using Velvenor.ZenveVik.Management.Common.Users;
 using Velvenor.ZenveVik.Management.DataAccess;
 using Velvenor.ZenveVik.Management.Sccm;
+using UserDeviceRelation = Velvenor.ZenveVik.Management.Common.Software.UserDeviceRelation;
+using SoftwareDeploymentState = Velvenor.ZenveVik.Management.Common.Software.SoftwareDeploymentState;
+using SoftwareAssignmentState = Velvenor.ZenveVik.Management.Common.Software.SoftwareAssignmentState;
+using SoftwareCollectionType = Velvenor.ZenveVik.Management.Common.Software.SoftwareCollectionType;
+using ResourceType = Velvenor.ZenveVik.Management.Common.ResourceType;
 
 namespace Velvenor.ZenveVik.Management.Core
 {
@@ -221,7 +226,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                         foreach (var collectionAssignment in grp)
                         {
-                            var entity = new SoftwareAssignmentState()
+                            var entity = new DataAccess.SoftwareAssignmentState()
                             {
                                 ResourceID = collectionAssignment.ResourceInfo.ResourceID,
                                 ResourceType = (int)collectionAssignment.ResourceInfo.ResourceType,
@@ -231,7 +236,7 @@ namespace Velvenor.ZenveVik.Management.Core
                                 InstallCollectionID = collectionAssignment.InstallCollectionID,
                                 UninstallCollectionID = collectionAssignment.UninstallCollectionID,
                                 SoftwareAssignmentGuid = transactionID,
-                                State = (int)SoftwareAssignmentStateEnum.AssignmentPending,
+                                State = (int)SoftwareAssignmentStateEnum.Pending,
                                 ErrorMessage = null,
                                 ErrorArgument = null
                             };
@@ -598,7 +603,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     var creationTime = DateTime.UtcNow;
 
                     entity.SoftwareAssignmentGuid = newGuid;
-                    entity.State = (int)SoftwareAssignmentStateEnum.AssignmentPending;
+                    entity.State = (int)SoftwareAssignmentStateEnum.Pending;
                     entity.ErrorMessage = null;
                     entity.ErrorArgument = null;
 
@@ -1174,7 +1179,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         // column, so the five counts can add up to less than the group size.
                         var numSuccess = grp.Count(x => x.EnforcementState == EnforcementState.Success);
                         var numInProgress = grp.Count(x => x.EnforcementState == EnforcementState.InProgress);
-                        var numReqNotMet = grp.Count(x => x.EnforcementState == EnforcementState.RequirementNotMet);
+                        var numReqNotMet = grp.Count(x => x.EnforcementState == EnforcementState.RequirementsNotMet);
                         var numError = grp.Count(x => x.EnforcementState == EnforcementState.Error);
                         var numUnknown = grp.Count(x => x.EnforcementState == EnforcementState.Unknown);
 
@@ -1209,7 +1214,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     {
                         var numSuccess = grp.Count(x => x.EnforcementState == EnforcementState.Success);
                         var numInProgress = grp.Count(x => x.EnforcementState == EnforcementState.InProgress);
-                        var numReqNotMet = grp.Count(x => x.EnforcementState == EnforcementState.RequirementNotMet);
+                        var numReqNotMet = grp.Count(x => x.EnforcementState == EnforcementState.RequirementsNotMet);
                         var numError = grp.Count(x => x.EnforcementState == EnforcementState.Error);
                         var numUnknown = grp.Count(x => x.EnforcementState == EnforcementState.Unknown);
 
@@ -1370,7 +1375,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     {
                         foreach (var state in states)
                         {
-                            state.State = (int)SoftwareAssignmentStateEnum.AssignmentFailed;
+                            state.State = (int)SoftwareAssignmentStateEnum.Error;
                             state.ErrorMessage = "SoftwareAssignmentJob failed";
                             state.ErrorArgument = (!string.IsNullOrEmpty(jobResult.Message)) ? jobResult.Message : null;
                         }
@@ -1413,7 +1418,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     {
                         foreach (var state in states)
                         {
-                            state.State = (int)SoftwareAssignmentStateEnum.AssignmentFailed;
+                            state.State = (int)SoftwareAssignmentStateEnum.Error;
                             state.ErrorMessage = "SoftwareAssignmentJob failed";
                             state.ErrorArgument = (!string.IsNullOrEmpty(jobResult.Message)) ? jobResult.Message : null;
                         }

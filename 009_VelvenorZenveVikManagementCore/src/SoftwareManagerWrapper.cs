@@ -359,7 +359,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 var profileIDs = permissionManager.ListProfileIDs("ListSoftwareCollectionInfos", windowsIdentity);
                 // Only DEVICE resources are permission-checked, and duplicates are removed first.
                 // User resources in the request pass through without a device context check.
-                var devicesOfReqResouces = resourceInfos.Where(x => x.ResourceType == ResourceType.DEVICE).Select(x => x.ResourceID).Distinct();
+                var devicesOfReqResouces = resourceInfos.Where(x => x.ResourceType == ResourceType.Device).Select(x => x.ResourceID).Distinct();
                 if (!permissionManager.CheckDeviceContext(devicesOfReqResouces, profileIDs))
                     throw new EcmServerException("ACCESS_DENIED");
 

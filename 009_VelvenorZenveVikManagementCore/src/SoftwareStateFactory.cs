@@ -51,6 +51,14 @@ namespace Velvenor.ZenveVik.Management.Core
         }
 
         /// <summary>
+        /// Creates the software state of each resource, in the order given.
+        /// </summary>
+        public virtual ICollection<sw.SoftwareStateInfo> CreateSoftwareStates(IEnumerable<ResourceInfo> resourceInfos, IEnumerable<UserDeviceRelationInfo> userDeviceRelations)
+        {
+            return resourceInfos.Select(x => CreateSoftwareState(x, userDeviceRelations)).ToList();
+        }
+
+        /// <summary>
         /// Creates a software state for the given resource and its user device relations.
         /// </summary>
         public virtual sw.SoftwareStateInfo CreateSoftwareState(ResourceInfo resourceInfo, IEnumerable<UserDeviceRelationInfo> userDeviceRelations)
@@ -88,8 +96,8 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 // Each Count runs as its own query against the same filter, so two round trips are
                 // made.
-                swAssignmentState.NumError = states.Count(x => x.State == (int)sw.Types.SoftwareAssignmentStates.Error);
-                swAssignmentState.NumPending = states.Count(x => x.State == (int)sw.Types.SoftwareAssignmentStates.Pending);
+                swAssignmentState.NumError = states.Count(x => x.State == (int)sw.SoftwareAssignmentStateEnum.Error);
+                swAssignmentState.NumPending = states.Count(x => x.State == (int)sw.SoftwareAssignmentStateEnum.Pending);
             }
 
             //Determine assignment device state
@@ -99,11 +107,11 @@ namespace Velvenor.ZenveVik.Management.Core
             }
             else if (swAssignmentState.NumPending > 0)
             {
-                swAssignmentState.State = sw.SoftwareSummaryState.Pending;
+                swAssignmentState.State = sw.SoftwareSummaryState.InProgress;
             }
             else
             {
-                swAssignmentState.State = sw.SoftwareSummaryState.Compliant;
+                swAssignmentState.State = sw.SoftwareSummaryState.Success;
             }
 
             return swAssignmentState;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using log4net;
 using Velvenor.ZenveVik.Management.Common;
-using Velvenor.ZenveVik.Management.Common.AdditionalData;
 using Velvenor.ZenveVik.Management.Common.Jobs;
 using Velvenor.ZenveVik.Management.Sccm;
 using Newtonsoft.Json;

@@ -15,6 +15,7 @@ using Velvenor.ZenveVik.Management.Common.Staging;
 using Velvenor.ZenveVik.Management.Common.SysModule;
 using Velvenor.ZenveVik.Management.DataAccess;
 using Velvenor.ZenveVik.Management.Sccm;
+using ResourceType = Velvenor.ZenveVik.Management.Common.ResourceType;
 using System.Reflection;
 
 namespace Velvenor.ZenveVik.Management.Core
@@ -699,7 +700,7 @@ namespace Velvenor.ZenveVik.Management.Core
                             }
                             break;
                         // Succeeded
-                        case TaskSequenceState.Succeeded:
+                        case TaskSequenceState.Staged:
                             if (result.State == (int)StagingState.WaitingForStaging ||
                                 result.State == (int)StagingState.StagingDevice)
                             {
@@ -1040,7 +1041,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                         stagingState.ErrorMessage = "StageDeviceJob failed";
                         stagingState.ErrorArgument = !string.IsNullOrEmpty(jobResult.Message) ? jobResult.Message : null;
-                        stagingState.ErrorClass = (int)ErrorClass.StageDeviceJobError;
+                        stagingState.ErrorClass = (int)ErrorClass.StageDeviceJob;
                     }
 
                     context.SaveChanges();
@@ -1087,7 +1088,7 @@ namespace Velvenor.ZenveVik.Management.Core
                             stagingState.State = (int)StagingState.Failed;
                             stagingState.ErrorMessage = "DeleteDeviceFromCollectionJob failed";
                             stagingState.ErrorArgument = !string.IsNullOrEmpty(jobResult.Message) ? jobResult.Message : null;
-                            stagingState.ErrorClass = (int)ErrorClass.DeleteDeviceFromCollectionJobError;
+                            stagingState.ErrorClass = (int)ErrorClass.RemoveDeviceFromCollection;
                         }
                     }
                     else
@@ -1413,7 +1414,7 @@ namespace Velvenor.ZenveVik.Management.Core
             if (collections.Any())
             {
                 var patterns = from x in context.SoftwareCollectionType
-                               where x.CollectionType == (int)SoftwareCollectionType.Uninstall
+                               where x.CollectionType == (int)Common.Software.MemberType.Device
                                select x.RegexUninstallCollection;
 
                 foreach (var pattern in patterns)

@@ -13,9 +13,9 @@ namespace Velvenor.ZenveVik.Management.Core
             switch (stepState)
             {
                 case 1: return StagingSequenceStepState.Skipped;
-                case 2: return StagingSequenceStepState.Failed;
+                case 2: return StagingSequenceStepState.Error;
                 case 3: return StagingSequenceStepState.Success;
-                default: return StagingSequenceStepState.None;
+                default: return StagingSequenceStepState.Unknown;
             }
         }
     }

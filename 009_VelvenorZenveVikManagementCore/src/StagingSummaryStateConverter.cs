@@ -13,11 +13,11 @@ namespace Velvenor.ZenveVik.Management.Core
             switch (stagingState)
             {
                 case StagingState.None:
-                    return StagingSummaryState.Undefined;
+                    return StagingSummaryState.Unknown;
 
                 case StagingState.WaitingStageJob:
                 case StagingState.WaitingForCollectionMembership:
-                    return StagingSummaryState.Queued;
+                    return StagingSummaryState.PreparingForStaging;
 
                 case StagingState.ReadyToStage:
                     return StagingSummaryState.ReadyToStage;
@@ -27,10 +27,10 @@ namespace Velvenor.ZenveVik.Management.Core
                 case StagingState.Running:
                 case StagingState.Failed:
                 case StagingState.WaitingCleanup:
-                    return StagingSummaryState.InProgress;
+                    return StagingSummaryState.StagingInProgress;
 
                 case StagingState.Staged:
-                    return StagingSummaryState.Staged;
+                    return StagingSummaryState.StagingCompleted;
 
                 case StagingState.CleanedUp:
                     // A CleanedUp run with no error class, or with an unlisted one, yields None
@@ -42,7 +42,7 @@ namespace Velvenor.ZenveVik.Management.Core
                             // Availability errors have no summary state of their own and are shown
                             // as a generic error.
                             case ErrorClass.AppAvailabilityError:
-                                return StagingSummaryState.GenericError;
+                                return StagingSummaryState.StagingError;
 
                             case ErrorClass.ConstraintError:
                                 return StagingSummaryState.ConstraintError;
@@ -50,8 +50,8 @@ namespace Velvenor.ZenveVik.Management.Core
                             case ErrorClass.FatalError:
                                 return StagingSummaryState.FatalError;
 
-                            case ErrorClass.DeploymentTimeoutError:
-                                return StagingSummaryState.DeploymentTimeoutError;
+                            case ErrorClass.Timeout:
+                                return StagingSummaryState.StagingTimeoutError;
                         }
                     }
 

@@ -209,7 +209,7 @@ namespace Velvenor.ZenveVik.Management.Core
       this.RefreshCachedRelations(currentUserItems);
     }
 
-    private void RefreshCachedUsers(ICollection<UserItem> currentUserItems)
+    private void RefreshCachedUsers(ICollection<Sccm.UserItem> currentUserItems)
     {
       try
       {
@@ -271,7 +271,7 @@ namespace Velvenor.ZenveVik.Management.Core
       }
     }
 
-    private void RefreshCachedRelations(ICollection<UserItem> currentUserItems)
+    private void RefreshCachedRelations(ICollection<Sccm.UserItem> currentUserItems)
     {
       try
       {

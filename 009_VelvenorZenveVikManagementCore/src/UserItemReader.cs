@@ -99,7 +99,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         userIndexItems = ListUserIndexItems(entityUsers, userAccessItems, identity, context);
                     }
 
-                    listResult.Items = userIndexItems.Select(userItem => userItem).ToList();
+                    listResult.Items = userIndexItems.Select(userItem => (UserItem)userItem).ToList();
                     Log.DebugFormat("ListUserItems done, Count='{0}'", listResult.Items.Count);
                     return listResult;
                 }

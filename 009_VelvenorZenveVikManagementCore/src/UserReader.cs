@@ -8,10 +8,8 @@ using log4net;
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Devices;
 using Velvenor.ZenveVik.Management.Common.Users;
-using Velvenor.ZenveVik.Management.Core.Database.DatabaseConnections;
 using Velvenor.ZenveVik.Management.DataAccess;
-using Velvenor.ZenveVik.Management.DataAccess.Util;
-using Velvenor.ZenveVik.Management.DataAccess.Wrappers;
+using User = Velvenor.ZenveVik.Management.Common.Users.User;
 
 namespace Velvenor.ZenveVik.Management.Core
 {
@@ -204,8 +202,8 @@ namespace Velvenor.ZenveVik.Management.Core
             deviceRequest.SearchFilter = new FilterSet() { LogicalOperator = LogicalOperator.Or };
             deviceRequest.SearchFilter.Filters = deviceIDs.Select(deviceID => new Filter()
             {
-                PropertyName = DeviceFilterProperty.DEVICE_RESOURCE_ID.ToString(),
-                Option = FilterOption.EqualTo,
+                PropertyName = DeviceFilterProperty.ID.ToString(),
+                Option = FilterOption.Equal,
                 Value = deviceID
             }).ToList();
 

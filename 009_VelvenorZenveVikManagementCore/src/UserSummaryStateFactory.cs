@@ -41,7 +41,7 @@ namespace Velvenor.ZenveVik.Management.Core
             // Example: {OK, NONCOMPLIANT} gives Unknown.
             if (stagingSummaryStates == null || !stagingSummaryStates.Any())
             {
-                return SummaryState.NoDevice;
+                return SummaryState.NoDeviceAllocated;
             }
 
             if (stagingSummaryStates.Any(x => x == StagingSummaryState.ERROR_PROVISIONING || x == StagingSummaryState.ERROR_DEPLOYMENT || x == StagingSummaryState.ERROR_SOFTWARE_UPDATE 
@@ -52,12 +52,12 @@ namespace Velvenor.ZenveVik.Management.Core
 
             if (stagingSummaryStates.All(x => x == StagingSummaryState.OK))
             {
-                return SummaryState.OK;
+                return SummaryState.Completed;
             }
 
             if (stagingSummaryStates.All(x => x == StagingSummaryState.NONCOMPLIANT))
             {
-                return SummaryState.NonCompliant;
+                return SummaryState.NotCompleted;
             }
 
             return SummaryState.Unknown;
@@ -83,7 +83,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         private UserPrimaryDeviceAllocationSummaryState CreateUserSummaryState(int userResourceID, List<int> primaryDeviceIDs, IEnumerable<DeviceInfo> deviceInfos)
         {
-            SummaryState stagingSummaryState = SummaryState.NoDevice;
+            SummaryState stagingSummaryState = SummaryState.NoDeviceAllocated;
             // Software state is never computed here, so it always stays NoDevice.
             SoftwareSummaryState softwareSummaryState = SoftwareSummaryState.NoDevice;
             WindowsUpdateComplianceState windowsUpdateComplianceStateCompany =

@@ -352,7 +352,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
             var globalItems = windowsUpdateStates.Select(x => new
             {
-                Label = x.ComplianceValueGlobal < 100 ? (RangeValue)(x.ComplianceValueGlobal/10) : RangeValue.GreaterThan90,
+                Label = x.ComplianceValueGlobal < 100 ? (RangeValue)(x.ComplianceValueGlobal/10) : RangeValue.Range90_100,
                 Value = x.ComplianceValueGlobal
             }).GroupBy(x => x.Label).Select(g =>
                 new WindowsUpdateComplianceItem
@@ -373,7 +373,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
             var companyItems = windowsUpdateStates.Select(x => new
             {
-                Label = x.ComplianceValueCompany < 100 ? (RangeValue)(x.ComplianceValueCompany / 10) : RangeValue.GreaterThan90,
+                Label = x.ComplianceValueCompany < 100 ? (RangeValue)(x.ComplianceValueCompany / 10) : RangeValue.Range90_100,
                 Value = x.ComplianceValueCompany
             }).GroupBy(x => x.Label).Select(g =>
                 new WindowsUpdateComplianceItem
@@ -402,8 +402,8 @@ namespace Velvenor.ZenveVik.Management.Core
         {
             // The threshold is inclusive: a value equal to the configured percentage counts as
             // compliant.
-            var complianceStateGlobal = complianceValueGlobal >= windowsUpdateManagerConfig.ComplianceGlobalPercentage ? WindowsUpdateComplianceState.Compliant : WindowsUpdateComplianceState.NotCompliant;
-            var complianceStateCompany = complianceValueCompany >= windowsUpdateManagerConfig.ComplianceCompanyPercentage ? WindowsUpdateComplianceState.Compliant : WindowsUpdateComplianceState.NotCompliant;
+            var complianceStateGlobal = complianceValueGlobal >= windowsUpdateManagerConfig.ComplianceGlobalPercentage ? WindowsUpdateComplianceState.Compliant : WindowsUpdateComplianceState.NonCompliant;
+            var complianceStateCompany = complianceValueCompany >= windowsUpdateManagerConfig.ComplianceCompanyPercentage ? WindowsUpdateComplianceState.Compliant : WindowsUpdateComplianceState.NonCompliant;
 
             var data = new WindowsUpdateComplianceData
             {
@@ -441,7 +441,7 @@ namespace Velvenor.ZenveVik.Management.Core
         {
             switch (state)
             {
-                case Management.Sccm.WindowsUpdateScanState.Idle:
+                case Management.Sccm.WindowsUpdateScanState.Success:
                     return WindowsUpdateScanState.Idle;
                 case Management.Sccm.WindowsUpdateScanState.Scanning:
                     return WindowsUpdateScanState.Scanning;
@@ -458,16 +458,16 @@ namespace Velvenor.ZenveVik.Management.Core
             {
                 case Management.Sccm.WindowsUpdateDataClassification.EssentialSetup:
                     return WindowsUpdateClassification.General;
-                case Management.Sccm.WindowsUpdateDataClassification.CriticalUpdate:
-                    return WindowsUpdateClassification.CriticalUpdate;
+                case Management.Sccm.WindowsUpdateDataClassification.CriticalUpdates:
+                    return WindowsUpdateClassification.CrititcalUpdates;
                 case Management.Sccm.WindowsUpdateDataClassification.Updates:
                     return WindowsUpdateClassification.Updates;
-                case Management.Sccm.WindowsUpdateDataClassification.RollupsAndSP:
+                case Management.Sccm.WindowsUpdateDataClassification.UpdateRollups:
                     return WindowsUpdateClassification.RollupsAndSP;
                 case Management.Sccm.WindowsUpdateDataClassification.Drivers:
                     return WindowsUpdateClassification.Drivers;
-                case Management.Sccm.WindowsUpdateDataClassification.Definition:
-                    return WindowsUpdateClassification.DefinitionUpdate;
+                case Management.Sccm.WindowsUpdateDataClassification.DefinitionUpdates:
+                    return WindowsUpdateClassification.DefintionUpdates;
                 case Management.Sccm.WindowsUpdateDataClassification.Tools:
                     return WindowsUpdateClassification.Tools;
                 // Classifications that are not mapped fall back to Other.
@@ -508,22 +508,22 @@ namespace Velvenor.ZenveVik.Management.Core
                     return WindowsUpdateState.Detecting;
                 case Management.Sccm.WindowsUpdateDataState.PreDownload:
                     return WindowsUpdateState.PreDownload;
-                case Management.Sccm.WindowsUpdateDataState.Downloading:
-                    return WindowsUpdateState.Downloading;
+                case Management.Sccm.WindowsUpdateDataState.DownloadingUpdate:
+                    return WindowsUpdateState.DownloadingUpdate;
                 case Management.Sccm.WindowsUpdateDataState.Wait:
                     return WindowsUpdateState.Wait;
                 case Management.Sccm.WindowsUpdateDataState.Evaluating:
                     return WindowsUpdateState.Evaluating;
-                case Management.Sccm.WindowsUpdateDataState.Installing:
-                    return WindowsUpdateState.Installing;
-                case Management.Sccm.WindowsUpdateDataState.PendingSoftReboot:
+                case Management.Sccm.WindowsUpdateDataState.InstallingUpdate:
+                    return WindowsUpdateState.InstallingUpdate;
+                case Management.Sccm.WindowsUpdateDataState.PendingSystemRestart:
                     return WindowsUpdateState.PendingSoftReboot;
                 case Management.Sccm.WindowsUpdateDataState.PendingHardReboot:
                     return WindowsUpdateState.PendingHardReboot;
                 case Management.Sccm.WindowsUpdateDataState.WmiError:
                     return WindowsUpdateState.WmiError;
-                case Management.Sccm.WindowsUpdateDataState.Failed:
-                    return WindowsUpdateState.Failed;
+                case Management.Sccm.WindowsUpdateDataState.GeneralFailure:
+                    return WindowsUpdateState.GeneralFailure;
                 case Management.Sccm.WindowsUpdateDataState.Unknown:
                     return WindowsUpdateState.Unknown;
                 // Every proxy state that is not listed above maps to Installed.

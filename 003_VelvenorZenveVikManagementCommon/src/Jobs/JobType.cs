@@ -3,30 +3,32 @@ using System.Runtime.Serialization;
 namespace Velvenor.ZenveVik.Management.Common.Jobs
 {
     /// <summary>
-    /// Kind of a job, stored by its number; the job queue rebuilds each job from it.
+    /// Kind of a job, stored by its number; the job queue rebuilds each job from it. The job queue
+    /// compares the numbers of DeleteDevice (10), StageDevice (50) and DeleteDeviceFromCollection (60)
+    /// in its queries and hands a device's jobs out in the order of their numbers.
     /// </summary>
     [DataContract]
     public enum JobType
     {
         [EnumMember]
-        DeleteDevice,
+        DeleteDevice = 10,
         [EnumMember]
-        AddDevice,
+        AddDevice = 20,
         [EnumMember]
-        ModifyMacGuidDevice,
+        ModifyMacGuidDevice = 25,
         [EnumMember]
-        ReplaceDevice,
+        ReplaceDevice = 26,
         [EnumMember]
-        UpdateDevice,
+        UpdateDevice = 30,
         [EnumMember]
-        ApplyConfigDevice,
+        ApplyConfigDevice = 40,
         [EnumMember]
-        StageDevice,
+        StageDevice = 50,
         [EnumMember]
-        DeleteDeviceFromCollection,
+        DeleteDeviceFromCollection = 60,
         [EnumMember]
-        CollectionAssignment,
+        CollectionAssignment = 70,
         [EnumMember]
-        CollectionUserAssignment
+        CollectionUserAssignment = 80
     }
 }
