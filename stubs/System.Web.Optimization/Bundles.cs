@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Hosting;
 
 namespace System.Web.Optimization
 {
@@ -160,8 +161,8 @@ namespace System.Web.Optimization
     internal static class Renderer
     {
         /// <summary>
-        /// A bundle path gives a tag for each of its files not on the ignore list; any other path
-        /// gives a tag for itself.
+        /// A bundle path gives a tag for each of its files that exists and is not on the ignore
+        /// list; any other path gives a tag for itself.
         /// </summary>
         internal static IHtmlString Render(string[] paths, Func<string, string> tag)
         {
@@ -171,13 +172,18 @@ namespace System.Web.Optimization
                 var bundle = BundleTable.Bundles.GetBundleFor(path);
                 var files = bundle == null
                     ? new[] { path }
-                    : bundle.Files.Where(f => !BundleTable.Bundles.IgnoreList.IsIgnored(f));
+                    : bundle.Files.Where(f => !BundleTable.Bundles.IgnoreList.IsIgnored(f) && FileExists(f));
                 foreach (var file in files)
                 {
                     html.AppendLine(tag(ToUrl(file)));
                 }
             }
             return new HtmlString(html.ToString());
+        }
+
+        private static bool FileExists(string virtualPath)
+        {
+            return HostingEnvironment.VirtualPathProvider == null || HostingEnvironment.VirtualPathProvider.FileExists(virtualPath);
         }
 
         private static string ToUrl(string virtualPath)

@@ -32,7 +32,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             {
                 var source = File.ReadAllText(file);
                 var controller = Path.GetFileName(file).Replace("Controller.cs", string.Empty);
-                var views = file.Contains(Path.Combine("Areas", "UserDevice")) ? Path.Combine(WebRoot, "Areas", "UserDevice", "Views") : Path.Combine(WebRoot, "Views");
+                var views = file.Contains(Path.Combine("Areas", "UserDevice")) ? Path.Combine(WebRoot, "Areas", "UserDevice", "Views") : Path.Combine(webRoot, "Views");
                 var constants = Regex.Matches(source, "const [Ss]tring (\\w+)\\s*=\\s*\"(\\w+)\"").Cast<Match>()
                                      .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
                 string action = null;
@@ -57,47 +57,70 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             Assert.Empty(missing);
         }
 
+        /// <summary>
+        /// Runs in an AppDomain of its own: the Razor host starts System.Web's configuration system,
+        /// which would hide the test configuration's connection strings from the other tests.
+        /// </summary>
         [Fact]
         public void EveryViewCompiles()
         {
-            var units = new List<CodeCompileUnit>();
-            var errors = new List<string>();
-            foreach (var file in Directory.GetFiles(Path.Combine(WebRoot, "Views"), "*.cshtml", SearchOption.AllDirectories)
-                                          .Concat(Directory.GetFiles(Path.Combine(WebRoot, "Areas"), "*.cshtml", SearchOption.AllDirectories)))
+            var domain = AppDomain.CreateDomain("Views", null, AppDomain.CurrentDomain.SetupInformation);
+            try
             {
-                var virtualPath = "~" + file.Substring(WebRoot.Length).Replace('\\', '/');
-                var host = new MvcWebPageRazorHost(virtualPath, file);
-                var pages = ReadPagesConfig(file);
-                host.DefaultPageBaseClass = pages.Attribute("pageBaseType").Value;
-                foreach (var ns in pages.Descendants("add"))
-                {
-                    host.NamespaceImports.Add(ns.Attribute("namespace").Value);
-                }
-
-                using (var reader = new StreamReader(file))
-                {
-                    var generated = new RazorTemplateEngine(host).GenerateCode(reader, null, null, file);
-                    errors.AddRange(generated.ParserErrors.Select(e => virtualPath + ": " + e));
-                    units.Add(generated.GeneratedCode);
-                }
+                var compiler = (ViewCompiler)domain.CreateInstanceAndUnwrap(typeof(ViewCompiler).Assembly.FullName, typeof(ViewCompiler).FullName);
+                Assert.Empty(compiler.Compile(WebRoot));
             }
-            Assert.Empty(errors);
-
-            var parameters = new CompilerParameters { GenerateInMemory = true };
-            parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "Microsoft.CSharp.dll", "System.ComponentModel.DataAnnotations.dll" });
-            parameters.ReferencedAssemblies.AddRange(new[]
+            finally
             {
-                typeof(System.Web.HttpContext), typeof(Controller), typeof(System.Web.WebPages.WebPageBase), typeof(System.Web.Helpers.Json),
-                typeof(RazorTemplateEngine), typeof(System.Web.Optimization.Styles), typeof(Kendo.Mvc.UI.TreeViewItemModel),
-                typeof(Velvenor.ActiveDirectory.Group), typeof(Velvenor.ZenveVik.Management.Common.IZenveVikServer), typeof(MvcApplication)
-            }.Select(t => t.Assembly.Location).ToArray());
-            // The pages' ApplicationInstance property is typed ASP.global_asax, the class IIS and
-            // xsp4 build from Global.asax.
-            units.Add(new CodeSnippetCompileUnit("namespace ASP { public class global_asax : " + typeof(MvcApplication).FullName + " { } }"));
+                AppDomain.Unload(domain);
+            }
+        }
 
-            var results = new CSharpCodeProvider().CompileAssemblyFromDom(parameters, units.ToArray());
+        public class ViewCompiler : MarshalByRefObject
+        {
+            public string[] Compile(string webRoot)
+            {
+                var units = new List<CodeCompileUnit>();
+                var errors = new List<string>();
+                foreach (var file in Directory.GetFiles(Path.Combine(webRoot, "Views"), "*.cshtml", SearchOption.AllDirectories)
+                                              .Concat(Directory.GetFiles(Path.Combine(webRoot, "Areas"), "*.cshtml", SearchOption.AllDirectories)))
+                {
+                    var virtualPath = "~" + file.Substring(webRoot.Length).Replace('\\', '/');
+                    var host = new MvcWebPageRazorHost(virtualPath, file);
+                    var pages = ReadPagesConfig(file);
+                    host.DefaultPageBaseClass = pages.Attribute("pageBaseType").Value;
+                    foreach (var ns in pages.Descendants("add"))
+                    {
+                        host.NamespaceImports.Add(ns.Attribute("namespace").Value);
+                    }
 
-            Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.FileName + "(" + e.Line + "): " + e.ErrorText));
+                    using (var reader = new StreamReader(file))
+                    {
+                        var generated = new RazorTemplateEngine(host).GenerateCode(reader, null, null, file);
+                        errors.AddRange(generated.ParserErrors.Select(e => virtualPath + ": " + e));
+                        units.Add(generated.GeneratedCode);
+                    }
+                }
+                if (errors.Count > 0)
+                {
+                    return errors.ToArray();
+                }
+                var parameters = new CompilerParameters { GenerateInMemory = true };
+                parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "Microsoft.CSharp.dll", "System.ComponentModel.DataAnnotations.dll" });
+                parameters.ReferencedAssemblies.AddRange(new[]
+                {
+                    typeof(System.Web.HttpContext), typeof(Controller), typeof(System.Web.WebPages.WebPageBase), typeof(System.Web.Helpers.Json),
+                    typeof(RazorTemplateEngine), typeof(System.Web.Optimization.Styles), typeof(Kendo.Mvc.UI.TreeViewItemModel),
+                    typeof(Velvenor.ActiveDirectory.Group), typeof(Velvenor.ZenveVik.Management.Common.IZenveVikServer), typeof(MvcApplication)
+                }.Select(t => t.Assembly.Location).ToArray());
+                // The pages' ApplicationInstance property is typed ASP.global_asax, the class IIS and
+                // xsp4 build from Global.asax.
+                units.Add(new CodeSnippetCompileUnit("namespace ASP { public class global_asax : " + typeof(MvcApplication).FullName + " { } }"));
+
+                var results = new CSharpCodeProvider().CompileAssemblyFromDom(parameters, units.ToArray());
+
+                return results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.FileName + "(" + e.Line + "): " + e.ErrorText).ToArray();
+            }
         }
 
         /// <summary>
