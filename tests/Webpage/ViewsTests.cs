@@ -32,7 +32,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             {
                 var source = File.ReadAllText(file);
                 var controller = Path.GetFileName(file).Replace("Controller.cs", string.Empty);
-                var views = file.Contains(Path.Combine("Areas", "UserDevice")) ? Path.Combine(WebRoot, "Areas", "UserDevice", "Views") : Path.Combine(webRoot, "Views");
+                var views = file.Contains(Path.Combine("Areas", "UserDevice")) ? Path.Combine(WebRoot, "Areas", "UserDevice", "Views") : Path.Combine(WebRoot, "Views");
                 var constants = Regex.Matches(source, "const [Ss]tring (\\w+)\\s*=\\s*\"(\\w+)\"").Cast<Match>()
                                      .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
                 string action = null;
