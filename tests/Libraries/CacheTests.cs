@@ -5,6 +5,11 @@ using Xunit;
 
 namespace Velvenor.ZenveVik.Tests.Libraries
 {
+    /// <summary>
+    /// The cache is one per process and the management server clears it when it starts and stops,
+    /// so these tests don't run beside the server's.
+    /// </summary>
+    [Collection("Core")]
     public class CacheTests
     {
         private static string NewKey()
@@ -28,16 +33,16 @@ namespace Velvenor.ZenveVik.Tests.Libraries
         {
             var absolute = NewKey();
             var sliding = NewKey();
-            Cache.Instance.Insert(absolute, "a", DateTime.UtcNow.AddMilliseconds(600), TimeSpan.Zero);
-            Cache.Instance.Insert(sliding, "s", DateTime.UtcNow.AddMinutes(15), TimeSpan.FromMilliseconds(600));
+            Cache.Instance.Insert(absolute, "a", DateTime.UtcNow.AddMilliseconds(1500), TimeSpan.Zero);
+            Cache.Instance.Insert(sliding, "s", DateTime.UtcNow.AddMinutes(15), TimeSpan.FromMilliseconds(1500));
 
-            Thread.Sleep(400);
+            Thread.Sleep(1000);
             Assert.Equal("s", Cache.Instance[sliding]);
-            Thread.Sleep(400);
-            // 800 ms after the insert, but read 400 ms ago: the sliding item is still there; the absolute one is past its date.
+            Thread.Sleep(1000);
+            // 2 s after the insert, but read 1 s ago: the sliding item is still there; the absolute one is past its date.
             Assert.Equal("s", Cache.Instance[sliding]);
             Assert.Null(Cache.Instance[absolute]);
-            Thread.Sleep(1200);
+            Thread.Sleep(2500);
             Assert.Null(Cache.Instance[sliding]);
         }
 
