@@ -613,7 +613,7 @@ namespace Velvenor.ZenveVik.Management.Core
             catch (Exception ex)
             {
                 Log.Error("SynchronizeDevices failed", ex);
-                throw new EcmServerException("SYNCHRONIZE_DEVICES_FAILED", ex);
+                throw new EcmServerException("SYNCHRONIZE_DEVICE_FAILED", ex);
             }
         }
 
@@ -792,7 +792,7 @@ namespace Velvenor.ZenveVik.Management.Core
             catch (Exception ex)
             {
                 Log.Error("ListAvailableDeviceInfos failed", ex);
-                throw new EcmServerException("LIST_AVAILABLE_DEVICE_INFOS_FAILED", ex);
+                throw new EcmServerException("LIST_AVAILABLE_DEVICES_FAILED", ex);
             }
         }
 
@@ -1008,7 +1008,7 @@ namespace Velvenor.ZenveVik.Management.Core
             {
                 Log.Debug("AddDeviceType");
 
-                ValidateObject(deviceType, "DEVICE_TYPE_VALIDATION_FAILED");
+                ValidateObject(deviceType, "DEVICE_TYPE_NOT_VALID");
 
                 using (var context = new ZenveVikEntities(dbConnection))
                 using (var transaction = context.Database.BeginTransaction())
@@ -1079,7 +1079,7 @@ namespace Velvenor.ZenveVik.Management.Core
             {
                 Log.Debug("UpdateDeviceType");
 
-                ValidateObject(deviceType, "DEVICE_TYPE_VALIDATION_FAILED");
+                ValidateObject(deviceType, "DEVICE_TYPE_NOT_VALID");
                 var oldDeviceType = GetDeviceType(deviceType.ID);
                 if (oldDeviceType.Equals(deviceType))
                 {
@@ -1218,7 +1218,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     }
                     if (context.Device.Any(x => x.DeviceTypeID == deviceTypeID))
                     {
-                        throw new EcmServerException("DEVICE_TYPE_IN_USE");
+                        throw new EcmServerException("EXISTING_DEVICES_WITH_DEVICE_TYPE");
                     }
 
                     deviceActionManager.DeleteByDeviceType(context, deviceTypeID);
@@ -1261,7 +1261,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         #endregion
 
-        #region Helper methods
+        #region Private methods
 
         private void RaiseNewJob(params AbstractJob[] jobs)
         {
@@ -1355,12 +1355,12 @@ namespace Velvenor.ZenveVik.Management.Core
         /// </summary>
         private static void ValidateDevice(Device device, DataAccess.DeviceType deviceTypeEntity, IEnumerable<AbstractDeviceVariable> deviceVariables)
         {
-            ValidateObject(device, "DEVICE_VALIDATION_FAILED");
+            ValidateObject(device, "DEVICE_NOT_VALID");
 
             if (!string.IsNullOrEmpty(deviceTypeEntity.DeviceNameValidationPattern)
                 && !Regex.IsMatch(device.Name, deviceTypeEntity.DeviceNameValidationPattern))
             {
-                throw new EcmServerException("DEVICE_NAME_INVALID", string.Format("'{0}' does not match '{1}'", device.Name, deviceTypeEntity.DeviceNameValidationPattern));
+                throw new EcmServerException("DEVICE_NOT_VALID", string.Format("'{0}' does not match '{1}'", device.Name, deviceTypeEntity.DeviceNameValidationPattern));
             }
 
             var assignments = device.DeviceVariableAssignments ?? new List<DeviceVariableAssignment>();
@@ -1373,12 +1373,12 @@ namespace Velvenor.ZenveVik.Management.Core
                 {
                     if (deviceVariable.Required)
                     {
-                        throw new EcmServerException("DEVICE_VARIABLE_REQUIRED", deviceVariable.VariableName);
+                        throw new EcmServerException("DEVICE_NOT_VALID", deviceVariable.VariableName);
                     }
                 }
                 else if (!deviceVariable.ValidateStringValue(value, out valueFormed))
                 {
-                    throw new EcmServerException("DEVICE_VARIABLE_VALUE_INVALID", string.Format("{0}='{1}'", deviceVariable.VariableName, value));
+                    throw new EcmServerException("DEVICE_NOT_VALID", string.Format("{0}='{1}'", deviceVariable.VariableName, value));
                 }
             }
         }
@@ -1390,11 +1390,11 @@ namespace Velvenor.ZenveVik.Management.Core
         {
             if (!string.IsNullOrEmpty(macAddress) && context.Device.Any(x => x.ID != deviceID && x.MacAddress.ToUpper() == macAddress.ToUpper()))
             {
-                throw new EcmServerException("DEVICE_MAC_ADDRESS_ALREADY_EXISTS");
+                throw new EcmServerException("DEVICE_MACADDRESS_ALREADY_EXISTS");
             }
             if (smBiosGuid.HasValue && context.Device.Any(x => x.ID != deviceID && x.SMBiosGuid == smBiosGuid))
             {
-                throw new EcmServerException("DEVICE_SMBIOS_GUID_ALREADY_EXISTS");
+                throw new EcmServerException("DEVICE_SMBIOSGUID_ALREADY_EXISTS");
             }
         }
 
@@ -1538,7 +1538,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         : null;
                     break;
                 default:
-                    throw new EcmServerException("DEVICE_VARIABLE_DATA_TYPE_INVALID", deviceVariable.DataType.ToString());
+                    throw new EcmServerException("DEVICE_TYPE_NOT_VALID", deviceVariable.DataType.ToString());
             }
         }
 
@@ -1596,7 +1596,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     };
                     break;
                 default:
-                    throw new EcmServerException("DEVICE_VARIABLE_DATA_TYPE_INVALID", entity.DataType.ToString());
+                    throw new EcmServerException("DEVICE_TYPE_NOT_VALID", entity.DataType.ToString());
             }
 
             deviceVariable.ID = entity.ID;

@@ -135,7 +135,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     }
 
                     var deviceAction = GetDeviceAction(entity);
-                    if (deviceAction.Context != DeviceActionContext.Client)
+                    if (deviceAction.Context != DeviceActionContext.Server)
                     {
                         throw new EcmServerException("INVALID_DEVICE_ACTION_CONTEXT");
                     }
@@ -315,7 +315,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     {
                         var deviceAction = GetDeviceAction(entity);
                         deviceAction.ID = 0; // new device action -> new ID
-                        deviceAction.Type = DeviceActionType.Custom; // set device action to default to save it
+                        deviceAction.Type = DeviceActionType.Default; // set device action to default to save it
                         deviceActions.Add(deviceAction);
                     }
                     return deviceActions;
@@ -441,7 +441,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 Timeout = entity.Timeout.HasValue ? TimeSpan.FromSeconds(entity.Timeout.Value) : (TimeSpan?)null,
                 Context = (DeviceActionContext)entity.Context,
                 GroupName = entity.GroupName,
-                Type = entity.BuiltIn ? DeviceActionType.BuiltIn : DeviceActionType.Custom,
+                Type = entity.BuiltIn ? DeviceActionType.BuiltIn : DeviceActionType.Default,
                 DeviceTypeID = entity.DeviceTypeID
             };
             return deviceAction;

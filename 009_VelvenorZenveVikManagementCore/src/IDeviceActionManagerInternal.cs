@@ -24,15 +24,11 @@ namespace Velvenor.ZenveVik.Management.Core
 
     DeviceActionResult ExecDeviceAction(int deviceActionID, int deviceID, string userName);
 
-    DeviceAction GetDeviceAction(int deviceActionID);
-
     DeviceActionResult GetDeviceActionResult(int deviceActionResultID);
 
     IEnumerable<DeviceAction> CreateInitialDeviceActions();
 
     IEnumerable<DeviceAction> ListDeviceActions(ZenveVikEntities context, int deviceTypeID);
-
-    IEnumerable<DeviceAction> ListDeviceActions(ZenveVikEntities context, IEnumerable<int> deviceTypeIDs);
 
     void Update(ZenveVikEntities context, IEnumerable<DeviceAction> deviceActions, IEnumerable<DeviceAction> oldDeviceActions);
   }

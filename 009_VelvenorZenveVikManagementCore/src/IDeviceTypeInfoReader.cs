@@ -13,7 +13,5 @@ namespace Velvenor.ZenveVik.Management.Core
     bool IsNumberOfDeviceTypesRestricted { get; }
 
     ICollection<DeviceTypeInfo> ListDeviceTypeInfos(WindowsIdentity identity);
-
-    ICollection<DeviceTypeInfo> ListDeviceTypeInfos();
   }
 }

@@ -13,7 +13,7 @@ namespace Velvenor.ZenveVik.Management.Core
   {
     bool Enabled { get; set; }
 
-    void LogInfo(string userName, ActionType actionType, int? resourceID, object logData);
+    void LogInfo(string userName, ActionType actionType, int? resourceID = null, object logData = null);
 
     void LogError(string userName, ActionType actionType, int? resourceID, object logData, string errorMessage);
 

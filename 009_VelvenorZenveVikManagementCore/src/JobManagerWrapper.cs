@@ -94,7 +94,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 this.workerThreadPool.Enabled = true;
 
-                this.logger.LogInfo(userIdentity.Name, ActionType.StartJobQueue, null, null);
+                this.logger.LogInfo(userIdentity.Name, ActionType.StartJobQueue);
 
                 Log.Debug("StartWorkerThreadPool done");
             }
@@ -118,7 +118,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 this.workerThreadPool.Enabled = false;
 
-                this.logger.LogInfo(userIdentity.Name, ActionType.StopJobQueue, null, null);
+                this.logger.LogInfo(userIdentity.Name, ActionType.StopJobQueue);
 
                 Log.Debug("StopWorkerThreadPool done");
             }

@@ -17,13 +17,10 @@ namespace Velvenor.ZenveVik.Management.Sccm
     /// </summary>
     internal class SccmDeviceProvider : IInternalSccmDeviceProvider
     {
-        private const int DefaultCheckInterval = 10;
-
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private readonly SccmProxyConfig sccmProxyConfig;
         private readonly TimeSpan intervalTime;
-        private readonly TimeSpan intervalTimeOnError;
         private readonly object syncRoot = new object();
 
         private Dictionary<int, SccmDevice> devices;
@@ -42,10 +39,7 @@ namespace Velvenor.ZenveVik.Management.Sccm
                 throw new ArgumentNullException("sccmProxyConfig");
 
             this.sccmProxyConfig = sccmProxyConfig;
-            // A non-positive interval reads again without a pause, but waits the default after an
-            // error.
             this.intervalTime = new TimeSpan(0, 0, checkInterval);
-            this.intervalTimeOnError = new TimeSpan(0, 0, checkInterval > 0 ? checkInterval : DefaultCheckInterval);
 
             this.devices = new Dictionary<int, SccmDevice>();
             this.namedValues = new SmsNamedValuesDictionary();
@@ -99,7 +93,7 @@ namespace Velvenor.ZenveVik.Management.Sccm
                     Name = "SccmDeviceProviderThread",
                     Priority = ThreadPriority.Normal
                 };
-                Log.DebugFormat("IntervalTime='{0}', IntervalTimeOnError='{1}'", this.intervalTime, this.intervalTimeOnError);
+                Log.DebugFormat("IntervalTime='{0}'", this.intervalTime);
 
                 this.thread.Start();
 
@@ -145,20 +139,16 @@ namespace Velvenor.ZenveVik.Management.Sccm
 
             while (!this.terminated)
             {
-                int sleepTime;
-
                 try
                 {
                     this.RefreshDevices();
-
-                    sleepTime = (int)this.intervalTime.TotalMilliseconds;
                 }
                 catch (Exception ex)
                 {
                     Log.Error("RefreshDevices failed", ex);
-
-                    sleepTime = (int)this.intervalTimeOnError.TotalMilliseconds;
                 }
+
+                int sleepTime = (int)this.intervalTime.TotalMilliseconds;
 
                 // Sleeps in 500 ms slices so a Stop is noticed within about half a second.
                 while (!this.terminated && sleepTime > 0)

@@ -41,7 +41,7 @@ namespace Kendo.Mvc.Infrastructure
             return result == null ? null : result.AttemptedValue;
         }
 
-        public static IList<SortDescriptor> ParseSorts(string sort)
+        private static IList<SortDescriptor> ParseSorts(string sort)
         {
             var sorts = new List<SortDescriptor>();
             if (string.IsNullOrEmpty(sort))
@@ -60,7 +60,7 @@ namespace Kendo.Mvc.Infrastructure
             return sorts;
         }
 
-        public static IList<IFilterDescriptor> ParseFilters(string filter)
+        private static IList<IFilterDescriptor> ParseFilters(string filter)
         {
             var filters = new List<IFilterDescriptor>();
             if (string.IsNullOrEmpty(filter))

@@ -32,10 +32,6 @@ namespace Kendo.Mvc
 
     public class FilterDescriptor : IFilterDescriptor
     {
-        public FilterDescriptor()
-        {
-        }
-
         public FilterDescriptor(string member, FilterOperator filterOperator, object value)
         {
             Member = member;
@@ -64,10 +60,6 @@ namespace Kendo.Mvc
 
     public class SortDescriptor
     {
-        public SortDescriptor()
-        {
-        }
-
         public SortDescriptor(string member, ListSortDirection sortDirection)
         {
             Member = member;

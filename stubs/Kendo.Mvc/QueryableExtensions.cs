@@ -1,7 +1,6 @@
 // Stand-in for Kendo.Mvc (Kendo UI for ASP.NET MVC), which is not served: applies a grid request's
 // filters, sorts and paging to a list of rows.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -82,10 +81,6 @@ namespace Kendo.Mvc.Extensions
                     return Text(value).StartsWith(Text(simple.Value), StringComparison.OrdinalIgnoreCase);
                 case FilterOperator.EndsWith:
                     return Text(value).EndsWith(Text(simple.Value), StringComparison.OrdinalIgnoreCase);
-                case FilterOperator.IsContainedIn:
-                    var candidates = simple.Value as IEnumerable;
-                    return candidates != null && !(simple.Value is string)
-                        && candidates.Cast<object>().Any(candidate => Compare(value, candidate) == 0);
                 case FilterOperator.IsEqualTo:
                     return Compare(value, simple.Value) == 0;
                 case FilterOperator.IsNotEqualTo:

@@ -40,15 +40,13 @@ namespace Kendo.Mvc.UI
     }
 
     /// <summary>
-    /// What a grid reads back: one page of rows, the number of rows matching the filter, errors.
+    /// What a grid reads back: one page of rows and the number of rows matching the filter.
     /// </summary>
     public class DataSourceResult
     {
         public IEnumerable Data { get; set; }
 
         public int Total { get; set; }
-
-        public object Errors { get; set; }
     }
 
     public class TreeViewItemModel

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 {
-    public sealed class SmsSite
+    internal sealed class SmsSite
     {
         private const string ClassProperty = "__CLASS";
 
@@ -19,7 +19,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         private static readonly Dictionary<string, string> keyProperties = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "SMS_R_System", "ResourceID" },
-            { "SMS_R_User", "ResourceID" },
             { "SMS_Collection", "CollectionID" },
             { "SMS_MachineSettings", "ResourceID" },
             { "SMS_UserMachineRelationship", "RelationshipResourceID" },
@@ -37,9 +36,8 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         private int nextResourceID = 16777216;
         private int nextRelationshipID = 1;
 
-        private SmsSite(string serverName)
+        private SmsSite()
         {
-            ServerName = serverName;
             SiteCode = "ZV1";
             SiteName = "Stand-in site";
             Version = "5.00.9088.1000";
@@ -49,15 +47,13 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             AddCollection("SMS00002", "All Users", 1);
         }
 
-        public string ServerName { get; private set; }
+        public string SiteCode { get; private set; }
 
-        public string SiteCode { get; set; }
+        public string SiteName { get; private set; }
 
-        public string SiteName { get; set; }
+        public string Version { get; private set; }
 
-        public string Version { get; set; }
-
-        public string BuildNumber { get; set; }
+        public string BuildNumber { get; private set; }
 
         /// <summary>
         /// The site of a server, made on first use.
@@ -69,7 +65,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 SmsSite site;
                 if (!sites.TryGetValue(serverName, out site))
                 {
-                    site = new SmsSite(serverName);
+                    site = new SmsSite();
                     sites.Add(serverName, site);
                 }
                 return site;
@@ -314,7 +310,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         private Dictionary<string, object> FindResource(int resourceID)
         {
             var id = resourceID.ToString(CultureInfo.InvariantCulture);
-            return instances.FirstOrDefault(x => (IsClass(x, "SMS_R_System") || IsClass(x, "SMS_R_User")) && Matches(x, "ResourceID", id));
+            return instances.FirstOrDefault(x => IsClass(x, "SMS_R_System") && Matches(x, "ResourceID", id));
         }
 
         private Dictionary<string, object> Find(Dictionary<string, object> values)

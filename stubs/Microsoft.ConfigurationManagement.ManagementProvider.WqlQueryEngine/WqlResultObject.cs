@@ -26,11 +26,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             this.values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         }
 
-        internal Dictionary<string, object> Values
-        {
-            get { return values; }
-        }
-
         public ResultObjectProperty this[string name]
         {
             get { return new ResultObjectProperty(values, name); }

@@ -51,7 +51,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                 var array = Value as System.Collections.IEnumerable;
                 return Value == null || Value is string ? null : array.Cast<object>().Select(x => Convert.ToString(x)).ToArray();
             }
-            set { values[name] = value == null ? null : (string[])value.Clone(); }
         }
     }
 

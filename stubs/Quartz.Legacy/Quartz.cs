@@ -32,7 +32,6 @@ namespace Quartz
 
     public interface ITrigger
     {
-        DateTimeOffset StartTimeUtc { get; }
     }
 
     public interface ISchedulerFactory
@@ -53,23 +52,16 @@ namespace Quartz
 
     public class JobKey
     {
-        public JobKey(string name) : this(name, null)
-        {
-        }
-
-        public JobKey(string name, string group)
+        public JobKey(string name)
         {
             Name = name;
-            Group = group;
         }
 
         public string Name { get; private set; }
 
-        public string Group { get; private set; }
-
         internal Q3.JobKey ToQuartz3()
         {
-            return Group == null ? new Q3.JobKey(Name) : new Q3.JobKey(Name, Group);
+            return new Q3.JobKey(Name);
         }
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for System.Web.Optimization (ASP.NET Web Optimization), which is not served: bundles
 // hold their files in Include order and are rendered as one plain tag per file, without
 // combining or minifying.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -13,9 +12,7 @@ namespace System.Web.Optimization
 {
     public enum OptimizationMode
     {
-        Always,
-        WhenEnabled,
-        WhenDisabled
+        Always
     }
 
     public class Bundle
@@ -27,9 +24,9 @@ namespace System.Web.Optimization
             Path = virtualPath;
         }
 
-        public string Path { get; private set; }
+        internal string Path { get; private set; }
 
-        public IList<string> Files
+        internal IList<string> Files
         {
             get { return files; }
         }
@@ -56,12 +53,11 @@ namespace System.Web.Optimization
     }
 
     /// <summary>
-    /// File name patterns ("*.debug.js") left out of every bundle. Bundling is never turned on in
-    /// this stand-in, so WhenDisabled patterns apply and WhenEnabled ones don't.
+    /// File name patterns ("*.debug.js") left out of every bundle.
     /// </summary>
     public class IgnoreList
     {
-        private readonly List<KeyValuePair<Regex, OptimizationMode>> patterns = new List<KeyValuePair<Regex, OptimizationMode>>();
+        private readonly List<Regex> patterns = new List<Regex>();
 
         public void Clear()
         {
@@ -75,21 +71,20 @@ namespace System.Web.Optimization
 
         public void Ignore(string item, OptimizationMode mode)
         {
-            var regex = new Regex("^" + Regex.Escape(item).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
-            patterns.Add(new KeyValuePair<Regex, OptimizationMode>(regex, mode));
+            patterns.Add(new Regex("^" + Regex.Escape(item).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase));
         }
 
         internal bool IsIgnored(string virtualPath)
         {
             var fileName = virtualPath.Substring(virtualPath.LastIndexOf('/') + 1);
-            return patterns.Any(p => p.Value != OptimizationMode.WhenEnabled && p.Key.IsMatch(fileName));
+            return patterns.Any(p => p.IsMatch(fileName));
         }
     }
 
     /// <summary>
     /// Bundles by virtual path; adding a path again replaces the earlier bundle.
     /// </summary>
-    public class BundleCollection : IEnumerable<Bundle>
+    public class BundleCollection
     {
         private readonly List<Bundle> bundles = new List<Bundle>();
 
@@ -106,19 +101,9 @@ namespace System.Web.Optimization
             bundles.Add(bundle);
         }
 
-        public Bundle GetBundleFor(string virtualPath)
+        internal Bundle GetBundleFor(string virtualPath)
         {
             return bundles.FirstOrDefault(b => string.Equals(b.Path, virtualPath, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public IEnumerator<Bundle> GetEnumerator()
-        {
-            return bundles.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -129,19 +114,6 @@ namespace System.Web.Optimization
         public static BundleCollection Bundles
         {
             get { return bundles; }
-        }
-    }
-
-    public static class Scripts
-    {
-        public static IHtmlString Render(params string[] paths)
-        {
-            return Renderer.Render(paths, Tag);
-        }
-
-        internal static string Tag(string url)
-        {
-            return "<script src=\"" + HttpUtility.HtmlAttributeEncode(url) + "\"></script>";
         }
     }
 

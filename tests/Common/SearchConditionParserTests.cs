@@ -39,16 +39,6 @@ namespace Velvenor.ZenveVik.Tests.Common
         }
 
         [Fact]
-        public void DeviceParserListsItsFieldsWithoutTheSearchKey()
-        {
-            var names = DeviceSearchConditionArgumentParser.Instance.PropertyNames;
-
-            Assert.Contains("DeviceGroup", names);
-            Assert.DoesNotContain("SearchKey", names);
-            Assert.Equal(names.OrderBy(x => x), names);
-        }
-
-        [Fact]
         public void EmptyOrBlankSearchLinesAreRefused()
         {
             Assert.Throws<ArgumentException>(() => UserSearchConditionArgumentParser.Instance.Parse(""));

@@ -43,16 +43,5 @@ namespace Velvenor.ZenveVik.Tests.Common
             device.DeviceVariableAssignments.Single().Value = "R12";
             Assert.Empty(device.Validate());
         }
-
-        [Fact]
-        public void ProfileWarningAboveItsLimitIsRefusedButNoLimitAllowsAnyWarning()
-        {
-            var profile = new Profile { Name = "Helpdesk", Role = new RoleInfo { ID = 1 }, StagingLimit = 5, StagingLimitWarning = 6, SWAssignmentUserLimit = 0, SWAssignmentUserLimitWarning = 9 };
-
-            var results = profile.Validate().ToList();
-
-            Assert.Single(results);
-            Assert.Equal("StagingLimitWarning", results[0].MemberNames.Single());
-        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Velvenor.ZenveVik.Management.Common;
+using Velvenor.ZenveVik.Management.Common.DeviceActions;
 using Velvenor.ZenveVik.Management.Common.DeviceTypes;
 using Velvenor.ZenveVik.Management.Common.Devices;
 using Velvenor.ZenveVik.Management.Common.Permissions;
@@ -139,7 +140,7 @@ namespace Velvenor.ZenveVik.Tests.Core
                 Assert.Equal(new[] { "Location", "Tier", "Owner" }, device.DeviceVariableAssignments.Select(x => x.DeviceVariable.VariableName));
                 Assert.Equal("IT", Value(device, "Owner"));
 
-                Assert.Equal("DEVICE_TYPE_IN_USE", Assert.Throws<EcmServerException>(() => db.DeleteDeviceType(typeID)).ErrorCode);
+                Assert.Equal("EXISTING_DEVICES_WITH_DEVICE_TYPE", Assert.Throws<EcmServerException>(() => db.DeleteDeviceType(typeID)).ErrorCode);
                 db.DeleteDevice(deviceID, true, "tester");
                 Assert.True(db.DeleteDeviceType(typeID));
                 Assert.Equal("DEVICE_TYPE_NOT_FOUND", Assert.Throws<EcmServerException>(() => db.GetDeviceType(typeID)).ErrorCode);
@@ -203,10 +204,33 @@ namespace Velvenor.ZenveVik.Tests.Core
                 AddDevice(db, typeID, "NB-001", "00:11:22:33:44:01", null);
 
                 Assert.Equal("DEVICE_NAME_ALREADY_EXISTS", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "NB-001", "00:11:22:33:44:09", null)).ErrorCode);
-                Assert.Equal("DEVICE_MAC_ADDRESS_ALREADY_EXISTS", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "NB-009", "00:11:22:33:44:01", null)).ErrorCode);
-                Assert.Equal("DEVICE_NAME_INVALID", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "nb_lower", "00:11:22:33:44:08", null)).ErrorCode);
-                Assert.Equal("DEVICE_VARIABLE_REQUIRED", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "NB-007", "00:11:22:33:44:07", "")).ErrorCode);
+                Assert.Equal("DEVICE_MACADDRESS_ALREADY_EXISTS", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "NB-009", "00:11:22:33:44:01", null)).ErrorCode);
+                Assert.Equal("DEVICE_NOT_VALID", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "nb_lower", "00:11:22:33:44:08", null)).ErrorCode);
+                Assert.Equal("DEVICE_NOT_VALID", Assert.Throws<EcmServerException>(() => AddDevice(db, typeID, "NB-007", "00:11:22:33:44:07", "")).ErrorCode);
                 Assert.Equal(1, db.GetDeviceCount());
+            }
+        }
+
+        [Fact]
+        public void ClientDeviceActionIsNotRunOnTheServer()
+        {
+            using (var core = new CoreServer())
+            {
+                var db = core.Daemon<IDBManager>("dbManager");
+                var deviceActionManager = core.Daemon<IDeviceActionManagerInternal>("deviceActionManager");
+                var typeID = AddNotebookType(db);
+                var deviceID = AddDevice(db, typeID, "NB-201", "00:11:22:33:46:01", null);
+                int actionID;
+                using (var context = new ZenveVikEntities(core.ConnectionString))
+                {
+                    deviceActionManager.Add(context, new DeviceAction { Name = "Remote", Command = "mstsc /v:%DeviceName%", Context = DeviceActionContext.Client, Type = DeviceActionType.Default, DeviceTypeID = typeID });
+                    context.SaveChanges();
+                    actionID = context.DeviceAction.Single(x => x.Name == "Remote").ID;
+                }
+
+                // The web console runs client actions on the caller's machine; the server runs
+                // only server actions.
+                Assert.Equal("INVALID_DEVICE_ACTION_CONTEXT", Assert.Throws<EcmServerException>(() => deviceActionManager.ExecDeviceAction(actionID, deviceID, "tester")).ErrorCode);
             }
         }
 

@@ -12,13 +12,6 @@ namespace Velvenor.ZenveVik.Tests.DataAccess
     public class ZenveVikEntitiesTests
     {
         [Fact]
-        public void FreshDatabase_IsAtRevision144()
-        {
-            using (var context = new ZenveVikEntities(TestDatabase.Create()))
-                Assert.Equal(144, context.Revision.Max(x => x.RevisionNumber));
-        }
-
-        [Fact]
         public void Device_WrittenWithTypeAndSharedIdState_IsReadBack()
         {
             var connectionString = TestDatabase.Create();

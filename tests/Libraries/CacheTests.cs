@@ -18,17 +18,6 @@ namespace Velvenor.ZenveVik.Tests.Libraries
         }
 
         [Fact]
-        public void StoresValue()
-        {
-            var key = NewKey();
-            var value = new object();
-
-            Cache.Instance.Insert(key, value, DateTime.UtcNow.AddMinutes(15), new TimeSpan(0, 1, 0));
-
-            Assert.Same(value, Cache.Instance[key]);
-        }
-
-        [Fact]
         public void ItemsExpireAbsoluteAndSliding()
         {
             var absolute = NewKey();

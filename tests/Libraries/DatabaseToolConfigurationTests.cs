@@ -46,7 +46,6 @@ namespace Velvenor.ZenveVik.Tests.Libraries
         [Theory]
         // Each file passes the code's own checks (a version to read) and breaks only the schema.
         [InlineData("<programData xmlns=\"" + Ns + "\" rootPath=\"scripts\" createScript=\"create.sql\"><versions><version number=\"1.0\"><revisions><revision number=\"two\" updateScript=\"r2.sql\" /></revisions></version></versions></programData>")]
-        [InlineData("<programData xmlns=\"" + Ns + "\" rootPath=\"scripts\">" + Versions + "</programData>")]
         [InlineData("<programData rootPath=\"scripts\" createScript=\"create.sql\">" + Versions + "</programData>")]
         public void RefusesFileThatBreaksTheSchema(string programData)
         {

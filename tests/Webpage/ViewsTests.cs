@@ -16,9 +16,10 @@ using Xunit;
 namespace Velvenor.ZenveVik.Tests.Webpage
 {
     /// <summary>
-    /// The web console's views: each View/PartialView its controllers return has its .cshtml, and
-    /// every .cshtml compiles with MVC 5's Razor host (the namespaces of its Views Web.config)
-    /// against the console's assembly, as xsp4/IIS compile them on first request.
+    /// The web console's views: each View/PartialView its controllers return has its .cshtml (in
+    /// the controller's folder or in Shared), and every .cshtml compiles with MVC 5's Razor host
+    /// (the namespaces of its Views Web.config) against the console's assembly, as ASP.NET
+    /// compiles them on first request.
     /// </summary>
     public class ViewsTests
     {
@@ -47,7 +48,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
                     }
                     var argument = result.Groups[1].Value.Trim();
                     var name = argument.StartsWith("\"") ? argument.Trim('"') : constants.ContainsKey(argument) ? constants[argument] : action;
-                    if (!File.Exists(Path.Combine(views, controller, name + ".cshtml")))
+                    if (!File.Exists(Path.Combine(views, controller, name + ".cshtml")) && !File.Exists(Path.Combine(views, "Shared", name + ".cshtml")))
                     {
                         missing.Add(controller + "/" + name);
                     }
@@ -113,8 +114,8 @@ namespace Velvenor.ZenveVik.Tests.Webpage
                     typeof(RazorTemplateEngine), typeof(System.Web.Optimization.Styles), typeof(Kendo.Mvc.UI.TreeViewItemModel),
                     typeof(Velvenor.ActiveDirectory.Group), typeof(Velvenor.ZenveVik.Management.Common.IZenveVikServer), typeof(MvcApplication)
                 }.Select(t => t.Assembly.Location).ToArray());
-                // The pages' ApplicationInstance property is typed ASP.global_asax, the class IIS and
-                // xsp4 build from Global.asax.
+                // The pages' ApplicationInstance property is typed ASP.global_asax, the class ASP.NET
+                // builds from Global.asax.
                 units.Add(new CodeSnippetCompileUnit("namespace ASP { public class global_asax : " + typeof(MvcApplication).FullName + " { } }"));
 
                 var results = new CSharpCodeProvider().CompileAssemblyFromDom(parameters, units.ToArray());

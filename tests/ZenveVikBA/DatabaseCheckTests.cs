@@ -5,16 +5,14 @@ using Xunit;
 
 namespace Velvenor.ZenveVik.Tests.ZenveVikBA
 {
-    /// <summary>
-    /// No SQL Server runs here, so the check fails after the client's connect timeout (about 30 s
-    /// for both connections); a class of its own lets it run beside the other tests.
-    /// </summary>
     public class DatabaseCheckTests
     {
         [Fact]
         public void ServiceConfigPageStaysInvalidWhenDatabaseCannotBeChecked()
         {
-            var page = new ServiceConfigPageViewModel { DbServer = "127.0.0.1,1", DbName = "ZenveVik_ABC" };
+            // SQL Server names are at most 128 characters, so the client refuses this one at once;
+            // a server that cannot be reached fails the same way, after a connect timeout.
+            var page = new ServiceConfigPageViewModel { DbServer = new string('s', 129), DbName = "ZenveVik_ABC" };
             page.Validate();
             Assert.False(page.IsValid);
 
@@ -22,7 +20,7 @@ namespace Velvenor.ZenveVik.Tests.ZenveVikBA
             page.DatabaseValidationCompleted += sender => completed.Set();
             page.ValidateDb();
 
-            Assert.True(completed.Wait(60000));
+            Assert.True(completed.Wait(10000));
             Assert.False(page.DbIsValid);
             Assert.Equal(SetupTaskState.Error, page.DbValidationState);
             Assert.Contains("could not be checked", page.DbValidationMessage);

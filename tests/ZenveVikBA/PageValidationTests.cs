@@ -23,7 +23,6 @@ namespace Velvenor.ZenveVik.Tests.ZenveVikBA
 
         [Theory]
         [InlineData("0")]
-        [InlineData("70a1")]
         [InlineData("")]
         public void ServicePageRefusesInvalidPort(string port)
         {

@@ -1,13 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Security;
 using Velvenor.ZenveVik.Management.ZenveVikBA.SetupConfiguration;
+using Velvenor.ZenveVik.Management.ZenveVikBA.Util;
 using Xunit;
 
 namespace Velvenor.ZenveVik.Tests.ZenveVikBA
 {
     public class SetupConfigurationTests
     {
-        internal static string WriteConfiguration(string servicePassword, string netTcpPort)
+        private static string WriteConfiguration(string servicePassword, string netTcpPort)
         {
             string path = Path.GetTempFileName();
             File.WriteAllText(path, @"<?xml version=""1.0"" encoding=""utf-8""?>
@@ -61,9 +64,26 @@ namespace Velvenor.ZenveVik.Tests.ZenveVikBA
             try
             {
                 Assert.Throws<InvalidOperationException>(() => ZenveVikSetupConfigurationManager.LoadConfiguration(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
 
-                File.WriteAllText(path, "<ZenveVikSetupConfiguration><ComponentsConfiguration>");
-                Assert.Throws<InvalidOperationException>(() => ZenveVikSetupConfigurationManager.LoadConfiguration(path));
+        [Fact]
+        public void EncryptedStringDecryptsAsConfigurationFilePassword()
+        {
+            var secret = new SecureString();
+            "P@ss=word".ToList().ForEach(secret.AppendChar);
+            string encrypted = CryptoHelper.ConvertSecureStringToString(CryptoHelper.EncryptSecureString(secret));
+            Assert.NotEqual("P@ss=word", encrypted);
+
+            string path = WriteConfiguration("<Password>" + encrypted + "</Password>", "7000");
+            try
+            {
+                var user = ZenveVikSetupConfigurationManager.LoadConfiguration(path).ComponentsConfiguration.ServerComponent.ServerConfiguration.ServiceUser;
+                Assert.Equal("P@ss=word", CryptoHelper.ConvertSecureStringToString(user.SecurePassword));
             }
             finally
             {

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace Velvenor.ZenveVik.Management.Common.DeviceActions
 {
     /// <summary>
-    /// BuiltIn actions come with the product, Custom ones are defined by the user.
+    /// BuiltIn actions come with the product, Default ones are defined by the user.
     /// </summary>
     [DataContract]
     public enum DeviceActionType
@@ -11,6 +11,6 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceActions
         [EnumMember]
         BuiltIn = 1,
         [EnumMember]
-        Custom = 2
+        Default = 2
     }
 }

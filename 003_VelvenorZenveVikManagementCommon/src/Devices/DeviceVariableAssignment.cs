@@ -10,10 +10,6 @@ namespace Velvenor.ZenveVik.Management.Common.Devices
     [DataContract]
     public class DeviceVariableAssignment : ICloneable
     {
-        public DeviceVariableAssignment()
-        {
-        }
-
         public DeviceVariableAssignment(int id, AbstractDeviceVariable deviceVariable, string value)
         {
             ID = id;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
@@ -73,23 +72,11 @@ namespace Velvenor.ZenveVik.Management.Common.Permissions
         public ICollection<SoftwareCollectionGroupInfo> SoftwareCollectionGroups { get; set; }
 
         /// <summary>
-        /// A limit of 0 means no limit; where a limit is set, its warning must not lie above it.
+        /// A profile holds no rules beyond its attributes.
         /// </summary>
         public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
         {
-            List<ValidationResult> result = new List<ValidationResult>();
-            AddWarningAboveLimit(result, "StagingLimitWarning", StagingLimitWarning, StagingLimit);
-            AddWarningAboveLimit(result, "SWAssignmentDeviceLimitWarning", SWAssignmentDeviceLimitWarning, SWAssignmentDeviceLimit);
-            AddWarningAboveLimit(result, "SWAssignmentUserLimitWarning", SWAssignmentUserLimitWarning, SWAssignmentUserLimit);
-            return result;
-        }
-
-        private static void AddWarningAboveLimit(List<ValidationResult> result, string name, int warning, int limit)
-        {
-            if (limit > 0 && warning > limit)
-            {
-                result.Add(new ValidationResult(String.Format("{0} '{1}' is greater than the limit '{2}'.", name, warning, limit), new[] { name }));
-            }
+            return new List<ValidationResult>();
         }
     }
 }

@@ -9,18 +9,13 @@ namespace Velvenor.ZenveVik.Management.ZenveVikBA.Util
     /// -configfile=C:\setup.xml), from the command line the engine passes on. Names are matched
     /// ignoring case; arguments without a value are left to the engine.
     /// </summary>
-    public class CommandLineHelper : ICommandLineHelper
+    internal class CommandLineHelper : ICommandLineHelper
     {
         private readonly string[] _args;
 
         public CommandLineHelper(BootstrapperApplication application)
-            : this(application.Command.GetCommandLineArgs())
         {
-        }
-
-        public CommandLineHelper(string[] args)
-        {
-            _args = args ?? new string[0];
+            _args = application.Command.GetCommandLineArgs();
         }
 
         public IDictionary<string, string> GetConfigurationVariables()
