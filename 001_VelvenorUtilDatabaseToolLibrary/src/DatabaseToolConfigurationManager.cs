@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -118,9 +119,9 @@ namespace Velvenor.Util.DatabaseTool.Library
         throw new FileNotFoundException("The sql script file was not found.", sqlScriptPath);
 
       var info = new FileInfo(sqlScriptPath);
-      // Each element is one batch run as its own command, so a statement must not span a split
-      // point.
-      return info.OpenText().ReadToEnd().Split(new[] { "GO", "go" }, StringSplitOptions.RemoveEmptyEntries);
+      // Each element is one batch run as its own command; batches end at lines holding only GO
+      // (either case), so words containing "go" stay whole.
+      return Regex.Split(info.OpenText().ReadToEnd(), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase).Where(b => b.Length > 0).ToArray();
     }
 
     private DatabaseToolConfiguration ReadConfigFile(string configurationFile)

@@ -15,7 +15,7 @@ namespace Velvenor.ZenveVik.Tests.Libraries
         {
             var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Path.Combine(dir, "scripts"));
-            File.WriteAllText(Path.Combine(dir, "scripts", "create.sql"), "CREATE TABLE Revision (RevisionNumber INT)\nGO\nINSERT INTO Revision VALUES (1)\n");
+            File.WriteAllText(Path.Combine(dir, "scripts", "create.sql"), "CREATE TABLE Category (LogonName NVARCHAR(50))\r\n  go \r\nINSERT INTO Category VALUES ('Gordon')\nGO\n");
             File.WriteAllText(Path.Combine(dir, "scripts", "r2.sql"), "UPDATE Revision SET RevisionNumber = 2\n");
             File.WriteAllText(Path.Combine(dir, "scripts", "r3.sql"), "UPDATE Revision SET RevisionNumber = 3\n");
             var file = Path.Combine(dir, "programData.xml");
@@ -36,7 +36,8 @@ namespace Velvenor.ZenveVik.Tests.Libraries
             var config = new DatabaseToolConfigurationManager().GetConfiguration(file);
 
             Assert.Equal(new[] { "1.0", "2.0" }, config.Versions.Select(v => v.Number));
-            Assert.Equal(2, config.CreateScriptContent.Length);
+            // Batches end at lines holding only GO; words containing "go" stay whole.
+            Assert.Equal(new[] { "CREATE TABLE Category (LogonName NVARCHAR(50))", "INSERT INTO Category VALUES ('Gordon')" }, config.CreateScriptContent.Select(b => b.Trim()));
             var revision = config.GetLatestVersion().GetLatestRevision();
             Assert.Equal(3u, revision.Number);
             Assert.Equal(Path.Combine(Path.GetDirectoryName(file), "scripts", "r3.sql"), revision.UpdateScriptPath);
