@@ -45,6 +45,7 @@ namespace Velvenor.ZenveVik.Management.ZenveVikBA.ViewModels
 
         public void AcceptLicense()
         {
+            LicenseAgreementAccepted = true;
         }
 
         private bool _canAcceptLicense;
