@@ -544,6 +544,9 @@ Uninstall
                     {
                         // In silent mode planning starts straight after detection, and
                         // PlanComplete then starts Apply, so the whole run happens without input.
+                        // The Apply page's view model gets its tasks as the wizard gives them on
+                        // reaching that page, so the execute callbacks can report their states.
+                        _viewModel.ApplyPageViewModel.Initialize(_bundle);
                         this.Plan();
                     }
                     else

@@ -106,7 +106,7 @@ namespace Velvenor.ZenveVik.Management.ZenveVikBA.ViewModels
         private ServiceCmConfigPage ServiceCmConfigPage { get; set; }
         private ServiceCmConfigPageViewModel ServiceCmConfigPageViewModel { get; set; }
 
-        private ApplyPageViewModel ApplyPageViewModel { get; set; }
+        public ApplyPageViewModel ApplyPageViewModel { get; private set; }
         private ApplyPage ApplyPage { get; set; }
 
         #endregion properties wizard
