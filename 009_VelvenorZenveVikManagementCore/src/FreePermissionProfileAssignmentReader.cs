@@ -94,6 +94,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                             List<PermissionProfileAssignment> tmp = context.v_ProfilePermission
                                 .Where(x => x.ProfileID == builtInProfile.ID && x.Type == (int)permissionType && !permissionsNotAllowed.Contains(x.Name))
+                                .AsEnumerable()
                                 .Select(x => new PermissionProfileAssignment
                                 {
                                     PermissionName = x.Name,

@@ -8,7 +8,7 @@ namespace Velvenor.ZenveVik.Management.Core
   /// <summary>
   /// User contract; every read is limited to what the given identity may see.
   /// </summary>
-  public interface IUserManagerInternal
+  public interface IUserManagerInternal : IUserReader, IUserInfoReader
   {
     ListResult<User> ListUsers(WindowsIdentity identity, DataRequest dataRequest = null);
 

@@ -175,7 +175,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                 using (var context = new ZenveVikEntities(connectionString))
                 {
-                    RoleEntity roleEntity = context.Role.SingleOrDefault(x => x.ID == role.ID);
+                    RoleEntity roleEntity = context.Role.Include("Permission").SingleOrDefault(x => x.ID == role.ID);
                     if (roleEntity == null)
                     {
                         throw new EcmServerException("ROLE_NOT_FOUND");

@@ -247,7 +247,7 @@ namespace Velvenor.ZenveVik.Management.Core
             catch (Exception x)
             {
                 Log.Error("DeleteSoftwareCollectionGroup failed", x);
-                throw new EcmServerException("DELETE_DEVICE_GROUP_FAILED");
+                throw new EcmServerException("DELETE_SOFTWARE_COLLECTION_GROUP_FAILED");
             }
         }
         #endregion

@@ -402,6 +402,69 @@ CREATE TABLE RolePermission (
 
 INSERT INTO Revision (Date, RevisionNumber) VALUES (CURRENT_TIMESTAMP, 144);
 
+-- What the product holds after installation: the permission catalogue, the built-in role
+-- Administrator with every permission, and its built-in profile for the built-in Administrators
+-- group (the Free edition reads its permissions only from that profile). Service permissions (Type
+-- 1) are named as the Action of each operation of IWcfDaemon, web console permissions (Type 2) as
+-- its controllers map them. The profile's limits are those the Free edition uses when it finds no
+-- profile (0 = no limit).
+INSERT INTO Permission (Name, Type) VALUES
+('GetServerState', 1), ('GetLicenseInfo', 1), ('GetVersionInfo', 1), ('ListJobs', 1),
+('ListArchivedJobs', 1), ('StartWorkerThreadPool', 1), ('StopWorkerThreadPool', 1),
+('GetWorkerThreadPoolInfo', 1), ('ExecDeviceAction', 1), ('GetDeviceActionResult', 1),
+('ExpandDeviceEnvironmentVariables', 1), ('RegisterDeviceClientActionCommand', 1),
+('GetDeviceClientActionCommand', 1), ('GetAccessControlData', 1),
+('ListSoftwareCollectionGroupInfos', 1), ('GetSoftwareCollectionGroup', 1),
+('AddSoftwareCollectionGroup', 1), ('UpdateSoftwareCollectionGroup', 1),
+('DeleteSoftwareCollectionGroup', 1), ('ListPermissions', 1), ('ListRoleInfos', 1), ('GetRole', 1),
+('AddRole', 1), ('UpdateRole', 1), ('DeleteRole', 1), ('ListProfiles', 1),
+('GetAuthorizedProfileCollection', 1), ('GetProfile', 1), ('AddProfile', 1), ('UpdateProfile', 1),
+('DeleteProfile', 1), ('ListUserGroupInfos', 1), ('GetUserGroup', 1), ('AddUserGroup', 1),
+('UpdateUserGroup', 1), ('DeleteUserGroup', 1), ('ListDeviceGroupInfos', 1), ('GetDeviceGroup', 1),
+('AddDeviceGroup', 1), ('UpdateDeviceGroup', 1), ('DeleteDeviceGroup', 1), ('ListUsers', 1),
+('ListUsersNew', 1), ('ListUserInfos', 1), ('ListUserInfosNew', 1), ('GetUser', 1),
+('UpdateUser', 1), ('PublishImportDeviceTemplate', 1), ('ReadImportDeviceFile', 1),
+('ImportDevices', 1), ('GetImportDeviceHandle', 1), ('GetStagingState', 1),
+('ListStagingSequenceSteps', 1), ('StageDevices', 1), ('ConfirmStagingStates', 1),
+('GetWindowsUpdateComplianceInfo', 1), ('GetWindowsUpdateSummaryState', 1),
+('GetWindowsUpdateComplianceData', 1), ('GetWindowsUpdateScanData', 1),
+('ListWindowsUpdateDataItems', 1), ('GetSoftwareState', 1), ('UpdateSoftwareCollections', 1),
+('ListUserDeviceRelations', 1), ('ListSoftwareDeploymentStates', 1),
+('ListSoftwareDeploymentDTStates', 1), ('ListIncompleteSoftwareAssignmentStates', 1),
+('DeleteSoftwareAssignmentState', 1), ('ResetSoftwareAssignmentState', 1),
+('ListSoftwareCollectionTypes', 1), ('GetSoftwareCollectionType', 1),
+('AddSoftwareCollectionType', 1), ('UpdateSoftwareCollectionType', 1),
+('DeleteSoftwareCollectionType', 1), ('ListSoftwareCollectionInfos', 1), ('ListDeviceInfos', 1),
+('ListDeviceInfosNew', 1), ('GetDevice', 1), ('CreateDeviceTemplate', 1), ('AddDevice', 1),
+('UpdateDevice', 1), ('DeleteDevice', 1), ('CopyDevice', 1), ('ReplaceDevice', 1),
+('ApplyDeviceConfig', 1), ('ModifyDeviceMacGuid', 1), ('ListAvailableDeviceInfos', 1),
+('GetAvailableDevice', 1), ('GetDeviceState', 1), ('ListStatusViewerMessages', 1),
+('SynchronizeDevices', 1), ('ListDeviceGroupComplianceValuesForDevice', 1),
+('ListDeviceTypeInfos', 1), ('GetDeviceType', 1), ('CreateDeviceTypeTemplate', 1),
+('AddDeviceType', 1), ('UpdateDeviceType', 1), ('DeleteDeviceType', 1), ('GetDeviceTypeAnalysis', 1),
+('ListDeviceGroupComplianceValuesForDeviceType', 1),
+('ArchivedJob_Index', 2), ('AvailableDevice_Index', 2), ('DeviceGroup_Add', 2),
+('DeviceGroup_Delete', 2), ('DeviceGroup_Edit', 2), ('DeviceGroup_Index', 2), ('DeviceType_Add', 2),
+('DeviceType_Copy', 2), ('DeviceType_Delete', 2), ('DeviceType_Edit', 2), ('DeviceType_Index', 2),
+('Device_Add', 2), ('Device_ApplyConfig', 2), ('Device_ConfirmStagingState', 2), ('Device_Copy', 2),
+('Device_Delete', 2), ('Device_Edit', 2), ('Device_Index', 2), ('Device_InstallSoftware', 2),
+('Device_Replace', 2), ('Device_RunDeviceActions', 2), ('Device_Stage', 2),
+('Device_StatusViewer', 2), ('Device_Sync', 2), ('Device_UninstallSoftware', 2), ('Home_Index', 2),
+('ImportDevice_CreateTemplate', 2), ('ImportDevice_Import', 2), ('ImportDevice_Index', 2),
+('Job_Index', 2), ('Job_StartQueue', 2), ('Job_StopQueue', 2), ('Profile_Add', 2),
+('Profile_Delete', 2), ('Profile_Edit', 2), ('Profile_Index', 2), ('SoftwareCollectionGroup_Add', 2),
+('SoftwareCollectionGroup_Delete', 2), ('SoftwareCollectionGroup_Edit', 2),
+('SoftwareCollectionGroup_Index', 2), ('SoftwareCollectionType_Add', 2),
+('SoftwareCollectionType_Delete', 2), ('SoftwareCollectionType_Edit', 2),
+('SoftwareCollectionType_Index', 2), ('UserGroup_Add', 2), ('UserGroup_Delete', 2),
+('UserGroup_Edit', 2), ('UserGroup_Index', 2), ('UserPermission_Index', 2), ('User_Edit', 2),
+('User_Index', 2), ('User_InstallSoftware', 2), ('User_UninstallSoftware', 2);
+INSERT INTO Role (Name, BuiltIn) VALUES ('Administrator', 1);
+INSERT INTO RolePermission (RoleID, PermissionID) SELECT r.ID, p.ID FROM Role r CROSS JOIN Permission p WHERE r.Name = 'Administrator';
+INSERT INTO Profile (Name, ADGroupSID, BuiltIn, RoleID, StagingDoubleAcknowledge, StagingLimit, StagingLimitWarning,
+    SWAssignmentDeviceLimit, SWAssignmentDeviceLimitWarning, SWAssignmentUserLimit, SWAssignmentUserLimitWarning)
+SELECT 'Administrators', 'S-1-5-32-544', 1, ID, 1, 0, 5, 0, 10, 0, 10 FROM Role WHERE Name = 'Administrator';
+
 -- Group membership. A group reaches an item when the group has conditions and every one of them
 -- holds for the item (patterns: case-insensitive .NET regular expressions, unanchored). A group
 -- without conditions reaches nothing.
