@@ -6,6 +6,7 @@
 -- ProfileSoftwareCollectionGroup, RolePermission.
 -- The access views match group conditions with REGEXP; SQLite has no function behind that
 -- operator, the program registers one (SqliteRegexpFunction, through SqliteCommandInterceptor).
+-- Text columns compare without regard to case (COLLATE NOCASE), as SQL Server's default collation does.
 
 CREATE TABLE BoolDeviceVariable (
     ID int NOT NULL,
@@ -17,16 +18,16 @@ CREATE TABLE BoolDeviceVariable (
 CREATE TABLE Condition (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DeviceGroupID int NOT NULL,
-    Name nvarchar,
-    Pattern nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    Pattern nvarchar COLLATE NOCASE,
     Type int NOT NULL,
     FOREIGN KEY (DeviceGroupID) REFERENCES DeviceGroup (ID) ON DELETE CASCADE
 );
 
 CREATE TABLE Device (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    MacAddress nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    MacAddress nvarchar COLLATE NOCASE,
     SMBiosGuid uniqueidentifier,
     CreationTime datetime NOT NULL,
     DeviceTypeID int NOT NULL,
@@ -35,12 +36,12 @@ CREATE TABLE Device (
 
 CREATE TABLE DeviceAction (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Command nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    Command nvarchar COLLATE NOCASE,
     Context int NOT NULL,
     Timeout bigint,
     BuiltIn bit NOT NULL,
-    GroupName nvarchar,
+    GroupName nvarchar COLLATE NOCASE,
     DeviceTypeID int,
     FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
 );
@@ -49,7 +50,7 @@ CREATE TABLE DeviceActionOutput (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DeviceActionResultID int NOT NULL,
     Type int NOT NULL,
-    Data nvarchar,
+    Data nvarchar COLLATE NOCASE,
     FOREIGN KEY (DeviceActionResultID) REFERENCES DeviceActionResult (ID)
 );
 
@@ -57,11 +58,11 @@ CREATE TABLE DeviceActionResult (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DeviceActionID int NOT NULL,
     DeviceID int NOT NULL,
-    UserName nvarchar,
-    Command nvarchar,
+    UserName nvarchar COLLATE NOCASE,
+    Command nvarchar COLLATE NOCASE,
     Timeout int NOT NULL,
     State int NOT NULL,
-    ErrorMessage nvarchar,
+    ErrorMessage nvarchar COLLATE NOCASE,
     StartTime datetime,
     ExitTime datetime,
     ExitCode int,
@@ -73,14 +74,14 @@ CREATE TABLE DeviceEvent (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DeviceTypeID int NOT NULL,
     TriggerType int NOT NULL,
-    Command nvarchar,
+    Command nvarchar COLLATE NOCASE,
     FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
 );
 
 CREATE TABLE DeviceGroup (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Description nvarchar
+    Name nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE DeviceState (
@@ -91,7 +92,7 @@ CREATE TABLE DeviceState (
     NumUpdateRequestsFailed int NOT NULL,
     StageDeviceAfterCreation bit NOT NULL,
     ErrorType int,
-    ErrorArgument nvarchar,
+    ErrorArgument nvarchar COLLATE NOCASE,
     RefreshTime datetime NOT NULL,
     PRIMARY KEY (ID),
     FOREIGN KEY (ID) REFERENCES Device (ID) ON DELETE CASCADE
@@ -99,18 +100,18 @@ CREATE TABLE DeviceState (
 
 CREATE TABLE DeviceType (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    DeviceNameValidationPattern nvarchar,
-    CollectionID nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    DeviceNameValidationPattern nvarchar COLLATE NOCASE,
+    CollectionID nvarchar COLLATE NOCASE,
     CreationTime datetime NOT NULL
 );
 
 CREATE TABLE DeviceVariable (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DataType int NOT NULL,
-    VariableName nvarchar,
-    DisplayName nvarchar,
-    Description nvarchar,
+    VariableName nvarchar COLLATE NOCASE,
+    DisplayName nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE,
     Required bit NOT NULL,
     Editable bit NOT NULL,
     SortOrder int,
@@ -123,14 +124,14 @@ CREATE TABLE DeviceVariableAssignment (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     DeviceID int NOT NULL,
     DeviceVariableID int NOT NULL,
-    Value nvarchar,
+    Value nvarchar COLLATE NOCASE,
     FOREIGN KEY (DeviceID) REFERENCES Device (ID) ON DELETE CASCADE,
     FOREIGN KEY (DeviceVariableID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE
 );
 
 CREATE TABLE EnumDataType (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
+    Name nvarchar COLLATE NOCASE,
     DeviceTypeID int,
     FOREIGN KEY (DeviceTypeID) REFERENCES DeviceType (ID)
 );
@@ -147,8 +148,8 @@ CREATE TABLE EnumDeviceVariable (
 
 CREATE TABLE EnumValue (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    ValueName nvarchar,
-    ValueDisplayName nvarchar,
+    ValueName nvarchar COLLATE NOCASE,
+    ValueDisplayName nvarchar COLLATE NOCASE,
     SortOrder int,
     EnumDataTypeID int NOT NULL,
     FOREIGN KEY (EnumDataTypeID) REFERENCES EnumDataType (ID) ON DELETE CASCADE
@@ -156,46 +157,46 @@ CREATE TABLE EnumValue (
 
 CREATE TABLE Job (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    ScopeID nvarchar,
+    ScopeID nvarchar COLLATE NOCASE,
     TransactionID uniqueidentifier NOT NULL,
-    UserName nvarchar,
+    UserName nvarchar COLLATE NOCASE,
     CreationTime datetime NOT NULL,
     JobType int NOT NULL,
-    JobData nvarchar,
-    CommandAfterSuccessJob nvarchar,
-    AllocatedResource nvarchar,
+    JobData nvarchar COLLATE NOCASE,
+    CommandAfterSuccessJob nvarchar COLLATE NOCASE,
+    AllocatedResource nvarchar COLLATE NOCASE,
     State int NOT NULL,
-    ThreadID nvarchar
+    ThreadID nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE JobArchive (
     ID int NOT NULL,
-    ScopeID nvarchar,
+    ScopeID nvarchar COLLATE NOCASE,
     TransactionID uniqueidentifier NOT NULL,
-    UserName nvarchar,
+    UserName nvarchar COLLATE NOCASE,
     CreationTime datetime NOT NULL,
     JobType int NOT NULL,
-    JobData nvarchar,
-    CommandAfterSuccessJob nvarchar,
-    AllocatedResource nvarchar,
+    JobData nvarchar COLLATE NOCASE,
+    CommandAfterSuccessJob nvarchar COLLATE NOCASE,
+    AllocatedResource nvarchar COLLATE NOCASE,
     State int NOT NULL,
-    ThreadID nvarchar,
-    Message nvarchar,
+    ThreadID nvarchar COLLATE NOCASE,
+    Message nvarchar COLLATE NOCASE,
     PRIMARY KEY (ID)
 );
 
 CREATE TABLE Permission (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Description nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE,
     Type int NOT NULL
 );
 
 CREATE TABLE Profile (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    ADGroupSID nvarchar,
-    Description nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    ADGroupSID nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE,
     BuiltIn bit NOT NULL,
     RoleID int NOT NULL,
     StagingDoubleAcknowledge bit NOT NULL,
@@ -216,21 +217,21 @@ CREATE TABLE Revision (
 
 CREATE TABLE Role (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Description nvarchar,
+    Name nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE,
     BuiltIn bit NOT NULL
 );
 
 CREATE TABLE RuntimeInfo (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    HostName nvarchar,
-    Path nvarchar,
-    Version nvarchar
+    HostName nvarchar COLLATE NOCASE,
+    Path nvarchar COLLATE NOCASE,
+    Version nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE Setting (
-    Name nvarchar NOT NULL,
-    Value nvarchar,
+    Name nvarchar COLLATE NOCASE NOT NULL,
+    Value nvarchar COLLATE NOCASE,
     PRIMARY KEY (Name)
 );
 
@@ -239,42 +240,42 @@ CREATE TABLE SoftwareAssignmentState (
     ResourceID int NOT NULL,
     ResourceType int NOT NULL,
     SoftwareAction int NOT NULL,
-    SoftwareLabel nvarchar,
-    SoftwareKeyDisplayName nvarchar,
-    InstallCollectionID nvarchar,
-    UninstallCollectionID nvarchar,
+    SoftwareLabel nvarchar COLLATE NOCASE,
+    SoftwareKeyDisplayName nvarchar COLLATE NOCASE,
+    InstallCollectionID nvarchar COLLATE NOCASE,
+    UninstallCollectionID nvarchar COLLATE NOCASE,
     SoftwareAssignmentGuid uniqueidentifier NOT NULL,
     State int NOT NULL,
-    ErrorMessage nvarchar,
-    ErrorArgument nvarchar
+    ErrorMessage nvarchar COLLATE NOCASE,
+    ErrorArgument nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE SoftwareCollectionCondition (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     SoftwareCollectionGroupID int NOT NULL,
     CollectionType int NOT NULL,
-    Pattern nvarchar,
+    Pattern nvarchar COLLATE NOCASE,
     FOREIGN KEY (SoftwareCollectionGroupID) REFERENCES SoftwareCollectionGroup (ID) ON DELETE CASCADE
 );
 
 CREATE TABLE SoftwareCollectionGroup (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Description nvarchar
+    Name nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE SoftwareCollectionType (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     CollectionType int NOT NULL,
-    SoftwareLabel nvarchar,
-    RegexInstallCollection nvarchar,
-    RegexUninstallCollection nvarchar,
-    CorrelationKeys nvarchar
+    SoftwareLabel nvarchar COLLATE NOCASE,
+    RegexInstallCollection nvarchar COLLATE NOCASE,
+    RegexUninstallCollection nvarchar COLLATE NOCASE,
+    CorrelationKeys nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE SoftwareDeploymentState (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    DeviceName nvarchar,
+    DeviceName nvarchar COLLATE NOCASE,
     UserResourceID int,
     RefreshTime datetime NOT NULL,
     NumSuccess int NOT NULL,
@@ -288,18 +289,18 @@ CREATE TABLE StagingState (
     ID int NOT NULL,
     LastState int NOT NULL,
     State int NOT NULL,
-    UserName nvarchar,
-    CollectionID nvarchar,
+    UserName nvarchar COLLATE NOCASE,
+    CollectionID nvarchar COLLATE NOCASE,
     DeviceExistsInCollection bit,
-    ErrorMessage nvarchar,
-    ErrorArgument nvarchar,
+    ErrorMessage nvarchar COLLATE NOCASE,
+    ErrorArgument nvarchar COLLATE NOCASE,
     ErrorClass int,
     WaitingForCollectionMembershipTime datetime,
     ReadyToStageTime datetime,
     SequenceStartTime datetime,
     LatestMessageTime datetime,
-    TaskSequenceName nvarchar,
-    TaskSequenceID nvarchar,
+    TaskSequenceName nvarchar COLLATE NOCASE,
+    TaskSequenceID nvarchar COLLATE NOCASE,
     ConfirmedManually bit,
     PRIMARY KEY (ID),
     FOREIGN KEY (ID) REFERENCES Device (ID) ON DELETE CASCADE
@@ -307,41 +308,41 @@ CREATE TABLE StagingState (
 
 CREATE TABLE StringDeviceVariable (
     ID int NOT NULL,
-    ValidationPattern nvarchar,
-    DefaultValue nvarchar,
+    ValidationPattern nvarchar COLLATE NOCASE,
+    DefaultValue nvarchar COLLATE NOCASE,
     PRIMARY KEY (ID),
     FOREIGN KEY (ID) REFERENCES DeviceVariable (ID) ON DELETE CASCADE
 );
 
 CREATE TABLE "User" (
     ResourceID int NOT NULL,
-    FullName nvarchar,
-    UserName nvarchar,
-    DomainName nvarchar,
-    UniqueUserName nvarchar,
-    OUPath nvarchar,
-    GroupMembershipNames nvarchar,
+    FullName nvarchar COLLATE NOCASE,
+    UserName nvarchar COLLATE NOCASE,
+    DomainName nvarchar COLLATE NOCASE,
+    UniqueUserName nvarchar COLLATE NOCASE,
+    OUPath nvarchar COLLATE NOCASE,
+    GroupMembershipNames nvarchar COLLATE NOCASE,
     PRIMARY KEY (ResourceID)
 );
 
 CREATE TABLE UserAction (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     Date datetime NOT NULL,
-    UserName nvarchar,
+    UserName nvarchar COLLATE NOCASE,
     ActionType int NOT NULL,
     ActionFailed bit NOT NULL,
-    ActionText nvarchar,
+    ActionText nvarchar COLLATE NOCASE,
     ResourceType int NOT NULL,
     ResourceID int,
-    Data nvarchar,
-    ErrorMessage nvarchar
+    Data nvarchar COLLATE NOCASE,
+    ErrorMessage nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE UserCondition (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     UserGroupID int NOT NULL,
-    Attribute nvarchar,
-    Pattern nvarchar,
+    Attribute nvarchar COLLATE NOCASE,
+    Pattern nvarchar COLLATE NOCASE,
     FOREIGN KEY (UserGroupID) REFERENCES UserGroup (ID) ON DELETE CASCADE
 );
 
@@ -355,8 +356,8 @@ CREATE TABLE UserDeviceRelation (
 
 CREATE TABLE UserGroup (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    Name nvarchar,
-    Description nvarchar
+    Name nvarchar COLLATE NOCASE,
+    Description nvarchar COLLATE NOCASE
 );
 
 CREATE TABLE WindowsUpdateState (

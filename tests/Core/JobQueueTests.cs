@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Jobs;
 using Velvenor.ZenveVik.Management.Core;
 using Velvenor.ZenveVik.Management.DataAccess;
 using DeviceVariableItem = Velvenor.ZenveVik.Management.Sccm.DeviceVariableItem;
+using SoftwareAction = Velvenor.ZenveVik.Management.Common.Software.SoftwareAction;
+using SoftwareAssignmentStateEnum = Velvenor.ZenveVik.Management.Common.Software.SoftwareAssignmentStateEnum;
 using Velvenor.ZenveVik.Tests.DataAccess;
 using Xunit;
 
@@ -48,6 +51,39 @@ namespace Velvenor.ZenveVik.Tests.Core
             {
                 Assert.Equal(2, context.Job.Count());
                 Assert.Equal("done", context.JobArchive.Single().Message);
+            }
+        }
+
+        [Fact]
+        public void SoftwareAssignmentJobCompletionFindsItsRowsByTransaction()
+        {
+            using (var core = new CoreServer())
+            {
+                var failed = Guid.NewGuid();
+                var succeeded = Guid.NewGuid();
+                using (var context = new ZenveVikEntities(core.ConnectionString))
+                {
+                    context.SoftwareAssignmentState.Add(new SoftwareAssignmentState { ResourceID = 1, InstallCollectionID = "ZV100002", SoftwareAssignmentGuid = failed });
+                    context.SoftwareAssignmentState.Add(new SoftwareAssignmentState { ResourceID = 2, InstallCollectionID = "ZV100002", SoftwareAssignmentGuid = succeeded });
+                    context.SaveChanges();
+                }
+
+                var softwareManager = core.Daemon<ISoftwareManagerInternal>("softwareManager");
+                foreach (var transactionID in new[] { failed, succeeded })
+                {
+                    var job = new CollectionAssignmentJob(-1, "ZV100002", transactionID, "tester", DateTime.UtcNow,
+                        new CollectionAssignmentJobData(SoftwareAction.Install, "ZV100002", null, new List<string> { "PC1" }), null, Device(1, "PC1"));
+                    softwareManager.CompleteJob(new JobResult(transactionID == succeeded, "collection not found"), job);
+                }
+
+                // A failed job's rows turn Error, a successful job's rows are done and gone.
+                using (var context = new ZenveVikEntities(core.ConnectionString))
+                {
+                    var state = context.SoftwareAssignmentState.Single();
+                    Assert.Equal(failed, state.SoftwareAssignmentGuid);
+                    Assert.Equal((int)SoftwareAssignmentStateEnum.Error, state.State);
+                    Assert.Equal("collection not found", state.ErrorArgument);
+                }
             }
         }
     }

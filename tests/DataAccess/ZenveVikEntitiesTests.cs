@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Velvenor.ZenveVik.Management.Common;
+using Velvenor.ZenveVik.Management.Core;
 using Velvenor.ZenveVik.Management.DataAccess;
 using Xunit;
 
@@ -45,6 +47,19 @@ namespace Velvenor.ZenveVik.Tests.DataAccess
 
                 Assert.False(context.SoftwareDeploymentState.Any());
             }
+        }
+
+        /// <summary>
+        /// Names compare without case, as under SQL Server's default collation.
+        /// </summary>
+        [Fact]
+        public void RoleNameDifferingOnlyInCase_IsRefusedAsExisting()
+        {
+            var roleManager = new RoleManager(TestDatabase.Create());
+            roleManager.AddRole(new Management.Common.Permissions.Role { Name = "Helpdesk" });
+
+            var ex = Assert.Throws<EcmServerException>(() => roleManager.AddRole(new Management.Common.Permissions.Role { Name = "helpdesk" }));
+            Assert.Equal("ROLE_NAME_ALREADY_EXISTS", ex.ErrorCode);
         }
     }
 }
