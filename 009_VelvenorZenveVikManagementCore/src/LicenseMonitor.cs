@@ -102,7 +102,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         public LicenseInfo GetLicenseInfo()
         {
-            return licenseInfo;
+            return LicenseInfo;
         }
 
         private void OnLicenseExpiredJobCompleted(object sender, EventArgs e)

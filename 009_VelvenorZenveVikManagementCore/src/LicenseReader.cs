@@ -59,10 +59,10 @@ namespace Velvenor.ZenveVik.Management.Core
             {
                 try
                 {
-                    bool installDateExists;
-                    DateTime installDate = WriteInstallDate(dbConnection, today, out installDateExists);
+                    bool installDateCreated;
+                    DateTime installDate = WriteInstallDate(dbConnection, today, out installDateCreated);
 
-                    if (!installDateExists)
+                    if (installDateCreated)
                     {
                         DateTime? firstDeviceTypeDate = ReadFirstDeviceTypeDate(dbConnection);
                         if (firstDeviceTypeDate != null && installDate >= firstDeviceTypeDate)

@@ -633,7 +633,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                                 var resourceInfo = new ResourceInfo()
                                 {
-                                    ResourceID = state.ID,
+                                    ResourceID = entity.ResourceID,
                                     ResourceName = device.Name,
                                     ResourceType = state.ResourceType,
                                 };
@@ -675,7 +675,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
                                 var resourceInfo = new ResourceInfo()
                                 {
-                                    ResourceID = state.ID,
+                                    ResourceID = entity.ResourceID,
                                     ResourceName = userInfo.UniqueUserName,
                                     ResourceType = state.ResourceType
                                 };

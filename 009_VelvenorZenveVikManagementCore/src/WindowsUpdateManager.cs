@@ -431,7 +431,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
             if (value > 1.0)
             {
-                return 1;
+                return 100;
             }
 
             return Convert.ToInt32(Math.Round(value, 2)*100.0);

@@ -1,11 +1,21 @@
 using System;
 using System.Security.Cryptography;
+using System.Threading;
 using Velvenor.ZenveVik.Licensing.Client;
 using Velvenor.ZenveVik.Licensing.Common;
+using Velvenor.ZenveVik.Management.DataAccess;
+using Velvenor.ZenveVik.Tests.DataAccess;
 using Xunit;
+using LicenseInfo = Velvenor.ZenveVik.Management.Common.Licensing.LicenseInfo;
+using LicenseMonitor = Velvenor.ZenveVik.Management.Core.LicenseMonitor;
 
 namespace Velvenor.ZenveVik.Tests.Libraries
 {
+    /// <summary>
+    /// In the Core collection: the licence monitor's scheduler is the process-wide one the Core
+    /// tests' servers use.
+    /// </summary>
+    [Collection("Core")]
     public class LicenseReaderTests
     {
         /// <summary>Hands the key on unchanged, so the tests reach the checks after decryption.</summary>
@@ -36,6 +46,41 @@ namespace Velvenor.ZenveVik.Tests.Libraries
 
             var ex = Assert.Throws<ArgumentException>(() => reader.ReadKey(componentType, keyText));
             Assert.Equal(message, ex.Message);
+        }
+
+        /// <summary>
+        /// The trial starts only on a database that has not been used before it.
+        /// </summary>
+        [Fact]
+        public void TrialRefusesDatabaseWithDeviceTypeOlderThanItsNewInstallDate()
+        {
+            var connectionString = TestDatabase.Create();
+            using (var context = new ZenveVikEntities(connectionString))
+            {
+                context.DeviceType.Add(new DeviceType { Name = "Laptop", CreationTime = DateTime.UtcNow.AddDays(-1) });
+                context.SaveChanges();
+            }
+
+            var ex = Assert.Throws<Exception>(() => Management.Core.LicenseReader.ReadLicenseKey("", connectionString));
+            Assert.Equal("Invalid data structure found, free version can not be started", ex.Message);
+        }
+
+        [Fact]
+        public void LicenseInfoTurnsInvalidWhenTheExpiryJobFires()
+        {
+            var monitor = new LicenseMonitor(new LicenseInfo { LicenseEnd = DateTime.UtcNow.AddDays(-1), IsValid = true });
+            var expired = new ManualResetEventSlim();
+            monitor.LicenseExpired += (sender, e) => expired.Set();
+            monitor.Start();
+            try
+            {
+                Assert.True(expired.Wait(TimeSpan.FromSeconds(30)));
+                Assert.False(monitor.GetLicenseInfo().IsValid);
+            }
+            finally
+            {
+                monitor.Stop();
+            }
         }
     }
 }
