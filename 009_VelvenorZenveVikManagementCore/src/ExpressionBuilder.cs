@@ -16,6 +16,7 @@ namespace Velvenor.ZenveVik.Management.Core
         private static readonly MethodInfo ContainsMethod = typeof(string).GetMethod("Contains", new Type[] { typeof(string) });
         private static readonly MethodInfo StartsWithMethod = typeof(string).GetMethod("StartsWith", new Type[] { typeof(string) });
         private static readonly MethodInfo EndsWithMethod = typeof(string).GetMethod("EndsWith", new Type[] { typeof(string) });
+        private static readonly MethodInfo EqualsIgnoreCaseMethod = typeof(string).GetMethod("Equals", new Type[] { typeof(string), typeof(string), typeof(StringComparison) });
         private static readonly MethodInfo IsRegexMatchMethod = typeof(ExpressionBuilder).GetMethod("IsRegexMatch", new Type[] { typeof(string), typeof(string), typeof(bool) });
         private static readonly MethodInfo IsWildcardMatchMethod = typeof(ExpressionBuilder).GetMethod("IsWildcardMatch", new Type[] { typeof(string), typeof(string), typeof(bool) });
         private static readonly MethodInfo RegexMatchValueListMethod = typeof(ExpressionBuilder).GetMethod("RegexMatchValueList", new Type[] { typeof(string), typeof(string), typeof(bool) });
@@ -205,6 +206,11 @@ namespace Velvenor.ZenveVik.Management.Core
             switch (filter.Option)
             {
                 case FilterOption.Equal:
+                    if (filter.IgnoreCase && propExpression.Type == typeof(string))
+                    {
+                        return Expression.Call(EqualsIgnoreCaseMethod, propExpression, constantExpression, Expression.Constant(StringComparison.InvariantCultureIgnoreCase));
+                    }
+
                     return Expression.Equal(propExpression, constantExpression);
 
                 case FilterOption.NotEqual:

@@ -1,6 +1,7 @@
 -- Product database of ZenveVik Management on SQLite, revision 144 (the revision ZenveVikServer
--- expects). Makes a new, empty database: tables, link tables, the Revision row and the v_* views
--- that Model/ZenveVikEntities.ssdl maps.
+-- expects). Makes a new database: tables, link tables, the Revision row, the permission catalogue
+-- with the built-in Administrator role and profile, and the v_* views that
+-- Model/ZenveVikEntities.ssdl maps.
 --   sqlite3 zenvevik.db < ZenveVik.sql
 -- Link tables (no entity of their own): ProfileDeviceGroup, ProfileUserGroup,
 -- ProfileSoftwareCollectionGroup, RolePermission.

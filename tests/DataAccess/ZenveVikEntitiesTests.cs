@@ -53,13 +53,17 @@ namespace Velvenor.ZenveVik.Tests.DataAccess
         /// Names compare without case, as under SQL Server's default collation.
         /// </summary>
         [Fact]
-        public void RoleNameDifferingOnlyInCase_IsRefusedAsExisting()
+        public void NamesDifferingOnlyInCase_AreTheSame()
         {
             var roleManager = new RoleManager(TestDatabase.Create());
             roleManager.AddRole(new Management.Common.Permissions.Role { Name = "Helpdesk" });
 
             var ex = Assert.Throws<EcmServerException>(() => roleManager.AddRole(new Management.Common.Permissions.Role { Name = "helpdesk" }));
             Assert.Equal("ROLE_NAME_ALREADY_EXISTS", ex.ErrorCode);
+
+            // A name filter that ignores case, as the web console looks a device up by name.
+            var filter = new FilterSet { Filters = { new Filter { PropertyName = "Name", Option = FilterOption.Equal, Value = "nb-001", IgnoreCase = true } } };
+            Assert.Single(new[] { new Management.Common.Devices.DeviceInfo { Name = "NB-001" } }.Filter(filter));
         }
     }
 }
