@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Security.Claims;
 using System.Threading;
+using Velvenor.ZenveVik.Management.Common;
+using Velvenor.ZenveVik.Management.Common.Licensing;
+using Velvenor.ZenveVik.Management.Common.Permissions;
+using Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers;
 using Velvenor.ZenveVik.Management.Webpage.Controllers;
 using Velvenor.ZenveVik.Management.Webpage.Helpers;
 using Velvenor.ZenveVik.Management.Webpage.Models;
@@ -39,6 +43,34 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             Assert.False(PermissionManager.CheckControllerAccess(nobody, "Home", typeof(HomeController), "Index"));
             // An action the controller does not map is refused even to a holder of its permissions.
             Assert.False(PermissionManager.CheckControllerAccess(user, "Home", typeof(HomeController), "Delete"));
+            // A controller that maps no permission is open to a signed-in user only.
+            Assert.True(PermissionManager.CheckControllerAccess(nobody, "Settings", typeof(SettingsController), "Index"));
+            Assert.False(PermissionManager.CheckControllerAccess(new ClaimsPrincipal(new ClaimsIdentity()), "Settings", typeof(SettingsController), "Index"));
+        }
+
+        [Fact]
+        public void ClaimsBuiltFromTheServersAnswersAreReadByThePages()
+        {
+            var assignment = new PermissionProfileAssignment { PermissionName = "Device_Index", ProfileIDs = new List<int> { 3 }, Type = PermissionType.WebClient };
+            var data = new AccessControlData(new List<PermissionProfileAssignment> { assignment },
+                                             new Velvenor.ZenveVik.Management.Common.Permissions.ProfileSettings { StagingLimit = 5, StagingDoubleAcknowledge = true });
+            var license = new Velvenor.ZenveVik.Management.Common.Licensing.LicenseInfo { LicenseEnd = new DateTime(2027, 1, 31), NumDevices = 25 };
+            var asked = new List<object>();
+            var permissions = new Fake<IPermissionManager>(call => { asked.Add(call.Args[0]); return data; }).Instance;
+            var licenses = new Fake<ILicenseManager>(call => license).Instance;
+            var server = new Fake<IZenveVikServer>(call => call.MethodName == "get_PermissionManager" ? permissions : call.MethodName == "get_LicenseManager" ? (object)licenses : null).Instance;
+
+            var user = WebClientClaims.Authenticate(new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, @"ZV\claims16") }, "Test")), () => server);
+            Thread.CurrentPrincipal = user;
+
+            Assert.Equal(new object[] { PermissionType.WebClient }, asked);
+            Assert.True(PermissionManager.CheckControllerAccess(user, "Device", typeof(DeviceController), "Index"));
+            Assert.True(PermissionManager.CheckResourceAccess(user, "Device_Index", new[] { 3 }));
+            Assert.False(PermissionManager.CheckControllerAccess(user, "Device", typeof(DeviceController), "Delete"));
+            Assert.Equal(25, LicenseInfoManager.GetLicenseInfo().NumDevices);
+            Assert.Equal(new DateTime(2027, 1, 31), LicenseInfoManager.GetLicenseInfo().LicenseEnd);
+            Assert.Equal(5, ProfileSettingsManager.GetProfileSettings().StagingLimit);
+            Assert.True(ProfileSettingsManager.GetProfileSettings().StagingDoubleAcknowledge);
         }
 
         [Fact]

@@ -32,19 +32,14 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
       #region Static Methods
 
       /// <summary>
-      /// An action is open when the principal holds any of the permissions its controller maps
-      /// it to; an action without a mapping, or a controller that keeps no mapping, is refused.
+      /// As CheckActionAccess, logging a refusal.
       /// </summary>
       public static bool CheckControllerAccess(ClaimsPrincipal principal,
                                                string controllerName,
                                                Type controllerType,
                                                string actionName)
       {
-         var controller = typeof(ZenveVikController).IsAssignableFrom(controllerType) && !controllerType.IsAbstract
-            ? (ZenveVikController)Activator.CreateInstance(controllerType)
-            : null;
-
-         if (controller != null && controller.ListPermissionNames(actionName).Any(permission => CheckResourceAccess(principal, permission)))
+         if (CheckActionAccess(principal, controllerType, actionName))
          {
             return true;
          }
@@ -52,6 +47,26 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
          Log.WarnFormat("Access to {0}/{1} refused for '{2}'", controllerName, actionName,
                         principal == null ? null : principal.Identity.Name);
          return false;
+      }
+
+      /// <summary>
+      /// An action is open when the principal holds any of the permissions its controller maps
+      /// it to; an action left out of the mapping is refused. A controller that maps no
+      /// permission at all (a landing page such as Settings) is open to every signed-in user.
+      /// </summary>
+      public static bool CheckActionAccess(ClaimsPrincipal principal, Type controllerType, string actionName)
+      {
+         var controller = typeof(ZenveVikController).IsAssignableFrom(controllerType) && !controllerType.IsAbstract
+            ? (ZenveVikController)Activator.CreateInstance(controllerType)
+            : null;
+
+         if (controller == null)
+         {
+            return false;
+         }
+
+         return controller.ListPermissionNames(actionName).Any(permission => CheckResourceAccess(principal, permission))
+            || (!controller.MapsAnyPermission() && principal != null && principal.Identity.IsAuthenticated);
       }
 
       public static bool CheckResourceAccess(ClaimsPrincipal principal, string permission)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Security.Claims;
 using System.Web.Mvc;
 
@@ -8,16 +9,15 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
 {
    /// <summary>
    /// Tells every page which areas the user may open, so the navigation shows only those:
-   /// ViewBag.NavigationAccess maps each console controller name to whether the user holds its
-   /// "&lt;Controller&gt;_Index" permission.
+   /// ViewBag.NavigationAccess maps each console controller name to whether the user may open its
+   /// Index (PermissionManager.CheckActionAccess).
    /// </summary>
    public class UserAccessFilterAttribute : ActionFilterAttribute
    {
       #region Private Static Member Fields.
 
-      private static readonly IList<string> ControllerNames = typeof(ZenveVikController).Assembly.GetTypes()
+      private static readonly IList<Type> ControllerTypes = ListLoadableTypes()
          .Where(t => typeof(ZenveVikController).IsAssignableFrom(t) && !t.IsAbstract)
-         .Select(t => t.Name.Substring(0, t.Name.Length - "Controller".Length))
          .ToList();
 
       #endregion
@@ -27,9 +27,25 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
          base.OnActionExecuting(filterContext);
 
          var principal = ClaimsPrincipal.Current;
-         filterContext.Controller.ViewBag.NavigationAccess = ControllerNames.ToDictionary(
-            name => name,
-            name => PermissionManager.CheckResourceAccess(principal, name + "_Index"));
+         filterContext.Controller.ViewBag.NavigationAccess = ControllerTypes.ToDictionary(
+            type => type.Name.Substring(0, type.Name.Length - "Controller".Length),
+            type => PermissionManager.CheckActionAccess(principal, type, "Index"));
+      }
+
+      /// <summary>
+      /// Under Mono the WIF AuthenticationManager's type does not load (Mono has no
+      /// ClaimsAuthenticationManager); the other types do.
+      /// </summary>
+      private static IEnumerable<Type> ListLoadableTypes()
+      {
+         try
+         {
+            return typeof(ZenveVikController).Assembly.GetTypes();
+         }
+         catch (ReflectionTypeLoadException ex)
+         {
+            return ex.Types.Where(t => t != null);
+         }
       }
    }
 }

@@ -30,6 +30,14 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
          return names;
       }
 
+      /// <summary>
+      /// False for a controller that ties no action to a permission.
+      /// </summary>
+      public bool MapsAnyPermission()
+      {
+         return GetControllerPermissions().Any();
+      }
+
       #endregion
    }
 }
