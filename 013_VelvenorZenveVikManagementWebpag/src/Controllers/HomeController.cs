@@ -28,12 +28,12 @@ namespace Velvenor.ZenveVik.Management.Webpage.Controllers
 
             // Each filter is a JSON array of state codes, passed as a query value to the
             // UserDevice Device index; the numbers must match what that action expects.
-            var InProgressQuery = new { area = "UserDevice", stagingState = JsonConvert.SerializeObject(new[] { 4 }) };
+            var InProgressQuery = new { area = "UserDevice", filterStagingState = JsonConvert.SerializeObject(new[] { 4 }) };
             // Several staging state codes are grouped so that one link lists every device whose
             // staging failed.
-            var FailedQuery = new { area = "UserDevice", stagingState = JsonConvert.SerializeObject(new[] { 8, 9, 6, 7 }) };
-            var NotSyncQuery = new { area = "UserDevice", syncState = JsonConvert.SerializeObject(new[] { 4 }) };
-            var ApplicationErrorQuery = new { area = "UserDevice", applicationState = JsonConvert.SerializeObject(new[] { 2 }) };
+            var FailedQuery = new { area = "UserDevice", filterStagingState = JsonConvert.SerializeObject(new[] { 8, 9, 6, 7 }) };
+            var NotSyncQuery = new { area = "UserDevice", filterDeviceState = JsonConvert.SerializeObject(new[] { 4 }) };
+            var ApplicationErrorQuery = new { area = "UserDevice", filterSoftwareState = JsonConvert.SerializeObject(new[] { 2 }) };
 
             serverState.LinkDevicesWithStagingInProgress = Url.Action(ActionIndex, "Device", InProgressQuery);
             serverState.LinkDevicesWithStagingErrors = Url.Action(ActionIndex, "Device", FailedQuery);
