@@ -1,11 +1,17 @@
 // Stand-in for an SCCM site as seen through the SMS Provider (SCCM itself can't be had here): a small
 // in-memory store of instances (SMS_R_System, SMS_Collection, SMS_MachineSettings,
 // SMS_UserMachineRelationship ...) and the site methods 012 calls, so that what is written can be read back.
+// With the appSetting SccmSiteFile, every server name is one site, written to that file after each
+// change, where the site database stand-in (stubs/SqlServerStandIn) reads it. The users a relationship
+// names are kept as SMS_R_User resources (user discovery can't run here).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 {
@@ -33,11 +39,14 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 
         private readonly object syncRoot = new object();
         private readonly List<Dictionary<string, object>> instances = new List<Dictionary<string, object>>();
+        private readonly string file;
         private int nextResourceID = 16777216;
+        private int nextUserResourceID = 2063597568;
         private int nextRelationshipID = 1;
 
-        private SmsSite()
+        private SmsSite(string file)
         {
+            this.file = file;
             SiteCode = "ZV1";
             SiteName = "Stand-in site";
             Version = "5.00.9088.1000";
@@ -45,6 +54,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 
             AddCollection("SMS00001", "All Systems", 2);
             AddCollection("SMS00002", "All Users", 1);
+            Save();
         }
 
         public string SiteCode { get; private set; }
@@ -56,17 +66,20 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         public string BuildNumber { get; private set; }
 
         /// <summary>
-        /// The site of a server, made on first use.
+        /// The site of a server, made on first use; with SccmSiteFile the one site of that file.
         /// </summary>
         public static SmsSite Get(string serverName)
         {
+            var file = ConfigurationManager.AppSettings["SccmSiteFile"];
+            if (!string.IsNullOrEmpty(file))
+                file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
             lock (sites)
             {
                 SmsSite site;
-                if (!sites.TryGetValue(serverName, out site))
+                if (!sites.TryGetValue(file ?? serverName, out site))
                 {
-                    site = new SmsSite();
-                    sites.Add(serverName, site);
+                    site = new SmsSite(file);
+                    sites.Add(file ?? serverName, site);
                 }
                 return site;
             }
@@ -144,6 +157,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 else
                     foreach (var item in Copy(values))
                         stored[item.Key] = item.Value;
+                Save();
             }
         }
 
@@ -152,6 +166,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             lock (syncRoot)
             {
                 instances.Remove(Find(values));
+                Save();
             }
         }
 
@@ -188,6 +203,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                     default:
                         throw new NotSupportedException(string.Format("Method '{0}.{1}' not supported", className, methodName));
                 }
+                Save();
                 return outParams;
             }
         }
@@ -275,6 +291,17 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 relationship["IsActive"] = true;
                 instances.Add(relationship);
             }
+            if (!instances.Any(x => IsClass(x, "SMS_R_User") && Matches(x, "UniqueUserName", userName)))
+            {
+                var user = NewObject("SMS_R_User");
+                user["ResourceID"] = nextUserResourceID++;
+                user["UniqueUserName"] = userName;
+                var slash = userName.IndexOf('\\');
+                user["WindowsNTDomain"] = slash < 0 ? string.Empty : userName.Substring(0, slash);
+                user["UserName"] = userName.Substring(slash + 1);
+                user["FullUserName"] = user["UserName"];
+                instances.Add(user);
+            }
             var types = (int[])relationship["Types"];
             if (!types.Contains(typeID))
                 relationship["Types"] = types.Concat(new[] { typeID }).ToArray();
@@ -295,6 +322,22 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             if (((int[])relationship["Types"]).Length == 0)
                 instances.Remove(relationship);
             return 0;
+        }
+
+        /// <summary>
+        /// Writes the instances to the site file (a new file, then renamed, so a reader sees a whole site).
+        /// </summary>
+        private void Save()
+        {
+            if (file == null)
+                return;
+            var written = file + ".new";
+            using (var stream = File.Create(written))
+                new BinaryFormatter().Serialize(stream, instances);
+            if (File.Exists(file))
+                File.Replace(written, file, null);
+            else
+                File.Move(written, file);
         }
 
         private void AddCollection(string collectionID, string name, int collectionType)

@@ -1,10 +1,12 @@
 // Stand-in for the SCCM site database server (SQL Server can't be had here): a TDS listener on
 // 127.0.0.1 that answers PRELOGIN (no encryption), accepts a LOGIN7 with SQL authentication (login
 // with Windows authentication is refused), reports the database of the login and its own version,
-// and answers every SQL batch and RPC with an empty result (DONE).
+// and answers an SQL batch or sp_executesql call with the rows SiteDatabase gives for it, every other
+// one with an empty result (DONE).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -116,7 +118,11 @@ namespace SqlServerStandIn
                                 // Status 0x08/0x10: the client reset a pooled connection and waits for the acknowledgement.
                                 if ((status & 0x18) != 0)
                                     WriteEnvChange(reply, 18, new byte[0], new byte[0]);
-                                WriteDone(reply, type == PacketRpc ? (byte)0xFE : (byte)0xFD, 0);
+                                var parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                                var result = SiteDatabase.Answer(ReadRequest(type, message, parameters), parameters);
+                                if (result != null)
+                                    WriteRows(reply, result);
+                                WriteDone(reply, type == PacketRpc ? (byte)0xFE : (byte)0xFD, result == null ? (ushort)0 : (ushort)0x10, result == null ? 0 : result.Rows.Count);
                                 WriteMessage(stream, reply.ToArray());
                                 break;
                             case PacketAttention:
@@ -206,6 +212,98 @@ namespace SqlServerStandIn
             return result.ToArray();
         }
 
+        /// <summary>
+        /// The SQL text of a batch, or of an RPC (sp_executesql) with its int and character parameters.
+        /// </summary>
+        private static string ReadRequest(byte type, byte[] message, IDictionary<string, object> parameters)
+        {
+            // ALL_HEADERS first, its length included.
+            var position = BitConverter.ToInt32(message, 0);
+            if (type == PacketSqlBatch)
+                return Encoding.Unicode.GetString(message, position, message.Length - position);
+
+            var procNameLength = BitConverter.ToUInt16(message, position);
+            position += 2 + (procNameLength == 0xFFFF ? 2 : procNameLength * 2) + 2;
+            string text = null;
+            while (position < message.Length)
+            {
+                var name = Encoding.Unicode.GetString(message, position + 1, message[position] * 2).TrimStart('@');
+                position += 1 + message[position] * 2 + 1;
+                object value;
+                var dataType = message[position++];
+                if (dataType == 0x26)
+                {
+                    // INTN: maximum length, then length and value.
+                    var length = message[position + 1];
+                    value = length == 4 ? (object)BitConverter.ToInt32(message, position + 2) : null;
+                    position += 2 + length;
+                }
+                else if (dataType == 0xE7 || dataType == 0xEF)
+                {
+                    // NVARCHAR/NCHAR: maximum length, collation, then the value (in chunks for nvarchar(max)).
+                    var maxLength = BitConverter.ToUInt16(message, position);
+                    position += 7;
+                    var bytes = new MemoryStream();
+                    if (maxLength == 0xFFFF)
+                    {
+                        var isNull = BitConverter.ToUInt64(message, position) == ulong.MaxValue;
+                        position += 8;
+                        for (var chunk = isNull ? 0 : BitConverter.ToInt32(message, position); chunk > 0; chunk = BitConverter.ToInt32(message, position))
+                        {
+                            bytes.Write(message, position + 4, chunk);
+                            position += 4 + chunk;
+                        }
+                        position += isNull ? 0 : 4;
+                        value = isNull ? null : Encoding.Unicode.GetString(bytes.ToArray());
+                    }
+                    else
+                    {
+                        var length = BitConverter.ToUInt16(message, position);
+                        value = length == 0xFFFF ? null : Encoding.Unicode.GetString(message, position + 2, length);
+                        position += 2 + (length == 0xFFFF ? 0 : length);
+                    }
+                }
+                else
+                {
+                    break;
+                }
+
+                if (text == null)
+                    text = (string)value ?? string.Empty;
+                else
+                    parameters[name] = value;
+            }
+            return text ?? string.Empty;
+        }
+
+        /// <summary>
+        /// COLMETADATA and ROW tokens: int columns as INTN, the others as NVARCHAR.
+        /// </summary>
+        private static void WriteRows(Stream stream, SiteDatabaseResult result)
+        {
+            var isInt = result.Columns.Select((x, i) => result.Rows.Any(row => row[i] is int)).ToArray();
+            stream.WriteByte(0x81);
+            stream.Write(BitConverter.GetBytes((ushort)result.Columns.Length), 0, 2);
+            for (var i = 0; i < result.Columns.Length; i++)
+            {
+                stream.Write(new byte[] { 0, 0, 0, 0, 1, 0 }, 0, 6);
+                var typeInfo = isInt[i] ? new byte[] { 0x26, 4 } : new byte[] { 0xE7, 0x40, 0x1F, 0x09, 0x04, 0xD0, 0x00, 0x34 };
+                stream.Write(typeInfo, 0, typeInfo.Length);
+                var name = Unicode(result.Columns[i]);
+                stream.Write(name, 0, name.Length);
+            }
+            foreach (var row in result.Rows)
+            {
+                stream.WriteByte(0xD1);
+                for (var i = 0; i < row.Length; i++)
+                {
+                    var value = isInt[i] ? (row[i] == null ? new byte[] { 0 } : new byte[] { 4 }.Concat(BitConverter.GetBytes((int)row[i])).ToArray())
+                        : row[i] == null ? new byte[] { 0xFF, 0xFF } : BitConverter.GetBytes((ushort)Encoding.Unicode.GetByteCount((string)row[i])).Concat(Encoding.Unicode.GetBytes((string)row[i])).ToArray();
+                    stream.Write(value, 0, value.Length);
+                }
+            }
+        }
+
         private static string ReadLoginString(byte[] login, int position)
         {
             var offset = BitConverter.ToUInt16(login, position);
@@ -266,12 +364,12 @@ namespace SqlServerStandIn
             stream.Write(body, 0, body.Length);
         }
 
-        private static void WriteDone(Stream stream, byte token, ushort status)
+        private static void WriteDone(Stream stream, byte token, ushort status, long count = 0)
         {
             stream.WriteByte(token);
             stream.Write(BitConverter.GetBytes(status), 0, 2);
             stream.Write(new byte[2], 0, 2);
-            stream.Write(new byte[8], 0, 8);
+            stream.Write(BitConverter.GetBytes(count), 0, 8);
         }
 
         /// <summary>

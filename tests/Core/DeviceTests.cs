@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading;
+using Microsoft.ConfigurationManagement.ManagementProvider;
+using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.DeviceActions;
 using Velvenor.ZenveVik.Management.Common.DeviceTypes;
@@ -114,6 +117,19 @@ namespace Velvenor.ZenveVik.Tests.Core
             throw new TimeoutException("jobs not processed");
         }
 
+        /// <summary>
+        /// The machine variables of the device of that name in the configuration manager stand-in,
+        /// null when there is no such device.
+        /// </summary>
+        internal static Dictionary<string, string> SiteVariables(string deviceName)
+        {
+            var connection = new WqlConnectionManager(new SmsNamedValuesDictionary());
+            connection.Connect(ConfigurationManager.AppSettings["CMWmiHostName"]);
+            var device = connection.QueryProcessor.ExecuteQuery(string.Format("SELECT * FROM SMS_R_System WHERE NetbiosName = '{0}'", deviceName)).SingleOrDefault();
+            return device == null ? null : connection.GetInstance(string.Format("SMS_MachineSettings.ResourceID='{0}'", device["ResourceID"].IntegerValue))
+                .GetArrayItems("MachineVariables").ToDictionary(x => x["Name"].StringValue, x => x["Value"].StringValue);
+        }
+
         [Fact]
         public void DeviceTypeWithVariablesIsAddedUpdatedAndDeleted()
         {
@@ -187,10 +203,12 @@ namespace Velvenor.ZenveVik.Tests.Core
                 WaitForJobs(core.ConnectionString);
                 using (var context = new ZenveVikEntities(core.ConnectionString))
                 {
-                    Assert.Contains(context.JobArchive.Where(x => x.ScopeID == "NB-101").Select(x => x.Message).ToList(), x => x == "Device added successfully");
-                    Assert.Equal(1, context.JobArchive.Count(x => x.ScopeID == "NB-102" && x.JobType == (int)Management.Common.Jobs.JobType.DeleteDevice));
+                    Assert.Equal(new[] { "Device added successfully", "Device updated successfully" }, context.JobArchive.Where(x => x.ScopeID == "NB-101").OrderBy(x => x.ID).Select(x => x.Message).ToList());
+                    Assert.Equal("Device deleted successfully", context.JobArchive.Single(x => x.ScopeID == "NB-102" && x.JobType == (int)Management.Common.Jobs.JobType.DeleteDevice).Message);
                     Assert.Equal(0, context.DeviceState.Single(x => x.ID == deviceID).NumOpenUpdateRequests);
                 }
+                Assert.Equal("Office", SiteVariables("NB-101")["Location"]);
+                Assert.Null(SiteVariables("NB-102"));
             }
         }
 
@@ -212,7 +230,7 @@ namespace Velvenor.ZenveVik.Tests.Core
         }
 
         [Fact]
-        public void ClientDeviceActionIsNotRunOnTheServer()
+        public void ServerDeviceActionRunsOnTheServerAndClientActionDoesNot()
         {
             using (var core = new CoreServer())
             {
@@ -220,17 +238,27 @@ namespace Velvenor.ZenveVik.Tests.Core
                 var deviceActionManager = core.Daemon<IDeviceActionManagerInternal>("deviceActionManager");
                 var typeID = AddNotebookType(db);
                 var deviceID = AddDevice(db, typeID, "NB-201", "00:11:22:33:46:01", null);
-                int actionID;
+                int actionID, serverActionID;
                 using (var context = new ZenveVikEntities(core.ConnectionString))
                 {
                     deviceActionManager.Add(context, new DeviceAction { Name = "Remote", Command = "mstsc /v:%DeviceName%", Context = DeviceActionContext.Client, Type = DeviceActionType.Default, DeviceTypeID = typeID });
+                    deviceActionManager.Add(context, new DeviceAction { Name = "Echo", Command = "echo pinging %DeviceName%", Context = DeviceActionContext.Server, Type = DeviceActionType.Default, DeviceTypeID = typeID });
                     context.SaveChanges();
                     actionID = context.DeviceAction.Single(x => x.Name == "Remote").ID;
+                    serverActionID = context.DeviceAction.Single(x => x.Name == "Echo").ID;
                 }
 
                 // The web console runs client actions on the caller's machine; the server runs
-                // only server actions.
+                // only server actions, through cmd.exe, and keeps their output.
                 Assert.Equal("INVALID_DEVICE_ACTION_CONTEXT", Assert.Throws<EcmServerException>(() => deviceActionManager.ExecDeviceAction(actionID, deviceID, "tester")).ErrorCode);
+                var result = deviceActionManager.ExecDeviceAction(serverActionID, deviceID, "tester");
+                for (var i = 0; i < 100 && result.State == DeviceActionState.Running; i++)
+                {
+                    Thread.Sleep(100);
+                    result = deviceActionManager.GetDeviceActionResult(result.ID);
+                }
+                Assert.Equal(DeviceActionState.Success, result.State);
+                Assert.Equal(new[] { "pinging NB-201" }, result.OutputItems.Where(x => x.Type == OutputType.Output).Select(x => x.Data));
             }
         }
 

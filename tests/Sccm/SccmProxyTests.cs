@@ -36,7 +36,8 @@ namespace Velvenor.ZenveVik.Tests.Sccm
     public class SccmProxyTests : IClassFixture<SiteDatabaseFixture>
     {
         private readonly SiteDatabaseFixture database;
-        // Each test talks to its own in-memory site.
+        // Every server name reaches the one site of the SccmSiteFile setting, which the site database
+        // stand-in reads: the device names here are used by no other test.
         private readonly string siteServer = "site-" + Guid.NewGuid().ToString("N");
 
         public SccmProxyTests(SiteDatabaseFixture database)
@@ -119,10 +120,9 @@ namespace Velvenor.ZenveVik.Tests.Sccm
                 Assert.Equal("SMS_R_User", rule["ResourceClassName"].StringValue);
                 Assert.Equal(2063597569, rule["ResourceID"].IntegerValue);
 
-                // A rule is deleted only when the site database lists it; the database stand-in
-                // lists none, so the call succeeds without a site call and the rule stays.
+                // A rule is deleted when the site database lists it.
                 Assert.True(proxy.DeleteUsersFromCollection("SMS00002", 2063597569));
-                Assert.Single(GetSiteInstance("SMS_Collection.CollectionID='SMS00002'").GetArrayItems("CollectionRules"));
+                Assert.Empty(GetSiteInstance("SMS_Collection.CollectionID='SMS00002'").GetArrayItems("CollectionRules"));
 
                 Assert.Throws<SccmException>(() => proxy.AddUsersToCollection("XYZ00099", 2063597569));
             }

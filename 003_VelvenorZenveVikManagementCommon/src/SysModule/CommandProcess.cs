@@ -19,11 +19,10 @@ namespace Velvenor.ZenveVik.Management.Common.SysModule
                 throw new ArgumentException("command is null or empty");
             }
 
-            bool windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
             var startInfo = new ProcessStartInfo
             {
-                FileName = windows ? "cmd.exe" : "/bin/sh",
-                Arguments = windows ? "/c " + command : "-c \"" + command.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"",
+                FileName = "cmd.exe",
+                Arguments = "/c " + command,
                 UseShellExecute = false,
                 CreateNoWindow = true
             };
