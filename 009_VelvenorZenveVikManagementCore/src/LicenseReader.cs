@@ -62,14 +62,13 @@ namespace Velvenor.ZenveVik.Management.Core
                     bool installDateCreated;
                     DateTime installDate = WriteInstallDate(dbConnection, today, out installDateCreated);
 
-                    if (installDateCreated)
+                    // The device types must be younger than the install date: checked at the start
+                    // that has just written it (a removed InstallData) and at every later one.
+                    DateTime? firstDeviceTypeDate = ReadFirstDeviceTypeDate(dbConnection);
+                    if (firstDeviceTypeDate != null && installDate >= firstDeviceTypeDate)
                     {
-                        DateTime? firstDeviceTypeDate = ReadFirstDeviceTypeDate(dbConnection);
-                        if (firstDeviceTypeDate != null && installDate >= firstDeviceTypeDate)
-                        {
-                            // structure has been corrupted!
-                            throw new Exception("Corrupt data structure found");
-                        }
+                        // structure has been corrupted!
+                        throw new Exception("Corrupt data structure found");
                     }
 
                     DateTime licenseStart = new DateTime(installDate.Year, installDate.Month, installDate.Day);

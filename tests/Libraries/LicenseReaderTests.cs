@@ -61,8 +61,12 @@ namespace Velvenor.ZenveVik.Tests.Libraries
                 context.SaveChanges();
             }
 
-            var ex = Assert.Throws<Exception>(() => Management.Core.LicenseReader.ReadLicenseKey("", connectionString));
-            Assert.Equal("Invalid data structure found, free version can not be started", ex.Message);
+            // Refused at the start that writes the install date, and at the next one.
+            for (int start = 0; start < 2; start++)
+            {
+                var ex = Assert.Throws<Exception>(() => Management.Core.LicenseReader.ReadLicenseKey("", connectionString));
+                Assert.Equal("Invalid data structure found, free version can not be started", ex.Message);
+            }
         }
 
         [Fact]
