@@ -1,7 +1,9 @@
 // Stand-in for the views and tables of the SCCM site database (SQL Server can't be had here): answers
-// the reads 012 makes of a device's resource ID, direct collection rules, direct memberships, collections
-// by type and primary users, computed from the site the SDK stand-in writes to the file of the appSetting
-// SccmSiteFile. A query is known by the tables it reads; every other query has no answer.
+// the reads 012 makes of a device's resource ID, direct collection rules, direct memberships, a device in
+// a collection, the members of the collections of a type, collections by type, primary users and the
+// user list, computed from the site the SDK stand-in writes to the file of the appSetting SccmSiteFile.
+// A collection's members are the resources its direct rules name. A query is known by the tables it
+// reads; every other query has no answer.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -45,6 +47,12 @@ namespace SqlServerStandIn
             var collections = instances.Where(x => Same(x["__CLASS"], "SMS_Collection")).ToList();
             var rules = collections.SelectMany(c => ((IEnumerable<Dictionary<string, object>>)Value(c, "CollectionRules") ?? new Dictionary<string, object>[0])
                 .Where(r => Same(r["__CLASS"], "SMS_CollectionRuleDirect")).Select(r => new { Collection = c, Rule = r })).ToList();
+            // ResourceType 5: a device by its name, 4: a user by its unique name.
+            var users = instances.Where(x => Same(x["__CLASS"], "SMS_R_User")).ToList();
+            var members = rules.SelectMany(x => devices.Where(d => Same(x.Rule["ResourceClassName"], "SMS_R_System") && Same(d["ResourceID"], x.Rule["ResourceID"]))
+                .Select(d => new { x.Collection, ResourceID = d["ResourceID"], ResourceType = (byte)5, Name = d["NetbiosName"] })
+                .Concat(users.Where(u => Same(x.Rule["ResourceClassName"], "SMS_R_User") && Same(u["ResourceID"], x.Rule["ResourceID"]))
+                .Select(u => new { x.Collection, ResourceID = u["ResourceID"], ResourceType = (byte)4, Name = u["UniqueUserName"] }))).ToList();
 
             switch (tables)
             {
@@ -61,30 +69,42 @@ namespace SqlServerStandIn
                         .Select(x => new[] { x.Collection["CollectionID"], x.Rule["ResourceID"], Value(x.Rule, "RuleName") }));
                 case "v_collection,v_fullcollectionmembership":
                     if (!Regex.IsMatch(text, @"IsDirect\s*=\s*1"))
-                        return null;
+                        return Result(new[] { "CollectionID", "ResourceID", "ResourceType", "Name" }, members.Where(x => Same(x.Collection["CollectionType"], Parameter(parameters, "collectionType")))
+                            .Select(x => new[] { x.Collection["CollectionID"], x.ResourceID, x.ResourceType, x.Name }));
                     return Result(new[] { "CollectionID", "CollectionType", "Name" }, rules
                         .Where(x => Same(x.Rule["ResourceClassName"], "SMS_R_System") && devices.Any(d => Same(d["ResourceID"], x.Rule["ResourceID"]) && Same(d["NetbiosName"], Parameter(parameters, "deviceName"))))
                         .Select(x => new[] { x.Collection["CollectionID"], x.Collection["CollectionType"], x.Collection["Name"] }));
+                case "v_fullcollectionmembership":
+                    return Result(new[] { "CollectionID", "DeviceResourceID", "DeviceName" }, members.Where(x => Same(x.ResourceType, Parameter(parameters, "resourceType")) &&
+                        Same(x.Name, Parameter(parameters, "deviceName")) && Same(x.Collection["CollectionID"], Parameter(parameters, "collectionID")))
+                        .Select(x => new[] { x.Collection["CollectionID"], x.ResourceID, x.Name }));
                 case "v_collection":
                     return Result(new[] { "CollectionID", "Name" }, collections.Where(x => Same(x["CollectionType"], Parameter(parameters, "collectionType")))
                         .Select(x => new[] { x["CollectionID"], x["Name"] }));
                 case "usermachinerelation,usermachinetyperelation,v_r_system,v_r_user":
-                    return PrimaryUsers(instances, devices, parameters);
+                    return PrimaryUsers(users, devices, instances, parameters, false);
+                case "usermachinerelation,usermachinetyperelation,v_r_system,v_r_user,v_ra_user_usergroupname,v_ra_user_userouname":
+                    return PrimaryUsers(users, devices, instances, parameters, true);
             }
             return null;
         }
 
         /// <summary>
         /// Active primary (type 1) relationships: by user, the devices (the user need not be known); by
-        /// device name (its latest record below 2097152000) or for all devices, the known users.
+        /// device name (its latest record below 2097152000) or for all devices, the known users. The user
+        /// list is every user with the names of its primary devices joined with commas (the site holds no
+        /// OU and no group names).
         /// </summary>
-        private static SiteDatabaseResult PrimaryUsers(List<Dictionary<string, object>> instances, List<Dictionary<string, object>> devices, IDictionary<string, object> parameters)
+        private static SiteDatabaseResult PrimaryUsers(List<Dictionary<string, object>> users, List<Dictionary<string, object>> devices, List<Dictionary<string, object>> instances, IDictionary<string, object> parameters, bool userList)
         {
-            var users = instances.Where(x => Same(x["__CLASS"], "SMS_R_User")).ToList();
             var relations = from relation in instances
                             where Same(relation["__CLASS"], "SMS_UserMachineRelationship") && (bool)relation["IsActive"] && ((int[])relation["Types"]).Contains(1)
                             join device in devices on relation["ResourceId"] equals device["ResourceID"]
                             select new { Relation = relation, Device = device };
+            if (userList)
+                return Result(new[] { "UserResourceID", "FullName", "UserName", "DomainName", "UniqueUserName", "UserOUPath", "GroupMembershipNames", "PrimaryDeviceNames" }, users
+                    .Select(u => new { User = u, Devices = relations.Where(x => Same(x.Relation["UniqueUserName"], u["UniqueUserName"])).Select(x => x.Device["NetbiosName"]).ToList() })
+                    .Select(x => new[] { x.User["ResourceID"], x.User["FullUserName"], x.User["UserName"], x.User["WindowsNTDomain"], x.User["UniqueUserName"], null, null, x.Devices.Any() ? string.Join(",", x.Devices) : null }));
             if (parameters.ContainsKey("UniqueUserName"))
                 return Result(new[] { "DeviceID", "DeviceName", "UserName" }, relations.Where(x => Same(x.Relation["UniqueUserName"], parameters["UniqueUserName"]))
                     .Select(x => new[] { x.Device["ResourceID"], x.Device["NetbiosName"], x.Relation["UniqueUserName"] }));

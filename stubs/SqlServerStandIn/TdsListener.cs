@@ -277,17 +277,18 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// COLMETADATA and ROW tokens: int columns as INTN, the others as NVARCHAR.
+        /// COLMETADATA and ROW tokens: int columns as INTN, byte columns as INTN of one byte (tinyint), the
+        /// others as NVARCHAR.
         /// </summary>
         private static void WriteRows(Stream stream, SiteDatabaseResult result)
         {
-            var isInt = result.Columns.Select((x, i) => result.Rows.Any(row => row[i] is int)).ToArray();
+            var intSizes = result.Columns.Select((x, i) => result.Rows.Select(row => row[i] is int ? 4 : row[i] is byte ? 1 : 0).DefaultIfEmpty().Max()).ToArray();
             stream.WriteByte(0x81);
             stream.Write(BitConverter.GetBytes((ushort)result.Columns.Length), 0, 2);
             for (var i = 0; i < result.Columns.Length; i++)
             {
                 stream.Write(new byte[] { 0, 0, 0, 0, 1, 0 }, 0, 6);
-                var typeInfo = isInt[i] ? new byte[] { 0x26, 4 } : new byte[] { 0xE7, 0x40, 0x1F, 0x09, 0x04, 0xD0, 0x00, 0x34 };
+                var typeInfo = intSizes[i] > 0 ? new byte[] { 0x26, (byte)intSizes[i] } : new byte[] { 0xE7, 0x40, 0x1F, 0x09, 0x04, 0xD0, 0x00, 0x34 };
                 stream.Write(typeInfo, 0, typeInfo.Length);
                 var name = Unicode(result.Columns[i]);
                 stream.Write(name, 0, name.Length);
@@ -297,7 +298,7 @@ namespace SqlServerStandIn
                 stream.WriteByte(0xD1);
                 for (var i = 0; i < row.Length; i++)
                 {
-                    var value = isInt[i] ? (row[i] == null ? new byte[] { 0 } : new byte[] { 4 }.Concat(BitConverter.GetBytes((int)row[i])).ToArray())
+                    var value = intSizes[i] > 0 ? (row[i] == null ? new byte[] { 0 } : new[] { (byte)intSizes[i] }.Concat(row[i] is byte ? new[] { (byte)row[i] } : BitConverter.GetBytes((int)row[i])).ToArray())
                         : row[i] == null ? new byte[] { 0xFF, 0xFF } : BitConverter.GetBytes((ushort)Encoding.Unicode.GetByteCount((string)row[i])).Concat(Encoding.Unicode.GetBytes((string)row[i])).ToArray();
                     stream.Write(value, 0, value.Length);
                 }

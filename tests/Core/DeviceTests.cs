@@ -118,6 +118,26 @@ namespace Velvenor.ZenveVik.Tests.Core
         }
 
         /// <summary>
+        /// Reads from the product database until the wanted value comes (at most about 10 s) and gives
+        /// the last value read.
+        /// </summary>
+        internal static T ReadUntil<T>(string connectionString, Func<ZenveVikEntities, T> read, T wanted)
+        {
+            for (var i = 0; ; i++)
+            {
+                using (var context = new ZenveVikEntities(connectionString))
+                {
+                    var value = read(context);
+                    if (Equals(value, wanted) || i == 100)
+                    {
+                        return value;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
         /// The machine variables of the device of that name in the configuration manager stand-in,
         /// null when there is no such device.
         /// </summary>
@@ -259,6 +279,57 @@ namespace Velvenor.ZenveVik.Tests.Core
                 }
                 Assert.Equal(DeviceActionState.Success, result.State);
                 Assert.Equal(new[] { "pinging NB-201" }, result.OutputItems.Where(x => x.Type == OutputType.Output).Select(x => x.Data));
+            }
+        }
+
+        [Fact]
+        public void StagedDeviceIsFoundInItsCollectionAndWaitsForStaging()
+        {
+            using (var core = new CoreServer())
+            {
+                var db = core.Daemon<IDBManager>("dbManager");
+                var stagingManager = core.Daemon<IStagingManagerInternal>("stagingManager");
+                var deviceID = AddDevice(db, AddNotebookType(db), "ST-001", "00:11:22:33:47:01", null);
+
+                // The device type's staging collection, made in the configuration manager stand-in.
+                var connection = new WqlConnectionManager(new SmsNamedValuesDictionary());
+                connection.Connect(ConfigurationManager.AppSettings["CMWmiHostName"]);
+                var collection = connection.CreateInstance("SMS_Collection");
+                collection["CollectionID"].StringValue = "ZV100001";
+                collection["Name"].StringValue = "Staging Notebook";
+                collection["CollectionType"].IntegerValue = 2;
+                collection.Put();
+                WaitForJobs(core.ConnectionString);
+
+                stagingManager.StageDevices(new[] { deviceID }, false, false, "tester");
+                Func<ZenveVikEntities, StagingState> state = context => (StagingState)context.StagingState.Single(x => x.ID == deviceID).State;
+                Assert.Equal(StagingState.WaitingForCollectionMembership, ReadUntil(core.ConnectionString, state, StagingState.WaitingForCollectionMembership));
+
+                // Switched on again, the staging thread checks the membership at once.
+                stagingManager.Enabled = false;
+                stagingManager.Enabled = true;
+                Assert.Equal(StagingState.WaitingForStaging, ReadUntil(core.ConnectionString, state, StagingState.WaitingForStaging));
+            }
+        }
+
+        [Fact]
+        public void PrimaryUserGivenByTheJobIsImported()
+        {
+            using (var core = new CoreServer())
+            {
+                var db = core.Daemon<IDBManager>("dbManager");
+                var device = db.CreateDeviceTemplate(AddNotebookType(db));
+                device.Name = "PU-001";
+                device.MacAddress = "00:11:22:33:48:01";
+                device.PrimaryUsers.Add(new Management.Common.Users.UserInfo { UniqueUserName = @"ZV\pu001" });
+                var deviceID = db.AddDevice(device, false, null);
+                WaitForJobs(core.ConnectionString);
+
+                // The importer reads the user list as it starts.
+                var userImporter = core.Daemon<UserImporter>("userImporter");
+                userImporter.Stop();
+                userImporter.Start();
+                Assert.Equal(deviceID, ReadUntil(core.ConnectionString, context => context.UserDeviceRelation.Where(x => x.User.UniqueUserName == @"ZV\pu001").Select(x => x.DeviceID).FirstOrDefault(), deviceID));
             }
         }
 
