@@ -20,9 +20,8 @@ namespace Velvenor.ZenveVik.Management.Core
 
 
         /// <summary>
-        /// Gives one entry per dictionary key, in the dictionary's order. The device ids in the
-        /// values and the authorized devices are ignored, so every entry has an empty
-        /// PrimaryDeviceNames list.
+        /// Gives one entry per dictionary key, in the dictionary's order. PrimaryDeviceNames names
+        /// the user's devices found among authorizedDeviceInfos, as UserSummaryStateFactory does.
         /// </summary>
         public ICollection<UserPrimaryDeviceAllocationSummaryState> CreateUserPrimaryDeviceAllocationSummaryState(WindowsIdentity identity, IDictionary<int, List<int>> userPrimaryDeviceAllocations,
                                                                                                                    IEnumerable<DeviceInfo> authorizedDeviceInfos)
@@ -50,7 +49,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     SoftwareSummaryState = Common.Software.SoftwareSummaryState.NotApplicable,
                     WindowsUpdateComplianceStateCompany = Common.WindowsUpdates.WindowsUpdateComplianceState.Unknown
                 },
-                PrimaryDeviceNames = new List<string>()
+                PrimaryDeviceNames = x.Value.Join(authorizedDeviceInfos, a => a, b => b.ID, (a, b) => b.Name).ToList()
             }).ToList();
         }
     }

@@ -1,7 +1,8 @@
 -- Product database of ZenveVik Management on SQLite, revision 144 (the revision ZenveVikServer
 -- expects). Makes a new database: tables, link tables, the Revision row, the permission catalogue
 -- with the built-in Administrator role and profile, and the v_* views that
--- Model/ZenveVikEntities.ssdl maps.
+-- Model/ZenveVikEntities.ssdl maps. The built-in profile holds the groups All devices, All users
+-- and All software collections, which every item meets.
 --   sqlite3 zenvevik.db < ZenveVik.sql
 -- Link tables (no entity of their own): ProfileDeviceGroup, ProfileUserGroup,
 -- ProfileSoftwareCollectionGroup, RolePermission.
@@ -410,6 +411,10 @@ INSERT INTO Revision (Date, RevisionNumber) VALUES (CURRENT_TIMESTAMP, 144);
 -- 1) are named as the Action of each operation of IWcfDaemon, web console permissions (Type 2) as
 -- its controllers map them. The profile's limits are those the Free edition uses when it finds no
 -- profile (0 = no limit).
+-- The profile reaches every device, device type, user and software collection type through one
+-- group of each kind whose condition every item meets: a device name, a user's UniqueUserName and
+-- a software label of either collection type (flags 3) matching '.*'; the built-in profile can't be
+-- changed, so these groups ship with it.
 INSERT INTO Permission (Name, Type) VALUES
 ('GetServerState', 1), ('GetLicenseInfo', 1), ('GetVersionInfo', 1), ('ListJobs', 1),
 ('ListArchivedJobs', 1), ('StartWorkerThreadPool', 1), ('StopWorkerThreadPool', 1),
@@ -466,6 +471,17 @@ INSERT INTO RolePermission (RoleID, PermissionID) SELECT r.ID, p.ID FROM Role r 
 INSERT INTO Profile (Name, ADGroupSID, BuiltIn, RoleID, StagingDoubleAcknowledge, StagingLimit, StagingLimitWarning,
     SWAssignmentDeviceLimit, SWAssignmentDeviceLimitWarning, SWAssignmentUserLimit, SWAssignmentUserLimitWarning)
 SELECT 'Administrators', 'S-1-5-32-544', 1, ID, 1, 0, 5, 0, 10, 0, 10 FROM Role WHERE Name = 'Administrator';
+INSERT INTO DeviceGroup (Name) VALUES ('All devices');
+INSERT INTO Condition (DeviceGroupID, Pattern, Type) SELECT ID, '.*', 5 FROM DeviceGroup WHERE Name = 'All devices';
+INSERT INTO UserGroup (Name) VALUES ('All users');
+INSERT INTO UserCondition (UserGroupID, Attribute, Pattern) SELECT ID, 'UniqueUserName', '.*' FROM UserGroup WHERE Name = 'All users';
+INSERT INTO SoftwareCollectionGroup (Name) VALUES ('All software collections');
+INSERT INTO SoftwareCollectionCondition (SoftwareCollectionGroupID, CollectionType, Pattern)
+SELECT ID, 3, '.*' FROM SoftwareCollectionGroup WHERE Name = 'All software collections';
+INSERT INTO ProfileDeviceGroup (ProfileID, DeviceGroupID) SELECT p.ID, g.ID FROM Profile p CROSS JOIN DeviceGroup g WHERE p.Name = 'Administrators' AND g.Name = 'All devices';
+INSERT INTO ProfileUserGroup (ProfileID, UserGroupID) SELECT p.ID, g.ID FROM Profile p CROSS JOIN UserGroup g WHERE p.Name = 'Administrators' AND g.Name = 'All users';
+INSERT INTO ProfileSoftwareCollectionGroup (ProfileID, SoftwareCollectionGroupID)
+SELECT p.ID, g.ID FROM Profile p CROSS JOIN SoftwareCollectionGroup g WHERE p.Name = 'Administrators' AND g.Name = 'All software collections';
 
 -- Group membership. A group reaches an item when the group has conditions and every one of them
 -- holds for the item (patterns: case-insensitive .NET regular expressions, unanchored). A group

@@ -1,7 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Security.Principal;
 using Velvenor.ZenveVik.Management.Common.Permissions;
 using Velvenor.ZenveVik.Management.Core;
+using Velvenor.ZenveVik.Management.DataAccess;
+using Velvenor.ZenveVik.Management.Sccm;
 using Xunit;
+using Role = Velvenor.ZenveVik.Management.Common.Permissions.Role;
 
 namespace Velvenor.ZenveVik.Tests.Core
 {
@@ -12,6 +17,28 @@ namespace Velvenor.ZenveVik.Tests.Core
     [Collection("Core")]
     public class PermissionTests
     {
+        /// <summary>
+        /// A caller in the built-in Windows group Administrators, holding what the Free reader
+        /// grants it.
+        /// </summary>
+        private static WindowsIdentity FreeAdministrator(CoreServer core)
+        {
+            var granted = new FreePermissionProfileAssignmentReader(core.ConnectionString).ListPermissionProfileAssignments("admin", new[] { "S-1-5-32-544" }, PermissionType.Service);
+            return CoreServer.Caller(granted.First().ProfileIDs, granted.Select(x => x.PermissionName).ToArray());
+        }
+
+        /// <summary>
+        /// A user as the user import stores it (the import always writes the group names).
+        /// </summary>
+        private static void AddUser(CoreServer core, int resourceID, string uniqueUserName)
+        {
+            using (var context = new ZenveVikEntities(core.ConnectionString))
+            {
+                context.User.Add(new User { ResourceID = resourceID, UniqueUserName = uniqueUserName, GroupMembershipNames = "Domain Users" });
+                context.SaveChanges();
+            }
+        }
+
         [Fact]
         public void FreeReaderGrantsBuiltInAdministratorsTheServicePermissionsOfTheEdition()
         {
@@ -55,6 +82,57 @@ namespace Velvenor.ZenveVik.Tests.Core
                 var caller = CoreServer.Caller(new[] { 1 }, "ListUsers", "ListUserInfos");
                 Assert.Empty(((IUserReader)userManager).ListUsers(caller).Items);
                 Assert.Empty(((IUserInfoReader)userManager).ListUserInfos(caller).Items);
+            }
+        }
+
+        [Fact]
+        public void FreeBuiltInAdministratorListsNewDevicesAndUsers()
+        {
+            using (var core = new CoreServer())
+            {
+                var db = core.Daemon<IDBManager>("dbManager");
+                DeviceTests.AddDevice(db, DeviceTests.AddNotebookType(db), "NB-001", "00:11:22:33:44:01", null);
+                AddUser(core, 21, @"LAB\alice");
+
+                var caller = FreeAdministrator(core);
+                var userManager = core.Daemon<IUserManagerInternal>("userManager");
+                Assert.Equal(new[] { "NB-001" }, db.ListDeviceInfos(caller, null).Items.Select(x => x.Name));
+                Assert.Equal(new[] { 21 }, userManager.ListUsers(caller).Items.Select(x => x.ResourceID));
+                Assert.Equal(new[] { 21 }, userManager.ListUserInfos(caller).Items.Select(x => x.ResourceID));
+            }
+        }
+
+        [Fact]
+        public void FreeUpdateUserKeepsDropsAndAddsPrimaryDevices()
+        {
+            using (var core = new CoreServer())
+            {
+                var db = core.Daemon<IDBManager>("dbManager");
+                var typeID = DeviceTests.AddNotebookType(db);
+                var names = new[] { "PC-001", "PC-002", "PC-003" };
+                for (var i = 0; i < names.Length; i++)
+                {
+                    DeviceTests.AddDevice(db, typeID, names[i], "00:11:22:33:55:0" + i, null);
+                }
+                DeviceTests.WaitForJobs(core.ConnectionString);
+                AddUser(core, 22, @"LAB\bob");
+                var caller = FreeAdministrator(core);
+                var userManager = core.Daemon<IUserManagerInternal>("userManager");
+                var bob = userManager.GetUser(22, caller);
+                bob.PrimaryDeviceNames = new List<string> { "PC-001", "PC-002" };
+                userManager.UpdateUser(bob, caller);
+
+                // Keeps PC-002, drops PC-001, adds PC-003.
+                bob = userManager.GetUser(22, caller);
+                bob.PrimaryDeviceNames = new List<string> { "PC-002", "PC-003" };
+                userManager.UpdateUser(bob, caller);
+
+                using (var context = new ZenveVikEntities(core.ConnectionString))
+                {
+                    Assert.Equal(new[] { "PC-002", "PC-003" }, context.UserDeviceRelation.Where(x => x.UserResourceID == 22).Select(x => x.Device.Name).OrderBy(x => x).ToList());
+                }
+                var sccmProxy = core.Daemon<ISccmProxy>("sccmProxy");
+                Assert.Equal(new[] { "PC-002", "PC-003" }, names.Where(x => sccmProxy.ListPrimaryUsers(x).Any(u => u.UniqueUserName == @"LAB\bob")));
             }
         }
     }

@@ -93,8 +93,8 @@ namespace Velvenor.ZenveVik.Tests.DataAccess
             var infos = context.v_DeviceInfo.OrderBy(x => x.ID).ToList();
 
             Assert.Equal(3, infos.Count);
-            Assert.Equal("Carbon PCs", infos[0].DeviceGroups);
-            Assert.Equal("", infos[1].DeviceGroups);
+            Assert.Equal("All devices\tCarbon PCs", infos[0].DeviceGroups);
+            Assert.Equal("All devices", infos[1].DeviceGroups);
             Assert.Equal("Laptop", infos[0].DeviceTypeName);
             Assert.Equal(new[] { "Model", "Model", "X1 Carbon", "0", "1" }, infos[0].DeviceVariableAssignmentInfos.Split('\t').Skip(2));
             Assert.Equal(2, context.v_EnumValue.Single().NumAssignments);
