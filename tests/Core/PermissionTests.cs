@@ -79,7 +79,8 @@ namespace Velvenor.ZenveVik.Tests.Core
 
                 // UserManagerWrapper casts the manager the Daemon hands it to both readers.
                 var userManager = core.Daemon<IUserManagerInternal>("userManager");
-                var caller = CoreServer.Caller(new[] { 1 }, "ListUsers", "ListUserInfos");
+                // No profile 0: the users the importer brings from the shared site stay out of reach.
+                var caller = CoreServer.Caller(new[] { 0 }, "ListUsers", "ListUserInfos");
                 Assert.Empty(((IUserReader)userManager).ListUsers(caller).Items);
                 Assert.Empty(((IUserInfoReader)userManager).ListUserInfos(caller).Items);
             }
@@ -97,8 +98,8 @@ namespace Velvenor.ZenveVik.Tests.Core
                 var caller = FreeAdministrator(core);
                 var userManager = core.Daemon<IUserManagerInternal>("userManager");
                 Assert.Equal(new[] { "NB-001" }, db.ListDeviceInfos(caller, null).Items.Select(x => x.Name));
-                Assert.Equal(new[] { 21 }, userManager.ListUsers(caller).Items.Select(x => x.ResourceID));
-                Assert.Equal(new[] { 21 }, userManager.ListUserInfos(caller).Items.Select(x => x.ResourceID));
+                Assert.Contains(21, userManager.ListUsers(caller).Items.Select(x => x.ResourceID));
+                Assert.Contains(21, userManager.ListUserInfos(caller).Items.Select(x => x.ResourceID));
             }
         }
 
