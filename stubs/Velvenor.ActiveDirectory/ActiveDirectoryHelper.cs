@@ -12,6 +12,11 @@ namespace Velvenor.ActiveDirectory
         public string Name { get; set; }
 
         public string Sid { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 
     public static class ActiveDirectoryHelper
