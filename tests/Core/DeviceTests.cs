@@ -225,8 +225,9 @@ namespace Velvenor.ZenveVik.Tests.Core
                 {
                     Assert.Equal(new[] { "Device added successfully", "Device updated successfully" }, context.JobArchive.Where(x => x.ScopeID == "NB-101").OrderBy(x => x.ID).Select(x => x.Message).ToList());
                     Assert.Equal("Device deleted successfully", context.JobArchive.Single(x => x.ScopeID == "NB-102" && x.JobType == (int)Management.Common.Jobs.JobType.DeleteDevice).Message);
-                    Assert.Equal(0, context.DeviceState.Single(x => x.ID == deviceID).NumOpenUpdateRequests);
                 }
+                // The request is closed by a completion handler that runs after the job leaves the queue.
+                Assert.Equal(0, ReadUntil(core.ConnectionString, context => context.DeviceState.Single(x => x.ID == deviceID).NumOpenUpdateRequests, 0));
                 Assert.Equal("Office", SiteVariables("NB-101")["Location"]);
                 Assert.Null(SiteVariables("NB-102"));
             }
