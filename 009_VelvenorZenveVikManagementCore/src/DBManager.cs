@@ -292,7 +292,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     var handlePrimaryUsers = primaryUsers != null
                         && (primaryUsers.Except(oldPrimaryUsers, StringComparer.InvariantCultureIgnoreCase).Any() || oldPrimaryUsers.Except(primaryUsers, StringComparer.InvariantCultureIgnoreCase).Any());
 
-                    OpenUpdateRequest(entity.DeviceState, false);
+                    OpenUpdateRequest(context, entity.DeviceState, false);
                     context.SaveChanges();
 
                     if (handlePrimaryUsers)
@@ -446,7 +446,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     entity.SMBiosGuid = exchangeEntity.SMBiosGuid;
                     RemoveDevice(context, exchangeEntity);
                     stagingManager.ResetState(entity.ID, context);
-                    OpenUpdateRequest(entity.DeviceState, stageDeviceAfterReplacement);
+                    OpenUpdateRequest(context, entity.DeviceState, stageDeviceAfterReplacement);
                     context.SaveChanges();
 
                     var jobData = new ReplaceDeviceJobData(entity.Name, exchangeDeviceName, entity.MacAddress, entity.SMBiosGuid, CreateDeviceVariableItems(device.DeviceVariableAssignments), collectionIDs, device.PrimaryUsers.Select(x => x.UniqueUserName).ToList(), refreshAllSystemCollection);
@@ -508,7 +508,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         WriteDeviceVariableAssignments(context, entity, assignments, ListDeviceVariables(context, sourceDevice.DeviceTypeID));
                     }
 
-                    OpenUpdateRequest(entity.DeviceState, stage);
+                    OpenUpdateRequest(context, entity.DeviceState, stage);
                     context.SaveChanges();
 
                     var jobData = new ApplyConfigDeviceJobData(entity.Name, CreateDeviceVariableItems(assignments), variablesToDelete, collectionIDs, null);
@@ -551,7 +551,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     entity.MacAddress = device.MacAddress;
                     entity.SMBiosGuid = device.SMBiosGuid;
                     stagingManager.ResetState(entity.ID, context);
-                    OpenUpdateRequest(entity.DeviceState, stageAfterModification);
+                    OpenUpdateRequest(context, entity.DeviceState, stageAfterModification);
                     context.SaveChanges();
 
                     var jobData = new ModifyMacGuidDeviceJobData(entity.Name, entity.MacAddress, entity.SMBiosGuid, CreateDeviceVariableItems(storedDevice.DeviceVariableAssignments), collectionIDs, storedDevice.PrimaryUsers.Select(x => x.UniqueUserName).ToList(), refreshAllSystemCollection);
@@ -593,7 +593,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     using (var context = new ZenveVikEntities(dbConnection))
                     {
                         var entity = context.Device.Include("DeviceState").Single(x => x.ID == deviceID);
-                        OpenUpdateRequest(entity.DeviceState, false);
+                        OpenUpdateRequest(context, entity.DeviceState, false);
                         context.SaveChanges();
 
                         var jobData = new AddDeviceJobData(entity.Name, entity.MacAddress, entity.SMBiosGuid, CreateDeviceVariableItems(device.DeviceVariableAssignments), null, false, device.PrimaryUsers.Select(x => x.UniqueUserName).ToList(), true, refreshAllSystemCollection);
@@ -894,7 +894,8 @@ namespace Velvenor.ZenveVik.Management.Core
                         return;
                     }
 
-                    deviceState.NumOpenUpdateRequests = Math.Max(0, deviceState.NumOpenUpdateRequests - 1);
+                    context.Database.ExecuteSqlCommand("UPDATE DeviceState SET NumOpenUpdateRequests = NumOpenUpdateRequests - 1 WHERE ID = {0} AND NumOpenUpdateRequests > 0", deviceState.ID);
+                    context.Entry(deviceState).Reload();
                     if (!jobResult.Success)
                     {
                         deviceState.NumUpdateRequestsFailed++;
@@ -1163,7 +1164,7 @@ namespace Velvenor.ZenveVik.Management.Core
                         foreach (var deviceEntity in deviceEntities)
                         {
                             var deviceState = context.DeviceState.Single(x => x.ID == deviceEntity.ID);
-                            OpenUpdateRequest(deviceState, false);
+                            OpenUpdateRequest(context, deviceState, false);
                             var items = context.DeviceVariableAssignment.Where(x => x.DeviceID == deviceEntity.ID)
                                 .Select(x => new { x.DeviceVariable.VariableName, x.Value }).ToList()
                                 .Union(addedVariableEntities.Select(x => new { x.VariableName, Value = deviceType.DeviceVariables.First(y => y.VariableName == x.VariableName).StringDefaultValue }))
@@ -1433,9 +1434,10 @@ namespace Velvenor.ZenveVik.Management.Core
             }
         }
 
-        private static void OpenUpdateRequest(DataAccess.DeviceState deviceState, bool stageAfterUpdate)
+        private static void OpenUpdateRequest(ZenveVikEntities context, DataAccess.DeviceState deviceState, bool stageAfterUpdate)
         {
-            deviceState.NumOpenUpdateRequests++;
+            // Counted by the database itself, so that a request closed meanwhile by a finished job is not lost.
+            context.Database.ExecuteSqlCommand("UPDATE DeviceState SET NumOpenUpdateRequests = NumOpenUpdateRequests + 1 WHERE ID = {0}", deviceState.ID);
             deviceState.StageDeviceAfterCreation |= stageAfterUpdate;
         }
 
