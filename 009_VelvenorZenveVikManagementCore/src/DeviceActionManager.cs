@@ -191,9 +191,6 @@ namespace Velvenor.ZenveVik.Management.Core
                         throw new EcmServerException("START_DEVICE_ACTION_FAILED");
                     }
 
-                    process.BeginOutputReadLine();
-                    process.BeginErrorReadLine();
-
                     var timer = new Timer(TimerElapsed, process.Id, deviceActionTimeout, new TimeSpan(0L));
                     var processItem = new ProcessItem
                     {
@@ -206,6 +203,10 @@ namespace Velvenor.ZenveVik.Management.Core
                     {
                         processItems.Add(processItem);
                     }
+
+                    // read the output once the process is known, so that a quick command's output is kept
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
 
                     var result = CreateDeviceActionResult(entityResult);
                     Log.DebugFormat("ExecDeviceAction done, ProcessID='{0}' Command='{1}' Timeout='{2}' ",
