@@ -113,7 +113,7 @@ namespace Velvenor.ZenveVik.Management.Common
                 bool endQuoteFound = false;
                 if (secondQuoteIndex >= 0)
                 {
-                    while (!endQuoteFound)
+                    while (!endQuoteFound && secondQuoteIndex >= 0)
                     {
                         if (secondQuoteIndex < value.Length - 1)
                         {
@@ -145,7 +145,7 @@ namespace Velvenor.ZenveVik.Management.Common
                     var part3 = value.Substring(secondQuoteIndex + 1, value.Length - (secondQuoteIndex + 1));
                     value = part1 + part2 + part3;
                 }
-                firstQuoteIndex = value.IndexOf(actualSequence, firstQuoteIndex + actualSequence.Length, StringComparison.InvariantCultureIgnoreCase);
+                firstQuoteIndex = value.IndexOf(actualSequence, Math.Min(firstQuoteIndex + actualSequence.Length, value.Length), StringComparison.InvariantCultureIgnoreCase);
             }
 
             return value;
@@ -245,7 +245,7 @@ namespace Velvenor.ZenveVik.Management.Common
                     var part1 = value.Substring(0, operatorIndex);
                     var part2 = value.Substring(operatorIndex + keySequence.Length, value.Length - (operatorIndex + keySequence.Length));
                     value = part1.Trim() + keySequence + part2.Trim();
-                    operatorIndex = value.IndexOf(keySequence, part1.Length + keySequence.Length, StringComparison.InvariantCultureIgnoreCase);
+                    operatorIndex = value.IndexOf(keySequence, part1.Trim().Length + keySequence.Length, StringComparison.InvariantCultureIgnoreCase);
                 }
             }
             return value;

@@ -39,6 +39,17 @@ namespace Velvenor.ZenveVik.Tests.Common
         }
 
         [Fact]
+        public void UnclosedQuotesAndSpacedOperatorsAreParsed()
+        {
+            SearchConditionExpression result = null;
+            var parse = new System.Threading.Thread(() => result = UserSearchConditionArgumentParser.Instance.Parse("name='it's")) { IsBackground = true };
+            parse.Start();
+            Assert.True(parse.Join(5000));
+            Assert.Equal("'it's", result.Filters.Single().Value);
+            Assert.Equal("smith", UserSearchConditionArgumentParser.Instance.Parse("name   = smith").Filters.Single().Value);
+        }
+
+        [Fact]
         public void EmptyOrBlankSearchLinesAreRefused()
         {
             Assert.Throws<ArgumentException>(() => UserSearchConditionArgumentParser.Instance.Parse(""));
