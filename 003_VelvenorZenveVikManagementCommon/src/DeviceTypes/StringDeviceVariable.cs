@@ -121,8 +121,9 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceTypes
             // same bound.
             if (!string.IsNullOrEmpty(value) && value.Length > 4000) { return false; }
 
-            // A required but empty value skips the pattern and passes through here, so Required
-            // alone does not reject empty input.
+            // A required but empty value is rejected here, before the pattern is checked.
+            if (Required && string.IsNullOrEmpty(value)) { return false; }
+
             if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(ValidationPattern))
             {
                 // The pattern is unanchored unless it contains ^ and $, so a partial match is
