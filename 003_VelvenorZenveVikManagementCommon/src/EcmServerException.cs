@@ -41,14 +41,20 @@ namespace Velvenor.ZenveVik.Management.Common
             ErrorCode = errorCode;
         }
 
+        protected EcmServerException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ErrorCode = info.GetString("ErrorCode");
+        }
+
         /// <summary>
         /// Gets the error code.
         /// </summary>
         public string ErrorCode { get; private set; }
 
         /// <summary>
-        /// ErrorCode is added to the serialized data, but no serialization constructor reads it
-        /// back.
+        /// ErrorCode is added to the serialized data and read back by the serialization
+        /// constructor.
         /// </summary>
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
