@@ -87,15 +87,15 @@ namespace Velvenor.ZenveVik.Management.Common
             {
                 success = true;
 
-                // Rounds value up to the next power of two and shifts right by two, giving the
-                // loop bound. Example: value 12 gives 16 >> 2 = 4, so bits 1 to 3 are checked.
-                var currentvalue = Convert.ToInt32(Math.Pow(2, Math.Ceiling(Math.Log(value) / Math.Log(2)))) >> 2;
-                var currentflagindex = 1;
+                // The loop runs until no set bits remain above the current index. Example: value 12
+                // gives bits 0 to 3 checked.
+                var currentvalue = value;
+                var currentflagindex = 0;
 
                 // check if all flags that are set are actual flags belonging to this enum
                 do
                 {
-                    // Starts at bit 1, so bit 0 (value 1) is never checked.
+                    // Starts at bit 0 (value 1).
                     int flagvalue = 1 << currentflagindex;
 
                     if ((value & flagvalue) != 0)
@@ -107,7 +107,7 @@ namespace Velvenor.ZenveVik.Management.Common
                     }
 
                     currentflagindex++;
-                } while (currentvalue > currentflagindex);
+                } while (currentflagindex < 32 && (currentvalue >> currentflagindex) != 0);
             }
 
             return success;
