@@ -56,16 +56,15 @@ namespace Velvenor.ZenveVik.Management.Common
                 return false;
             }
 
-            // Names compare case-insensitively, but GetHashCode uses the case-sensitive string
-            // hash, so names differing only in case can hash differently. A null name on the
-            // compared object throws.
-            return (compareTo.ResourceType == ResourceType) && (compareTo.ResourceID == ResourceID) && (compareTo.ResourceName.Equals(ResourceName, StringComparison.InvariantCultureIgnoreCase));
+            // Names compare case-insensitively, matching the case-insensitive hash used by
+            // GetHashCode. A null name on the compared object compares without throwing.
+            return (compareTo.ResourceType == ResourceType) && (compareTo.ResourceID == ResourceID) && String.Equals(compareTo.ResourceName, ResourceName, StringComparison.InvariantCultureIgnoreCase);
         }
 
         public override int GetHashCode()
         {
             // A null ResourceName throws here.
-            return ResourceType.GetHashCode() ^ ResourceID.GetHashCode() ^ ResourceName.GetHashCode();
+            return ResourceType.GetHashCode() ^ ResourceID.GetHashCode() ^ StringComparer.InvariantCultureIgnoreCase.GetHashCode(ResourceName);
         }
 
         public override string ToString()
