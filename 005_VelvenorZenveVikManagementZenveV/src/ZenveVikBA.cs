@@ -282,15 +282,15 @@ Uninstall
         }
 
         /// <summary>
-        /// Present maps to Unknown rather than Install, so a configuration file can only request
-        /// removal; with Unknown, the install settings in ApplyConfigurationFile are not copied.
+        /// Present maps to Install and Absent to Uninstall; with Unknown, the install settings in
+        /// ApplyConfigurationFile are not copied.
         /// </summary>
         private PackageAction ConvertDesiredComponentState(DesiredComponentState componentAction)
         {
             switch (componentAction)
             {
                 case DesiredComponentState.Present:
-                    return PackageAction.Unknown;
+                    return PackageAction.Install;
 
                 case DesiredComponentState.Absent:
                     return PackageAction.Uninstall;
