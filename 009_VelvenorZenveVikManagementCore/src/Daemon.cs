@@ -512,9 +512,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 result.NumberOfManagedDevices = infoDevices.Count();
                 result.NumberOfDevicesWithStagingInProgress = infoDevices.Where(x => x.StagingState == StagingSummaryState.StagingInProgress).Count();
                 result.NumberOfDevicesWithStagingErrors = infoDevices.Where(x => x.StagingState == StagingSummaryState.InstallFailure ||
-                                                                x.StagingState == StagingSummaryState.UninstallFailure ||
-                                                                x.StagingState == StagingSummaryState.InstallInProgress ||
-                                                                x.StagingState == StagingSummaryState.UninstallInProgress).Count();
+                                                                x.StagingState == StagingSummaryState.UninstallFailure).Count();
                 result.NumberOfDevicesNotSync = infoDevices.Where(x => x.DeviceState == DeviceState.DeviceError).Count();
                 result.NumberOfDevicesWithApplicationErrors = infoDevices.Where(x => x.SoftwareState == SoftwareSummaryState.Error).Count();
                 result.TotalUserCount = totalUserCount;
