@@ -111,7 +111,17 @@ namespace Velvenor.ZenveVik.Management.Core
             }
 
             var deviceActionResults = context.DeviceActionResult.Where(x => x.DeviceID == deviceID);
-            DeleteResults(context, deviceActionResults.Select(x => x.DeviceActionID));
+            var deviceActionOutputs = from a in context.DeviceActionOutput
+                                      join b in deviceActionResults on a.DeviceActionResultID equals b.ID
+                                      select a;
+            foreach (var deviceActionOutput in deviceActionOutputs.ToList())
+            {
+                context.DeviceActionOutput.Remove(deviceActionOutput);
+            }
+            foreach (var deviceActionResult in deviceActionResults.ToList())
+            {
+                context.DeviceActionResult.Remove(deviceActionResult);
+            }
         }
 
         public DeviceActionResult ExecDeviceAction(int deviceActionID, int deviceID, string userName)

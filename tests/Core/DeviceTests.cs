@@ -259,6 +259,7 @@ namespace Velvenor.ZenveVik.Tests.Core
                 var deviceActionManager = core.Daemon<IDeviceActionManagerInternal>("deviceActionManager");
                 var typeID = AddNotebookType(db);
                 var deviceID = AddDevice(db, typeID, "NB-201", "00:11:22:33:46:01", null);
+                var otherID = AddDevice(db, typeID, "NB-202", "00:11:22:33:46:02", null);
                 int actionID, serverActionID;
                 using (var context = new ZenveVikEntities(core.ConnectionString))
                 {
@@ -273,13 +274,19 @@ namespace Velvenor.ZenveVik.Tests.Core
                 // only server actions, through cmd.exe, and keeps their output.
                 Assert.Equal("INVALID_DEVICE_ACTION_CONTEXT", Assert.Throws<EcmServerException>(() => deviceActionManager.ExecDeviceAction(actionID, deviceID, "tester")).ErrorCode);
                 var result = deviceActionManager.ExecDeviceAction(serverActionID, deviceID, "tester");
-                for (var i = 0; i < 100 && result.State == DeviceActionState.Running; i++)
+                var other = deviceActionManager.ExecDeviceAction(serverActionID, otherID, "tester");
+                for (var i = 0; i < 100 && (result.State == DeviceActionState.Running || other.State == DeviceActionState.Running); i++)
                 {
                     Thread.Sleep(100);
                     result = deviceActionManager.GetDeviceActionResult(result.ID);
+                    other = deviceActionManager.GetDeviceActionResult(other.ID);
                 }
                 Assert.Equal(DeviceActionState.Success, result.State);
                 Assert.Equal(new[] { "pinging NB-201" }, result.OutputItems.Where(x => x.Type == OutputType.Output).Select(x => x.Data));
+
+                // Deleting a device takes only its own results with it.
+                Assert.True(db.DeleteDevice(deviceID, true, "tester"));
+                Assert.Equal(new[] { "pinging NB-202" }, deviceActionManager.GetDeviceActionResult(other.ID).OutputItems.Where(x => x.Type == OutputType.Output).Select(x => x.Data));
             }
         }
 
