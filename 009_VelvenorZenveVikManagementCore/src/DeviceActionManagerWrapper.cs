@@ -167,7 +167,7 @@ namespace Velvenor.ZenveVik.Management.Core
                 var value = registeredActionsCache.Remove(runid);
 
                 Log.Debug($"{nameof(GetDeviceClientActionCommand)} done");
-                return value.ToString();
+                return value?.ToString();
             }
             catch (Exception ex)
             {
