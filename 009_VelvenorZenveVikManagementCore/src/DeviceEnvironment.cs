@@ -97,13 +97,12 @@ namespace Velvenor.ZenveVik.Management.Core
                     variables.Add(new DeviceEnvironmentVariable { Name = String.Format("{0}{1}", prefixEnvironmentVariable + variableName, DEVICE_VARIABLE_VARIABLE_NAME), Value = deviceVariableEntity.VariableName });
                     variables.Add(new DeviceEnvironmentVariable { Name = String.Format("{0}{1}", prefixEnvironmentVariable + variableName, DEVICE_VARIABLE_VARIABLE_DISPLAY_NAME), Value = deviceVariableEntity.DisplayName });
                     variables.Add(new DeviceEnvironmentVariable { Name = String.Format("{0}{1}", prefixEnvironmentVariable + variableName, DEVICE_VARIABLE_VARIABLE_REQUIRED), Value = deviceVariableEntity.Required.ToString() });
-                    // A device with no assignment for this variable makes FirstOrDefault return
-                    // null, which throws and empties the whole result.
-                    variables.Add(new DeviceEnvironmentVariable { Name = String.Format("{0}{1}", prefixEnvironmentVariable + variableName, DEVICE_VARIABLE_VALUE), Value = device.DeviceVariableAssignment.Where(x => x.DeviceVariableID == deviceVariableEntity.ID).FirstOrDefault().Value });
+                    // A device with no assignment for this variable gets a null value.
+                    variables.Add(new DeviceEnvironmentVariable { Name = String.Format("{0}{1}", prefixEnvironmentVariable + variableName, DEVICE_VARIABLE_VALUE), Value = device.DeviceVariableAssignment.Where(x => x.DeviceVariableID == deviceVariableEntity.ID).Select(x => x.Value).FirstOrDefault() });
 
                     // The bare name carries the same value as the .Value entry, so
                     // "%DeviceVariable[OU]%" expands to the assigned value.
-                    variables.Add(new DeviceEnvironmentVariable { Name = prefixEnvironmentVariable + variableName, Value = device.DeviceVariableAssignment.Where(x => x.DeviceVariableID == deviceVariableEntity.ID).FirstOrDefault().Value });
+                    variables.Add(new DeviceEnvironmentVariable { Name = prefixEnvironmentVariable + variableName, Value = device.DeviceVariableAssignment.Where(x => x.DeviceVariableID == deviceVariableEntity.ID).Select(x => x.Value).FirstOrDefault() });
                     
                     switch (dataType)
                     {
@@ -185,9 +184,9 @@ namespace Velvenor.ZenveVik.Management.Core
                 while (pos >= 0)
                 {
                     // A null value is concatenated as empty, so the marker is removed. Each search
-                    // restarts at the beginning, so a value containing its own marker never ends.
+                    // continues after the inserted value, so a value containing its own marker is kept.
                     expandedValue = expandedValue.Substring(0, pos) + variable.Value + expandedValue.Substring(pos + markedVariable.Length);
-                    pos = expandedValue.IndexOf(markedVariable, StringComparison.OrdinalIgnoreCase);
+                    pos = expandedValue.IndexOf(markedVariable, pos + (variable.Value ?? String.Empty).Length, StringComparison.OrdinalIgnoreCase);
                 }
             }
 
