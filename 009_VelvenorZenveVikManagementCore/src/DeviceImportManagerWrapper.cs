@@ -109,6 +109,12 @@ namespace Velvenor.ZenveVik.Management.Core
                 {
                     DeviceType deviceType;
                     var devices = dbManager.ListDeviceInfos(windowsIdentity, null).Items;
+
+                    bool hasAllContext;
+                    permissionManager.ListProfileIDs("ListAvailableDeviceInfos", windowsIdentity, out hasAllContext);
+                    if (!hasAllContext)
+                        throw new EcmServerException("ACCESS_DENIED");
+
                     var availableDevices = dbManager.ListAvailableDevices(windowsIdentity);
 
                     var importDeviceCollectionID = deviceImportManager.SaveImportDeviceFile(stream);
