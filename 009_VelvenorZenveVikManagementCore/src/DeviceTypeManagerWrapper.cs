@@ -219,7 +219,7 @@ namespace Velvenor.ZenveVik.Management.Core
             }
             catch (Exception e)
             {
-                logger.LogInfo(identity.Name, ActionType.DeleteDeviceType, deviceTypeID, e.Message);
+                logger.LogError(identity.Name, ActionType.DeleteDeviceType, deviceTypeID, null, e.Message);
                 Log.Error("DeleteDeviceType failed", e);
                 throw;
             }
