@@ -201,9 +201,10 @@ namespace Velvenor.ZenveVik.Management.Core
             }
             catch (Exception ex)
             {
-                // Failures are logged and swallowed. The caller gets no signal that the jobs were
-                // not stored.
+                // Failures are logged and passed on, so the caller learns that the jobs were not
+                // stored.
                 Log.Error("Enqueue Jobs failed", ex);
+                throw;
             }
         }
 
