@@ -265,14 +265,14 @@ namespace Velvenor.ZenveVik.Management.Core
                 // state, including the assigned ID, not the request object.
                 var result = softwareManager.AddSoftwareCollectionType(softwareCollectionType);
                 var insertedCollType = softwareManager.GetSoftwareCollectionType(result);
-                logger.LogInfo(windowsIdentity.Name, ActionType.AddSoftwareCollectionType, insertedCollType.ID, insertedCollType);
+                logger.LogInfo(windowsIdentity != null ? windowsIdentity.Name : null, ActionType.AddSoftwareCollectionType, insertedCollType.ID, insertedCollType);
                 Log.Debug("AddSoftwareCollectionType done");
 
                 return result;
             }
             catch (Exception ex)
             {
-                logger.LogError(windowsIdentity.Name, ActionType.AddSoftwareCollectionType, null, softwareCollectionType, ex.Message);
+                logger.LogError(windowsIdentity != null ? windowsIdentity.Name : null, ActionType.AddSoftwareCollectionType, null, softwareCollectionType, ex.Message);
                 Log.Error("AddSoftwareCollectionType failed", ex);
                 throw;
             }
