@@ -125,7 +125,7 @@ namespace Velvenor.ZenveVik.Management.Core
                     // If that list is empty after the ID filter, the user still loads but is
                     // returned without profiles or groups.
                     var userAccessItems = GetUserAccessItems(identity, context).Where(item => item.UserResourceID == resourceID).ToList();
-                    var entityUsers = ListUserEntities(identity, context, new int[] { resourceID });
+                    var entityUsers = ListUserEntities(identity, context, identity == null ? new int[] { resourceID } : userAccessItems.Select(item => item.UserResourceID).ToArray());
 
                     var userIndexItem = ListUserIndexItems(entityUsers, userAccessItems, identity, context).FirstOrDefault();
                     if (userIndexItem != null)
