@@ -12,7 +12,7 @@ namespace Velvenor.ZenveVik.Management.Lang
     /// marked with this attribute and the same group name, is true.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
-    public class CheckAtLeastOneOfGroupAttribute : ValidationAttribute
+    public class CheckAtLeastOneOfGroupAttribute : ValidationAttribute, IClientValidatable
     {
         public CheckAtLeastOneOfGroupAttribute(string groupName)
         {
@@ -34,7 +34,7 @@ namespace Velvenor.ZenveVik.Management.Lang
             var rule = new ModelClientValidationRule
             {
                 ErrorMessage = FormatErrorMessage(metadata.DisplayName),
-                ValidationType = string.Format("checkboxGroup", GroupName.ToLower()),
+                ValidationType = string.Format("checkboxgroup{0}", GroupName.ToLower()),
             };
             rule.ValidationParameters["propertynames"] =
                     string.Join(",", otherProperties);
