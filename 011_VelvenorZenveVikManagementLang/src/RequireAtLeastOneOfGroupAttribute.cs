@@ -11,7 +11,7 @@ namespace Velvenor.ZenveVik.Management.Lang
     /// 群組欄位至少有一個欄位不可為空的驗證 Attribute
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
-    public class RequireAtLeastOneOfGroupAttribute : ValidationAttribute
+    public class RequireAtLeastOneOfGroupAttribute : ValidationAttribute, IClientValidatable
     {
         public RequireAtLeastOneOfGroupAttribute(string groupName)
             : base()
