@@ -1136,7 +1136,7 @@ SELECT TOP(1)
     tmpTSState.CollectionID
 FROM
     (
-        SELECT TOP(1)
+        SELECT
             tmpAdv.DeviceID,
             tmpAdv.DeviceName,
             tsp.Name AS TaskSequenceName,
@@ -1156,7 +1156,7 @@ FROM
         FROM
             -- Get latest advertisement and first TS step
             (
-                SELECT TOP(1)
+                SELECT
                     devices.ResourceID AS DeviceID,
                     devices.Netbios_Name0 AS DeviceName,
                     tes.OfferID AS AdvertisementID,
@@ -1271,7 +1271,7 @@ OPTION(RECOMPILE)";
                 // The pattern carries no offset, so readyToStageTime must already be UTC to
                 // compare with tes.ExecutionTime; its Kind is ignored. Three millisecond digits
                 // are kept, and DATETIME then rounds them to its own precision.
-                string readyToStageTimeText = readyToStageTime.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                string readyToStageTimeText = readyToStageTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture);
                 Log.DebugFormat("ListStagingSequenceSteps, deviceName='{0}' collectionID='{1}' readyToStageTime='{2}'", deviceName, collectionID, readyToStageTimeText);
 
                 var result = new List<StagingSequenceStepItem>();
@@ -4197,7 +4197,7 @@ WHERE
             var devicesToAdd = deviceNames.Except(foundPrimaryDevices, StringComparer.InvariantCultureIgnoreCase).ToList();
 
             // Any already existing primary device that is not part of the given device list, is deleted.
-            var devicesToDelete = foundPrimaryDevices.Except(deviceNames).ToList();
+            var devicesToDelete = foundPrimaryDevices.Except(deviceNames, StringComparer.InvariantCultureIgnoreCase).ToList();
 
             // Add primary devices
             AddPrimaryDevices(userIdentifier.UniqueUserName, devicesToAdd);
@@ -4426,10 +4426,9 @@ WHERE
             if (!reader.IsDBNull(5))
             {
                 // GetInt64 is used because the exit code column arrives as a 64-bit value.
-                // TryParse leaves exitCode at 0 when the value does not fit in Int32. For example,
-                // 2147483648 (one above int.MaxValue) yields 0 instead of an overflow. Because
-                // column 5 is not NULL in that case, the item still gets a non-null ExitCode of 0.
-                int.TryParse(reader.GetInt64(5).ToString(), out exitCode);
+                // Values above int.MaxValue, such as HRESULTs stored unsigned, keep their 32-bit
+                // pattern and become the matching negative Int32.
+                exitCode = unchecked((int)reader.GetInt64(5));
             }
 
             // The enforcement state is read as INT and cast to short for the item.
