@@ -42,7 +42,7 @@ namespace Velvenor.ZenveVik.Management.Sccm
 
         public override string ToString()
         {
-            return String.Format("CMWmiHostName='{0}' CMWmiUserName='{1}' CMWmiPassword='{2}' CMConnectionString='{3}' CMCommandTimeout='{4}'", CMWmiHostName, CMWmiUserName, CMWmiPassword, CMConnectionString, CMCommandTimeout);
+            return String.Format("CMWmiHostName='{0}' CMWmiUserName='{1}' CMWmiPassword='{2}' CMConnectionString='{3}' CMCommandTimeout='{4}'", CMWmiHostName, CMWmiUserName, String.IsNullOrEmpty(CMWmiPassword) ? String.Empty : "****", String.IsNullOrEmpty(CMConnectionString) ? String.Empty : "****", CMCommandTimeout);
         }
     }
 }
