@@ -178,12 +178,12 @@ FROM
                                 // Ordinals 0 to 7 follow the SELECT column order, so reordering
                                 // the query columns breaks these reads.
                                 int userResourceID = reader.GetInt32(0);
-                                // GetString throws on a NULL value; the first five columns are
-                                // read with no null check.
-                                string fullName = reader.GetString(1);
-                                string userName = reader.GetString(2);
-                                string domainName = reader.GetString(3);
-                                string uniqueUserName = reader.GetString(4);
+                                // GetString throws on a NULL value; the name columns are
+                                // checked first and a NULL becomes an empty string.
+                                string fullName = reader.IsDBNull(1) ? string.Empty : reader.GetString(1);
+                                string userName = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
+                                string domainName = reader.IsDBNull(3) ? string.Empty : reader.GetString(3);
+                                string uniqueUserName = reader.IsDBNull(4) ? string.Empty : reader.GetString(4);
                                 // A user with no OU row gets an empty string rather than null.
                                 // Where several OU rows exist, the query keeps only the longest
                                 // path.
