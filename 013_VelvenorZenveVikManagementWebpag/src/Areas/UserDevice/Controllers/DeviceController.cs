@@ -614,7 +614,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Areas.UserDevice.Controllers
             // partial match unless the pattern itself is anchored.
             if (!String.IsNullOrEmpty(devType.DeviceNameValidationPattern))
             {
-                success = Regex.IsMatch(model.TargetDeviceName, devType.DeviceNameValidationPattern);
+                success = Regex.IsMatch(model.TargetDeviceName ?? String.Empty, devType.DeviceNameValidationPattern);
             }
             // The pattern is returned together with the result so the client can show which format
             // the name must follow.
