@@ -16,7 +16,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
     /// </summary>
     public class GridRequestTests
     {
-        private static DataRequest SendToServer(DataSourceRequest request)
+        private static DataRequest SendToServer(DataSourceRequest request, string searchString = null)
         {
             DataRequest sent = null;
             var deviceManager = new Fake<IDeviceManager>(call =>
@@ -26,7 +26,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             });
             var server = new Fake<IZenveVikServer>(call => deviceManager.Instance);
 
-            DeviceManager.ListDeviceInfos(server.Instance, null, false, request);
+            DeviceManager.ListDeviceInfos(server.Instance, searchString, false, request);
             return sent;
         }
 
@@ -57,6 +57,12 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             Assert.Equal(FilterOption.NotEqual, mac.Option);
             Assert.Equal(new[] { "Name", "DeviceTypeName" }, sent.SortOrder.Select(o => o.PropertyName));
             Assert.Equal(new[] { SortOrder.Descending, SortOrder.Ascending }, sent.SortOrder.Select(o => o.SortOrder).ToArray());
+        }
+
+        [Fact]
+        public void SearchLineTheParserRefusesListsWithoutASearchFilter()
+        {
+            Assert.Null(SendToServer(new DataSourceRequest { Page = 1, PageSize = 20 }, "name=").SearchFilter);
         }
 
         [Fact]

@@ -366,11 +366,16 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
             {
                 var serviceResult = BuildSearchConditionExpression(searchString, useOrToCombineSearchCriteria);
 
-                serviceDeviceFilters = new FilterSet()
+                // A search string that fails to parse yields null, so the listing then runs
+                // without a search filter.
+                if (serviceResult != null)
                 {
-                    Filters = serviceResult.Filters,
-                    LogicalOperator = serviceResult.LogicalOperator
-                };
+                    serviceDeviceFilters = new FilterSet()
+                    {
+                        Filters = serviceResult.Filters,
+                        LogicalOperator = serviceResult.LogicalOperator
+                    };
+                }
             }
 
             if (dataSourceRequest != null)
@@ -405,7 +410,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
             var result = new ListResult<DeviceInfo>();
 
             result.Items =
-                serviceResult1.Items.AsParallel().Select(
+                serviceResult1.Items.AsParallel().AsOrdered().Select(
                     deviceInfo =>
                         DeviceInfo.ConvertFromServiceObject(deviceInfo)).ToList();
             result.NumItemsFiltered = serviceResult1.NumItemsFiltered;
@@ -666,11 +671,14 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
             {
                 var serviceResult = BuildSearchConditionExpression(searchString, false);
 
-                serviceFilters = new FilterSet()
+                if (serviceResult != null)
                 {
-                    Filters = serviceResult.Filters,
-                    LogicalOperator = serviceResult.LogicalOperator
-                };
+                    serviceFilters = new FilterSet()
+                    {
+                        Filters = serviceResult.Filters,
+                        LogicalOperator = serviceResult.LogicalOperator
+                    };
+                }
             }
 
             // filters to get ok or offline devices
