@@ -35,8 +35,8 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
         {
             var result = new RequestResultViewModel();
 
-            // The service object is built from the group as the user submitted it; the resolved
-            // group assigned on the next line is not included in it.
+            // The service object used for validation is built from the group as the user submitted
+            // it; it is rebuilt with the resolved group once validation has passed.
             var sProfile = profile.ConvertToServiceObject();
             // The submitted group name is resolved through the directory; a null
             // ActiveDirectoryGroup on the incoming profile throws a NullReferenceException here,
@@ -71,6 +71,8 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
 
             try
             {
+                sProfile = profile.ConvertToServiceObject();
+
                 // Here any ID of zero or below means a new profile, unlike the other managers,
                 // which check for exactly zero.
                 if (sProfile.ID <= 0)
