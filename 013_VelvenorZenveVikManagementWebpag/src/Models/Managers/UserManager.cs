@@ -116,7 +116,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
             var userList = new ListResult<UserInfo>();
             // Conversion runs in parallel. The filtered total is copied separately, so paging can
             // use the full count rather than the page size.
-            userList.Items = items.Items.AsParallel()
+            userList.Items = items.Items.AsParallel().AsOrdered()
                 .Select(userInfo => UserInfo.ConvertFromServiceObject(userInfo))
                 .ToList();
             userList.NumItemsFiltered = items.NumItemsFiltered;
@@ -172,7 +172,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models.Managers
             var items = zenveVikServer.UserManager.ListUsers(dataRequest);
 
             var userList = new ListResult<User>();
-            userList.Items = items.Items.AsParallel()
+            userList.Items = items.Items.AsParallel().AsOrdered()
                 .Select(user => User.ConvertFromServiceObject(user))
                 .ToList();
             userList.NumItemsFiltered = items.NumItemsFiltered;
