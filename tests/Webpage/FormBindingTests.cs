@@ -38,5 +38,20 @@ namespace Velvenor.ZenveVik.Tests.Webpage
 
             Assert.Equal(new[] { "Room matches ^A", "DEVICE_NAME matches ^KIOSK" }, summary[1].Items.Select(i => i.Text));
         }
+
+        [Fact]
+        public void SoftwareCollectionTypePostedWithoutKeyOptionsCarriesNoCorrelationKey()
+        {
+            var form = new NameValueCollection { { "SoftwareLabel", "Office" }, { "RegexInstallCollection", "^INST_(.*)" }, { "RegexUninstallCollection", "^UNINST_(.*)" } };
+            var context = new ModelBindingContext
+            {
+                ModelMetadata = ModelMetadataProviders.Current.GetMetadataForType(null, typeof(SoftwareCollectionType)),
+                ValueProvider = new NameValueCollectionValueProvider(form, CultureInfo.InvariantCulture)
+            };
+
+            var type = (SoftwareCollectionType)ModelBinders.Binders.GetBinder(typeof(SoftwareCollectionType)).BindModel(new ControllerContext(), context);
+
+            Assert.Empty(type.ConvertToServiceObject().CorrelationKeys);
+        }
     }
 }

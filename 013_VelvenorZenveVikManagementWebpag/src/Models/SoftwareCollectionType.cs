@@ -21,13 +21,9 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
 	{
 		public SoftwareCollectionType()
 		{
-			// Placeholder options so a freshly created model has a non-empty option list;
-			// ConvertFromServiceObject replaces them with keys parsed from the patterns.
-			CorrelationKeyOptions = new List<CorrelationKeyOption>
-			{
-				new CorrelationKeyOption { Label = "TestSelected", Selected = true },
-				new CorrelationKeyOption { Label = "TestUnselected", Selected = false }
-			};
+			// Empty option list so a freshly created model can be enumerated;
+			// ConvertFromServiceObject replaces it with keys parsed from the patterns.
+			CorrelationKeyOptions = new List<CorrelationKeyOption>();
 		}
 
 		public int ID { get; set; }
