@@ -87,11 +87,16 @@ namespace Velvenor.ZenveVik.Management.Webpage.Models
         {
             valueFormed = string.Empty;
 
-            // An empty value is accepted only when not required; a required empty value falls
-            // through and, with no pattern check applied to it, is also accepted.
+            // An empty value is accepted only when not required; a required empty value is
+            // rejected.
             if (!this.Required && string.IsNullOrEmpty(value))
             { 
                 return true; 
+            }
+
+            if (string.IsNullOrEmpty(value))
+            {
+                return false;
             }
 
             if (!string.IsNullOrEmpty(value) && value.Length > 4000)
