@@ -441,7 +441,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         private IList<DeviceInfo> CreateDeviceInfos(IEnumerable<v_DeviceInfo> devices, ZenveVikEntities context, ICollection<ProfileDeviceAccessItem> deviceAccessItems)
         {
-            return devices.ToList().AsParallel().Select(x => new DeviceInfo
+            return devices.ToList().AsParallel().AsOrdered().Select(x => new DeviceInfo
             {
                 ID = x.ID,
                 Name = x.Name,
