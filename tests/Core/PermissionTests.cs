@@ -32,6 +32,9 @@ namespace Velvenor.ZenveVik.Tests.Core
         /// </summary>
         private static void AddUser(CoreServer core, int resourceID, string uniqueUserName)
         {
+            // The server's user import drops every user the site does not hold; it is stopped, after
+            // the round it may still be in, so that it cannot drop this one.
+            core.Daemon<UserImporter>("userImporter").Stop();
             using (var context = new ZenveVikEntities(core.ConnectionString))
             {
                 context.User.Add(new User { ResourceID = resourceID, UniqueUserName = uniqueUserName, GroupMembershipNames = "Domain Users" });
