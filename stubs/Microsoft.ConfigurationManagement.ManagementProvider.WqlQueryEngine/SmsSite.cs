@@ -1,6 +1,6 @@
 // Stand-in for an SCCM site as seen through the SMS Provider (SCCM itself can't be had here): a small
 // in-memory store of instances (SMS_R_System, SMS_Collection, SMS_MachineSettings,
-// SMS_UserMachineRelationship ...) and the site methods 012 calls, so that what is written can be read back.
+// SMS_UserMachineRelationship ...) and the site methods the Sccm project calls, so that what is written can be read back.
 // With the appSetting SccmSiteFile, every server name is one site, written to that file after each
 // change, where the site database stand-in (stubs/SqlServerStandIn) reads it. The users a relationship
 // names are kept as SMS_R_User resources (user discovery can't run here).

@@ -1,5 +1,5 @@
 // Stand-in for the query processor of the SCCM SDK's WqlConnectionManager (SCCM itself can't be had
-// here): the WQL that 012 sends, "SELECT * FROM Class [WHERE Prop = value [AND ...]]".
+// here): the WQL that the Sccm project sends, "SELECT * FROM Class [WHERE Prop = value [AND ...]]".
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,5 +1,5 @@
 // Stand-in for the SCCM SDK's IResultObject (SCCM itself can't be had here): one instance, embedded
-// object or query result of the site, with the members 012 calls.
+// object or query result of the site, with the members the Sccm project calls.
 using System;
 using System.Collections.Generic;
 

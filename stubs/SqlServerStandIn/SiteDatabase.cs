@@ -1,5 +1,5 @@
 // Stand-in for the views and tables of the SCCM site database (SQL Server can't be had here): answers
-// the reads 012 makes of a device's resource ID, direct collection rules, direct memberships, a device in
+// the reads the Sccm project makes of a device's resource ID, direct collection rules, direct memberships, a device in
 // a collection, the members of the collections of a type, collections by type, primary users and the
 // user list, computed from the site the SDK stand-in writes to the file of the appSetting SccmSiteFile.
 // A collection's members are the resources its direct rules name. A query is known by the tables it

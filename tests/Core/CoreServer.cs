@@ -23,7 +23,7 @@ namespace Velvenor.ZenveVik.Tests.Core
     }
 
     /// <summary>
-    /// A management server started the way its host starts it: a fresh database from 010's script,
+    /// A management server started the way its host starts it: a fresh database from DataAccess's script,
     /// the site database stand-in on 127.0.0.1, the settings of App.config.
     /// </summary>
     public sealed class CoreServer : IDisposable

@@ -144,7 +144,7 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             {
                 folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
             }
-            return Path.Combine(folder, "013_VelvenorZenveVikManagementWebpag");
+            return Path.Combine(folder, "Velvenor.ZenveVik.Management.Webpage");
         }
     }
 }
