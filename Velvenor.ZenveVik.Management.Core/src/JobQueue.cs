@@ -111,7 +111,7 @@ namespace Velvenor.ZenveVik.Management.Core
             // has more than one pending job, takes count jobs across different scopes.
             if (pendingJobs == null || !pendingJobs.Any()) return new List<DataAccess.Job>();
             //Rule 1 - DeleteDevice jobs always returned first
-            var firstDeleteDeviceJob = pendingJobs.Where(x => x.JobType == 10).OrderBy(x => x.CreationTime).FirstOrDefault(); //JobType.DeleteDevice
+            var firstDeleteDeviceJob = pendingJobs.Where(x => x.JobType == (int)JobType.DeleteDevice).OrderBy(x => x.CreationTime).FirstOrDefault();
             if (firstDeleteDeviceJob != null)
             {
                 // The whole device queue is sorted by JobType first, so lower JobType values run
@@ -120,30 +120,30 @@ namespace Velvenor.ZenveVik.Management.Core
                 return pendingJobs.Where(x => x.ScopeID == firstDeleteDeviceJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime).ToList();
             }
             //Rule 2 - StageDevice with jobs always returned first
-            var firstStageDeviceJob = pendingJobs.Where(x => x.JobType == 50).OrderBy(x => x.CreationTime).FirstOrDefault(); //JobType.StageDevice
+            var firstStageDeviceJob = pendingJobs.Where(x => x.JobType == (int)JobType.StageDevice).OrderBy(x => x.CreationTime).FirstOrDefault();
             if (firstStageDeviceJob != null)
             {
                 return pendingJobs.Where(x => x.ScopeID == firstStageDeviceJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime).ToList();
             }
 
             //Rule 3 - DeleteDeviceFromCollection for deviceID with SoftwareAssignment job always returned first
-            var firstDeleteDeviceFromCollectionJob = pendingJobs.Where(x => x.JobType == 60).OrderBy(x => x.CreationTime).FirstOrDefault(); //JobType.DeleteDeviceFromCollection
+            var firstDeleteDeviceFromCollectionJob = pendingJobs.Where(x => x.JobType == (int)JobType.DeleteDeviceFromCollection).OrderBy(x => x.CreationTime).FirstOrDefault();
             if (firstDeleteDeviceFromCollectionJob != null)
             {
                 // The DeleteDeviceFromCollection jobs of this scope come first by creation time,
                 // and the rest of the scope follows sorted by JobType. Union drops the entities
                 // already listed in the first part, because it compares by reference and both
                 // parts hold the same tracked objects. Example: types 60, 20, 60 give 60, 60, 20.
-                return pendingJobs.Where(x => x.ScopeID == firstDeleteDeviceFromCollectionJob.ScopeID && x.JobType == 60).OrderBy(x => x.CreationTime).Union(pendingJobs.Where(x => x.ScopeID == firstDeleteDeviceFromCollectionJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime)).ToList();
+                return pendingJobs.Where(x => x.ScopeID == firstDeleteDeviceFromCollectionJob.ScopeID && x.JobType == (int)JobType.DeleteDeviceFromCollection).OrderBy(x => x.CreationTime).Union(pendingJobs.Where(x => x.ScopeID == firstDeleteDeviceFromCollectionJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime)).ToList();
             }
 
             //Rule 4 - SoftwareAssignment jobs always returned first
-            var firstSoftwareAssinmentJob = pendingJobs.Where(x => x.JobType == 70).OrderBy(x => x.CreationTime).FirstOrDefault(); //JobType.CollectionAssignment
+            var firstSoftwareAssinmentJob = pendingJobs.Where(x => x.JobType == (int)JobType.CollectionAssignment).OrderBy(x => x.CreationTime).FirstOrDefault();
             if (firstSoftwareAssinmentJob != null)
             {
                 // Same shape as the rule above, with the CollectionAssignment jobs of this scope
                 // placed ahead of its other jobs.
-                return pendingJobs.Where(x => x.ScopeID == firstSoftwareAssinmentJob.ScopeID && x.JobType == 70).OrderBy(x => x.CreationTime).Union(pendingJobs.Where(x => x.ScopeID == firstSoftwareAssinmentJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime)).ToList();
+                return pendingJobs.Where(x => x.ScopeID == firstSoftwareAssinmentJob.ScopeID && x.JobType == (int)JobType.CollectionAssignment).OrderBy(x => x.CreationTime).Union(pendingJobs.Where(x => x.ScopeID == firstSoftwareAssinmentJob.ScopeID).OrderBy(x => x.JobType).ThenBy(x => x.CreationTime)).ToList();
             }
             
             //Rule 5 - Other jobs always returned first if no SoftwareAssignment job creates a device queue
@@ -310,7 +310,7 @@ namespace Velvenor.ZenveVik.Management.Core
                                                                      x.UserName,
                                                                      x.CreationTime,
                                                                      (JobType)x.JobType,
-                                                                     (string) x.JobData,
+                                                                     x.JobData,
                                                                      x.CommandAfterSuccessJob,
                                                                      JsonConvert.DeserializeObject<ResourceInfo>(x.AllocatedResource),
                                                                      (JobState) x.State,
@@ -356,7 +356,7 @@ namespace Velvenor.ZenveVik.Management.Core
                             b.UserName,
                             b.CreationTime,
                             (JobType) b.JobType,
-                            (string)b.JobData,
+                            b.JobData,
                             b.CommandAfterSuccessJob,
                             JsonConvert.DeserializeObject<ResourceInfo>(b.AllocatedResource),
                             (JobState) b.State,
