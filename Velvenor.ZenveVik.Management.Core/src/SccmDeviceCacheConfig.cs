@@ -18,9 +18,7 @@ namespace Velvenor.ZenveVik.Management.Core
 
         public override string ToString()
         {
-            string result = string.Format("CheckInterval='{0}'", this.CheckInterval);
-
-            return result;
+            return string.Format("CheckInterval='{0}'", this.CheckInterval);
         }
     }
 }
