@@ -3916,12 +3916,11 @@ OPTION(RECOMPILE)";
                             while (reader.Read())
                             {
                                 var resourceId = reader.GetInt32(0);
-                                // The name columns are read without IsDBNull checks, so a user
-                                // with a NULL full name, user name or domain fails the whole call.
-                                var fullName = reader.GetString(1);
-                                var userName = reader.GetString(2);
-                                var domainName = reader.GetString(3);
-                                var uniqueUserName = reader.GetString(4);
+                                // A NULL name column becomes an empty string, as in the user list.
+                                var fullName = reader.IsDBNull(1) ? string.Empty : reader.GetString(1);
+                                var userName = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
+                                var domainName = reader.IsDBNull(3) ? string.Empty : reader.GetString(3);
+                                var uniqueUserName = reader.IsDBNull(4) ? string.Empty : reader.GetString(4);
                                 var deviceResourceId = reader.GetInt32(5);
 
                                 var item = new UserInfoItem()
@@ -3996,10 +3995,10 @@ WHERE
                             while (reader.Read())
                             {
                                 var resourceId = reader.GetInt32(0);
-                                var fullName = reader.GetString(1);
-                                var userName = reader.GetString(2);
-                                var domainName = reader.GetString(3);
-                                var uniqueUserName = reader.GetString(4);
+                                var fullName = reader.IsDBNull(1) ? string.Empty : reader.GetString(1);
+                                var userName = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
+                                var domainName = reader.IsDBNull(3) ? string.Empty : reader.GetString(3);
+                                var uniqueUserName = reader.IsDBNull(4) ? string.Empty : reader.GetString(4);
                                 var deviceResourceId = reader.GetInt32(5);
                                 
                                 var item = new UserInfoItem()
