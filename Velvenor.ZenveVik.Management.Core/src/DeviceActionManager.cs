@@ -111,17 +111,7 @@ namespace Velvenor.ZenveVik.Management.Core
             }
 
             var deviceActionResults = context.DeviceActionResult.Where(x => x.DeviceID == deviceID);
-            var deviceActionOutputs = from a in context.DeviceActionOutput
-                                      join b in deviceActionResults on a.DeviceActionResultID equals b.ID
-                                      select a;
-            foreach (var deviceActionOutput in deviceActionOutputs.ToList())
-            {
-                context.DeviceActionOutput.Remove(deviceActionOutput);
-            }
-            foreach (var deviceActionResult in deviceActionResults.ToList())
-            {
-                context.DeviceActionResult.Remove(deviceActionResult);
-            }
+            DeleteResults(context, deviceActionResults);
         }
 
         public DeviceActionResult ExecDeviceAction(int deviceActionID, int deviceID, string userName)
@@ -546,10 +536,15 @@ namespace Velvenor.ZenveVik.Management.Core
 
         private static void DeleteResults(ZenveVikEntities context, IEnumerable<int> deviceActionIDs)
         {
-            // remove action outputs
             var deviceActionResults = from a in context.DeviceActionResult
                                       join b in deviceActionIDs on a.DeviceActionID equals b
                                       select a;
+            DeleteResults(context, deviceActionResults);
+        }
+
+        private static void DeleteResults(ZenveVikEntities context, IQueryable<DataAccess.DeviceActionResult> deviceActionResults)
+        {
+            // remove action outputs
             var deviceActionOutputs = from a in context.DeviceActionOutput
                                       join b in deviceActionResults on a.DeviceActionResultID equals b.ID
                                       select a;
