@@ -41,9 +41,13 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceTypes
         [DataMember]
         public string Description { get; set; }
 
+        /// <summary>
+        /// Fixed by the subclass; the setter only lets the data contract serializer read it back,
+        /// and ignores the value.
+        /// </summary>
         [Newtonsoft.Json.JsonProperty(Order = 2)]
         [DataMember]
-        public abstract DeviceVariableDataType DataType { get; }
+        public abstract DeviceVariableDataType DataType { get; protected set; }
 
         /// <summary>
         /// Virtual so a subclass can pin it; BoolDeviceVariable always reports true.

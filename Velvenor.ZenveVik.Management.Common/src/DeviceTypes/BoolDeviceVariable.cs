@@ -13,6 +13,7 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceTypes
         public override DeviceVariableDataType DataType
         {
             get { return DeviceVariableDataType.Bool; }
+            protected set { }
         }
         public override string StringDefaultValue
         {

@@ -36,6 +36,7 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceTypes
             {
                 return DeviceVariableDataType.Enum;
             }
+            protected set { }
         }
 
         /// <summary>

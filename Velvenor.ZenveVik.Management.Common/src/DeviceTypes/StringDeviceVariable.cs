@@ -37,6 +37,7 @@ namespace Velvenor.ZenveVik.Management.Common.DeviceTypes
         public override DeviceVariableDataType DataType
         {
             get { return DeviceVariableDataType.String; }
+            protected set { }
         }
 
         public override string StringDefaultValue
