@@ -35,6 +35,8 @@ namespace Velvenor.ZenveVik.Management.Common
         [EnumMember]
         RegexMatchValueList,
         [EnumMember]
-        Any
+        Any,
+        [EnumMember]
+        NotContains
     }
 }

@@ -231,6 +231,9 @@ namespace Velvenor.ZenveVik.Management.Core
                 case FilterOption.Contains:
                     return Expression.Call(propExpression, ContainsMethod, constantExpression);
 
+                case FilterOption.NotContains:
+                    return Expression.Not(Expression.Call(propExpression, ContainsMethod, constantExpression));
+
                 case FilterOption.StartsWith:
                     return Expression.Call(propExpression, StartsWithMethod, constantExpression);
 

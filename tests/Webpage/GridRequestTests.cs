@@ -5,6 +5,7 @@ using Kendo.Mvc;
 using Kendo.Mvc.UI;
 using Velvenor.ZenveVik.Management.Common;
 using Velvenor.ZenveVik.Management.Common.Devices;
+using Velvenor.ZenveVik.Management.Core;
 using Velvenor.ZenveVik.Management.Webpage.Models.Managers;
 using Xunit;
 
@@ -51,10 +52,12 @@ namespace Velvenor.ZenveVik.Tests.Webpage
             Assert.Equal(LogicalOperator.Or, sets[0].LogicalOperator);
             Assert.Equal(new[] { FilterOption.StartsWith, FilterOption.EndsWith }, sets[0].Filters.Select(f => f.Option).ToArray());
             Assert.Equal(new object[] { "lab", "pc" }, sets[0].Filters.Select(f => f.Value));
-            // DoesNotContain is sent as an inequality on the untransformed column.
+            // DoesNotContain is sent on the untransformed column, and the server drops the rows
+            // that contain the text.
             var mac = Assert.Single(sets[1].Filters);
             Assert.Equal("MacAddress", mac.PropertyName);
-            Assert.Equal(FilterOption.NotEqual, mac.Option);
+            var rows = new[] { new DeviceInfo { Name = "a", MacAddress = "00:11:22" }, new DeviceInfo { Name = "b", MacAddress = "00:22:33" } };
+            Assert.Equal("b", Assert.Single(rows.Filter(sets[1])).Name);
             Assert.Equal(new[] { "Name", "DeviceTypeName" }, sent.SortOrder.Select(o => o.PropertyName));
             Assert.Equal(new[] { SortOrder.Descending, SortOrder.Ascending }, sent.SortOrder.Select(o => o.SortOrder).ToArray());
         }

@@ -61,9 +61,7 @@ namespace Velvenor.ZenveVik.Management.Webpage.Helpers
             case FilterOperator.Contains:
                return FilterOption.Contains;
             case FilterOperator.DoesNotContain:
-               // DoesNotContain maps to NotEqual, so it is sent as an inequality, not a substring
-               // exclusion.
-               return FilterOption.NotEqual;
+               return FilterOption.NotContains;
             case FilterOperator.EndsWith:
                return FilterOption.EndsWith;
             case FilterOperator.StartsWith:
