@@ -82,7 +82,7 @@ namespace Velvenor.ZenveVik.Management.Core
             {
                 Log.Error("CreateJob failed", ex);
                 // The original exception is logged and replaced by one without a message. The
-                // caller in NextJobs catches it and returns null.
+                // caller in NextJobs catches it and archives the row.
                 throw new Exception();
             }
         }
@@ -438,7 +438,8 @@ namespace Velvenor.ZenveVik.Management.Core
         }
 
         /// <summary>
-        /// Returns null, not an empty sequence, when nothing is pending or when any step fails.
+        /// Returns null, not an empty sequence, when nothing is pending or when reading or saving
+        /// fails.
         /// </summary>
         private IEnumerable<AbstractJob> NextJobs(string threadID, int count)
         {
@@ -459,10 +460,25 @@ namespace Velvenor.ZenveVik.Management.Core
                             x.State = (int)JobState.InProgress;
                             x.ThreadID = threadID;
                         });
-                        // All jobs are built before saving. If any job fails to build, the
-                        // exception skips SaveChanges, the rows stay Pending, and null is
-                        // returned.
-                        var result = nextPendingJobs.Select(CreateJob).ToList();
+                        // All jobs are built before saving. A row that fails to build is archived
+                        // with the failure, so it is not selected again on every call and the
+                        // queue goes on with the others.
+                        var result = new List<AbstractJob>();
+                        foreach (var jobEntity in nextPendingJobs)
+                        {
+                            try
+                            {
+                                result.Add(CreateJob(jobEntity));
+                            }
+                            catch (Exception)
+                            {
+                                context.Job.Remove(jobEntity);
+                                context.JobArchive.Add(new JobArchive { ID = jobEntity.ID, ScopeID = jobEntity.ScopeID, TransactionID = jobEntity.TransactionID,
+                                    UserName = jobEntity.UserName, CreationTime = jobEntity.CreationTime, JobType = jobEntity.JobType, JobData = jobEntity.JobData,
+                                    CommandAfterSuccessJob = jobEntity.CommandAfterSuccessJob, AllocatedResource = jobEntity.AllocatedResource,
+                                    State = (int)JobState.Completed, ThreadID = threadID, Message = "Job data could not be read" });
+                            }
+                        }
                         context.SaveChanges();
                         Log.DebugFormat("NextJobs done, Count='{0}'", result.Count);
                         return result;

@@ -55,6 +55,28 @@ namespace Velvenor.ZenveVik.Tests.Core
         }
 
         [Fact]
+        public void AJobWhoseDataCannotBeReadIsArchivedAndTheOthersAreHandedOut()
+        {
+            var connectionString = TestDatabase.Create();
+            var queue = new JobQueue(connectionString);
+            foreach (var name in new[] { "PC1", "PC2" })
+            {
+                queue.Enqueue(new UpdateDeviceJob(-1, name, Guid.NewGuid(), "tester", DateTime.UtcNow, new UpdateDeviceJobData(name, new DeviceVariableItem[0], new string[0], null, false), null, Device(1, name)));
+            }
+            using (var context = new ZenveVikEntities(connectionString))
+            {
+                context.Job.Single(x => x.ScopeID == "PC1").JobData = "{";
+                context.SaveChanges();
+            }
+
+            Assert.Equal("PC2", queue.NextJobs("worker1").Single().ScopeID);
+            using (var context = new ZenveVikEntities(connectionString))
+            {
+                Assert.Equal("PC1", context.JobArchive.Single().ScopeID);
+            }
+        }
+
+        [Fact]
         public void SoftwareAssignmentJobCompletionFindsItsRowsByTransaction()
         {
             using (var core = new CoreServer())
